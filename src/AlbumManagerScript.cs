@@ -4,9 +4,7 @@ using System.Collections;
 using UnityEngine.Events;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
-using LexiconPlugin;
 using UnityEngine.Networking;
-using DgLogService;
 
 public class AlbumManagerScript : MonoBehaviour
 {

@@ -3,10 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.Rendering;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
+using static WorldMapManager;
 
 /// <summary>
 /// Camera for the world map: follows the player or a target point, pans by swipe, zooms by pinch or

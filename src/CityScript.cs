@@ -3,9 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Assets.Scripts.UI.Popups.Dungeon;
-using Assets.TD.Server;
-using Gui.Hints;
 using static WorldMapManager;
 
 /// <summary>

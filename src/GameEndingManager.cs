@@ -218,7 +218,7 @@ public class GameEndingManager : MonoBehaviour
         }
 
         // Runs after the block above, so a training level can play two stories in turn.
-        if (ServerInteractionScript.CurrentLevel.Type == ServerInteractionScript.LevelType.Training)
+        if (ServerInteractionScript.CurrentLevel.Type == LevelType.Training)
         {
             // Этот код выполняется только в тур. уровне #1. И #последнем окне истории.
 

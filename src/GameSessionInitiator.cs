@@ -4,9 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using System.Collections;
-using Dg.Data;
 using UnityEngine.SceneManagement;
-using DG.Tweening;
 using System.Collections.Generic;
 
 /// <summary>

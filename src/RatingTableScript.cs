@@ -105,9 +105,9 @@ public class RatingTableScript : MonoBehaviour
                 }
                 else
                 {
-                    // Gray when the new Rate is larger than the stored last position, green
+                    // Red when the new Rate is larger than the stored last position, green
                     // otherwise, including a tie.
-                    type = ((list[i].Rate > ServerInteractionScript.LastRatingPosition) ? RatingModalElementScript.RatingModalElementType.Gray : RatingModalElementScript.RatingModalElementType.Green);
+                    type = ((list[i].Rate > ServerInteractionScript.LastRatingPosition) ? RatingModalElementScript.RatingModalElementType.Red : RatingModalElementScript.RatingModalElementType.Green);
                 }
             }
 

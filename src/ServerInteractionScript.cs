@@ -27,7 +27,8 @@ public class ServerInteractionScript : MonoBehaviour
     /// Every endpoint URL below is built as "{SERVER_ADDRESS}/{API_VERSION}/...", so changing
     /// either constant moves all requests at once.
     /// </summary>
-    private const string SERVER_ADDRESS = "https://game-server.example";
+    private static readonly string SERVER_ADDRESS = Environment.GetEnvironmentVariable("GAME_SERVER") ?? "https://game-server.example";
+    private static readonly string REVIEW_ADDRESS = Environment.GetEnvironmentVariable("GAME_SERVER") ?? "https://cms.game-server.example";
     private const string API_VERSION= "v1";
     private const string APP_HASH = "YOUR_APP_SECRET";
     protected static bool testMode = false;
@@ -908,7 +909,7 @@ public class ServerInteractionScript : MonoBehaviour
         data.AddField("name",CurrentUser.Name);
         data.AddField("text", message);
         // The review goes to a separate host, not to SERVER_ADDRESS, and carries no token.
-        string url = $"https://cms.game-server.example/ticket";
+        string url = $"{REVIEW_ADDRESS}/ticket";
         UnityWebRequest uwr = ServerRequest(ServerRequestType.Post, url, data);
         yield return SendServerRequest(uwr);
     }

@@ -4,7 +4,7 @@ using UnityEngine;
 /// On first call this creates a new GameObject carrying T and keeps it across scene loads. Later
 /// calls return the cached instance, and an instance placed in a scene is never looked up.
 /// </summary>
-public abstract class Singleton<T> : UnityEngine.MonoBehaviour where T : Singleton<T> {
+public abstract class Singleton<T> : UnityEngine.MonoBehaviour where T : UnityEngine.MonoBehaviour {
     static T _instance;
 
     protected Singleton() { }

@@ -259,7 +259,7 @@ public class TrainingController : MonoBehaviour
     /// <summary>
     /// With mode set, the dim background is also made almost fully transparent and disabled.
     /// </summary>
-    public void DeleteAllMask(bool mode)
+    public void DeleteAllMask(bool mode = false)
     {
         if (maskpack.Count!=0)
         {

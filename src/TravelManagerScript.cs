@@ -5,8 +5,6 @@ using selrorex;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using DefaultNamespace;
-using DefaultNamespace.Profile;
 using GameAnalytics;
 using UnityEngine.EventSystems;
 

@@ -80,7 +80,7 @@ public class UIWinModalWindowController : MonoBehaviour
     /// <summary>
     /// Flag to stop X2 coroutine
     /// </summary>
-    readonly Utils.Ref<bool> adAbortFlag = new Utils.Ref<bool>(false);
+    readonly selrorex.Utils.Ref<bool> adAbortFlag = new selrorex.Utils.Ref<bool>(false);
 
     bool ADStop;
 
@@ -537,8 +537,8 @@ public class UIWinModalWindowController : MonoBehaviour
             yield break;
         }
         // Both callbacks set ADStop, so the scene loads whether the ad closes or fails;
-        // abortTimeout limits how long the wait lasts.
-        ADManager.TryShowInterstitial(this, () => ADStop = true, () => ADStop = true, new Utils.Ref<bool>(), abortTimeout: 10);
+        // timeout limits how long the wait lasts.
+        ADManager.TryShowInterstitial(this, () => ADStop = true, () => ADStop = true, Utils.Ref<bool>(false), timeout: 10);
         yield return new WaitUntil(delegate ()
         {
             return ADStop;
@@ -571,7 +571,7 @@ public class UIWinModalWindowController : MonoBehaviour
             StartCoroutine(SceneManagerScript.LoadScene(Scenes.GameLevel));
             yield break;
         }
-        ADManager.TryShowInterstitial(this, () => ADStop = true, () => ADStop = true, new Utils.Ref<bool>(), abortTimeout: 10);
+        ADManager.TryShowInterstitial(this, () => ADStop = true, () => ADStop = true, Utils.Ref<bool>(false), timeout: 10);
         yield return new WaitUntil(delegate ()
         {
             return ADStop;
@@ -599,7 +599,7 @@ public class UIWinModalWindowController : MonoBehaviour
                     TrainingController tt = FindObjectOfType<TrainingController>();
                     tt.OFF();
                 }
-                adAbortCoroutine = ADManager.TryShowRewardedVideo(this, X2_RewardedVideo_Rewarded, X2_RewardedVideo_Closed, X2_RewardedVideo_Closed, adAbortFlag, abortTimeout: 10);
+                adAbortCoroutine = ADManager.TryShowRewardedVideo(this, X2_RewardedVideo_Rewarded, X2_RewardedVideo_Closed, X2_RewardedVideo_Closed, adAbortFlag, timeout: 10);
                 DgLog.Log("[AD] rewarded video request");
             }
         }

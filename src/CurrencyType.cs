@@ -1,0 +1,9 @@
+/// <summary>
+/// Currency a price is paid in; the server sends the name.
+/// </summary>
+public enum CurrencyType
+{
+    SoftCoin,
+    HardCoin,
+    Real
+}

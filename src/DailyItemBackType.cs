@@ -1,0 +1,11 @@
+/// <summary>
+/// Background of a daily bonus item.
+/// </summary>
+public enum DailyItemBackType
+{
+    Blue,
+    Gray,
+    Yellow,
+    BigGray,
+    BigYellow
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// Background of a first-win bonus item.
+/// </summary>
+public enum FirstBonusItemBackgroundType
+{
+    Blue,
+    Gray,
+    Yellow,
+    GrayArrow,
+    YellowArrow
+}

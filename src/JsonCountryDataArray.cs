@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Server reply holding a list of countries: {"status_code", "message", "data":[{"item":[ ... ]}]}.
+/// A non-empty message means the request failed.
+/// </summary>
+public class JsonCountryDataArray
+{
+    public string message;
+    public int status_code;
+    public List<JsonItemArray> data;
+}

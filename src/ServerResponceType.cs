@@ -1,0 +1,40 @@
+/// <summary>
+/// How ServerInteractionScript.DeserializeServerResponse reads a server reply.
+/// </summary>
+public enum ServerResponceType
+{
+    Auth,
+    Time,
+    Review,
+    City,
+    NewCity,
+    UserTop,
+    UserAvatarUpdate,
+    User,
+    UserEdit,
+    UserState,
+    UserMove,
+    SkipMove,
+    SkipAutostop,
+    VideoBonusInfo,
+    ShareBonusInfo,
+    VideoBonus,
+    ShareBonus,
+    UserMoveCheck,
+    GameSession,
+    Country,
+    CityInfo,
+    Vehicle,
+    Level,
+    FirstCity,
+    Car,
+    StoreItem,
+    StoreVehicle,
+    StoreAll,
+    DailyItems,
+    DailyItem,
+    FirstWinBonusItems,
+    FirstWinBonusItem,
+    Purchase,
+    ValidatePurchase
+}

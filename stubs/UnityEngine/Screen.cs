@@ -1,0 +1,23 @@
+// Stand-in for UnityEngine.Screen: a phone screen of 1080 x 1920 pixels, portrait.
+namespace UnityEngine
+{
+    /// <summary>A display mode: size in pixels and refresh rate.</summary>
+    public struct Resolution
+    {
+        public int width { get; set; }
+
+        public int height { get; set; }
+
+        public int refreshRate { get; set; }
+    }
+
+    /// <summary>The screen of the phone.</summary>
+    public static class Screen
+    {
+        public static int width => 1080;
+
+        public static int height => 1920;
+
+        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 30 };
+    }
+}
