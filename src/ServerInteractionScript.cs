@@ -27,8 +27,8 @@ public class ServerInteractionScript : MonoBehaviour
     /// Every endpoint URL below is built as "{SERVER_ADDRESS}/{API_VERSION}/...", so changing
     /// either constant moves all requests at once.
     /// </summary>
-    private static readonly string SERVER_ADDRESS = Environment.GetEnvironmentVariable("GAME_SERVER") ?? "https://game-server.example";
-    private static readonly string REVIEW_ADDRESS = Environment.GetEnvironmentVariable("GAME_SERVER") ?? "https://cms.game-server.example";
+    private static string SERVER_ADDRESS = Environment.GetEnvironmentVariable("GAME_SERVER") ?? "https://game-server.example";
+    private static string REVIEW_ADDRESS = Environment.GetEnvironmentVariable("GAME_SERVER") ?? "https://cms.game-server.example";
     private const string API_VERSION= "v1";
     private const string APP_HASH = "YOUR_APP_SECRET";
     protected static bool testMode = false;
