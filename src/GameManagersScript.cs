@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Sits on the managers object that lives through every scene and holds the game's global state:
@@ -85,7 +86,15 @@ public class GameManagersScript : MonoBehaviour
     public static Sprite image;
     public static List<ImageContainerData> imageContainerData;
 
-    public static Level CurrentLevel;
+    /// <summary>
+    /// The level being played: the same one as ServerInteractionScript.CurrentLevel, which the album
+    /// and a resumed game session set.
+    /// </summary>
+    public static Level CurrentLevel
+    {
+        get { return ServerInteractionScript.CurrentLevel; }
+        set { ServerInteractionScript.CurrentLevel = value; }
+    }
     public static City NextCity;
     public static GameObject CurrentCityObj;
     public static List<City> oldCitiesInfo;
@@ -133,7 +142,7 @@ public class GameManagersScript : MonoBehaviour
             instance = this;
             DontDestroyOnLoad(gameObject);
 
-            EventManager.onNetworkError.Subscribe(ShowErrorWindow);
+            EventManager.onNetworkError.Subscribe(ShowNetworkErrorWindow);
             EventManager.onError.Subscribe(ShowErrorWindow);
             EventManager.onHttpError.Subscribe(ShowErrorWindow);
 
@@ -149,7 +158,7 @@ public class GameManagersScript : MonoBehaviour
     {
         if (instance == this)
         {
-            EventManager.onNetworkError.UnSubscribe(ShowErrorWindow);
+            EventManager.onNetworkError.UnSubscribe(ShowNetworkErrorWindow);
             EventManager.onError.UnSubscribe(ShowErrorWindow);
             EventManager.onHttpError.UnSubscribe(ShowErrorWindow);
             instance = null;
@@ -412,6 +421,27 @@ public class GameManagersScript : MonoBehaviour
         }
 
         window = ModalWindowsManager.CreateModalWindow(ModalWindowsType.ErrorModal, null, parameters);
+    }
+
+    /// <summary>
+    /// A request gives the network-error window its own retry, or none (null): the boot's requests
+    /// give none. Without one, the retry starts again from the loading screen, which authorizes anew
+    /// and loads the scene that the user's state names.
+    /// </summary>
+    private static void ShowNetworkErrorWindow(int code, string message, UnityAction closeAction, List<UnityAction> retryActions)
+    {
+        List<UnityAction> actions = retryActions == null ? new List<UnityAction>() : retryActions.FindAll(action => action != null);
+        if (actions.Count == 0)
+        {
+            actions.Add(RestartFromLoading);
+        }
+        ShowErrorWindow(code, message, closeAction, actions);
+    }
+
+    private static void RestartFromLoading()
+    {
+        isFirstLaunch = true;
+        SceneManager.LoadScene(SceneManagerScript.LoadingSceneName);
     }
 
     private static void CloseErrorWindow(GameObject window)

@@ -165,6 +165,14 @@ namespace UnityEngine
                 if (co.stack.Count == 0)
                 {
                     Finish(co);
+                    // as in the engine, a coroutine that waits on this one goes on at once, in the same pass
+                    foreach (Coroutine waiter in running.ToArray())
+                    {
+                        if (!waiter.done && waiter.waitingFor == (object)co)
+                        {
+                            Step(waiter);
+                        }
+                    }
                     return;
                 }
                 IEnumerator top = co.stack.Peek();

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Screen: a phone screen of 1080 x 1920 pixels, portrait.
+// Stand-in for UnityEngine.Screen: a phone screen of 1920 x 1080 pixels, landscape as the game is laid out.
 namespace UnityEngine
 {
     /// <summary>A display mode: size in pixels and refresh rate.</summary>
@@ -14,9 +14,9 @@ namespace UnityEngine
     /// <summary>The screen of the phone.</summary>
     public static class Screen
     {
-        public static int width => 1080;
+        public static int width => 1920;
 
-        public static int height => 1920;
+        public static int height => 1080;
 
         public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 30 };
     }

@@ -1,0 +1,19 @@
+using System.Reflection;
+using UnityEngine.SceneManagement;
+
+namespace Player
+{
+    /// <summary>The start: registers the scenes and prefabs, loads the loading scene and runs the host loop.</summary>
+    public static class Program
+    {
+        public static int Main()
+        {
+            // The game's own log (DgLog) is switched off in the game's code; the host turns its console output
+            // on, so that the log reaches standard error beside the engine's.
+            typeof(DgLog).GetField("enableLoggingToConsole", BindingFlags.Static | BindingFlags.NonPublic)?.SetValue(null, true);
+            Registry.RegisterAll();
+            SceneManager.LoadScene(SceneManagerScript.LoadingSceneName);
+            return new Host().Run();
+        }
+    }
+}
