@@ -24,6 +24,23 @@ public class BootTests
     }
 
     [Fact]
+    public void SceneChangeGoesThroughTheLoadingSceneWhichPreloadsTheMap()
+    {
+        Harness.NewDevice("change");
+        Harness.Launch();
+        Assert.True(Harness.RunUntil(() => Harness.Scene == "Album", 30));
+        ServerInteractionScript.AllCities = null;
+
+        SceneManagerScript.instance.StartCoroutine(SceneManagerScript.LoadScene(Scenes.WorldMap));
+
+        Assert.True(Harness.RunUntil(() => Harness.Scene == "Loading", 5));
+        Assert.Null(ServerInteractionScript.AllCities);
+        Assert.True(Harness.RunUntil(() => Harness.Scene == "WorldMap", 30));
+        Assert.Equal(5, ServerInteractionScript.AllCities.Length);
+        Assert.NotNull(GameManagersScript.mapTexturePreloadBuffer);
+    }
+
+    [Fact]
     public void ReturningTravellerLandsOnTheWorldMapAndTheBackKeyClosesAWindow()
     {
         Harness.NewDevice("return");

@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 public class ObjectBuilderTests
@@ -20,5 +21,21 @@ public class ObjectBuilderTests
         Assert.True(user.InCity);
         Assert.False(user.InMove);
         Assert.Equal(9, user.Progress.stars);
+    }
+
+    [Fact]
+    public void LevelIsPlayableOnlyWithAKnownKindAndBothImages()
+    {
+        string images = "[{\"type\":\"FULL_HD\",\"url\":\"u1\",\"hash\":\"h1\"},{\"type\":\"PREVIEW_HD\",\"url\":\"u2\",\"hash\":\"h2\"}]";
+        string level = "{{\"name\":\"L1\",\"type\":\"{0}\",\"complexity\":\"EASY\",\"maxSteps\":30,\"minSteps\":9," +
+                       "\"ratio\":{{\"x\":3,\"y\":3}},\"images\":{1}}}";
+
+        Level playable = ObjectBuilder.BuildLevel(JToken.Parse(string.Format(level, "SLIDE", images)));
+
+        Assert.True(playable.IsValid());
+        Assert.Equal(LevelType.SLIDE, playable.Type);
+        Assert.Equal("u2", playable.GetImage(ImageEntityType.PREVIEW_HD).Url);
+        Assert.False(ObjectBuilder.BuildLevel(JToken.Parse(string.Format(level, "SPIRAL", images))).IsValid());
+        Assert.False(ObjectBuilder.BuildLevel(JToken.Parse(string.Format(level, "SLIDE", "[]"))).IsValid());
     }
 }
