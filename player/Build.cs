@@ -35,11 +35,6 @@ namespace Player
             return go;
         }
 
-        public static T Add<T>(GameObject go) where T : Component
-        {
-            return go.AddComponent<T>();
-        }
-
         /// <summary>A UI object holding a script, returned.</summary>
         public static T Ui<T>(string name, Transform parent = null, string tag = null) where T : Component
         {
