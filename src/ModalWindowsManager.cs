@@ -158,6 +158,7 @@ public class ModalWindowsManager : MonoBehaviour
             // Info and Error windows need a non-null parameters dictionary containing Message. A
             // missing Message throws KeyNotFoundException, and each value must box exactly the
             // type it is cast to.
+            case ModalWindowsType.InvalidGameVersion:
             case ModalWindowsType.InfoModal:
                 windowPrefab = Resources.Load("Prefabs/UI/Modals/InfoModalWindow") as GameObject;
                 // Parented to the ModalCanvas-tagged object. uiCanvasTarget is ignored.

@@ -456,6 +456,7 @@ public class ServerInteractionScript : MonoBehaviour
         var data = jResult.Value<JArray>("data");
         var item = data[0].Value<JObject>("item");
         actualGameVersion = item.Value<string>("version");
+        isActualGameVersion = actualGameVersion == Application.version;
     }
     /// <summary>
     /// Fetches the user state, parses it, and shows popups for changes in energy and coins. It

@@ -9,7 +9,7 @@ namespace selrorex {
         public const int StockOffset = 100;
 
         public static void Send(int id, TimeSpan delay, string title, string message, int icon = 0) {
-            DgLog.Log(string.Format("[UNotifications] (Send) id:{0}, delay: {1}, title: \"{2}\" message: \"{3}\", icon: {4}", id, delay.Seconds, title, message, icon));
+            DgLog.Log(string.Format("[UNotifications] (Send) id:{0}, delay: {1}, title: \"{2}\" message: \"{3}\", icon: {4}", id, delay.TotalSeconds, title, message, icon));
 #if UNITY_ANDROID
             DgLog.Log("[UNotifications] Platform: Android");
             AUNotifications.Send(id, delay, title, message, icon);

@@ -10,6 +10,7 @@ namespace GameServer
     /// <summary>The content of data.json: start values and everything the server offers.</summary>
     public sealed class GameData
     {
+        public string version;
         public StartValues start;
         public Dictionary<string, int> coinsPerStar;
         public List<CountryData> countries;

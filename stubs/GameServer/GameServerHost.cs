@@ -83,7 +83,7 @@ namespace GameServer
             Post("/v1/auth", c => s.Auth(c.Field("uid")));
             Map(app, s, "DELETE", "/v1/auth", c => new { status_code = 200 });
             Get("/v1/time", c => Wire.Data(new { time = Wire.Time(DateTime.UtcNow) }));
-            Get("/v1/version", c => new { status_code = 200, data = new[] { new { item = new { version = "1.0" } } } });
+            Get("/v1/version", c => s.Version());
 
             Post("/v1/user", c => s.Register(c.Field("uid"), c.Field("name")));
             Get("/v1/user", c => s.UserState(c.Player));

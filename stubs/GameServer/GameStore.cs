@@ -679,6 +679,9 @@ namespace GameServer
         }
 
         /// <summary>Sharing a medal result pays once per such result.</summary>
+        /// <summary>The game version that the server takes as current (data.json's "version").</summary>
+        public object Version() => new { status_code = 200, data = new[] { new { item = new { data.version } } } };
+
         public object Share(Player p) => Wire.Items(new[] { BonusJson(data.share, data.share.value, p.SharePending) });
 
         public object ClaimShare(Player p)

@@ -14,6 +14,11 @@ namespace GoogleMobileAds.Api
         private static AdEventScheduler instance;
         private List<Action> pending = new List<Action>();
 
+        /// <summary>
+        /// The setting GAME_ADS_NO_FILL=1 stands for an ad network with no ad to give: every load fails.
+        /// </summary>
+        public static bool NoFill => Environment.GetEnvironmentVariable("GAME_ADS_NO_FILL") == "1";
+
         public static void Post(Action action)
         {
             if (instance == null)

@@ -1,4 +1,4 @@
-// Stand-in for the mobile ads SDK's interstitial ad (GoogleMobileAds.Api.InterstitialAd): every load succeeds a frame later, and a shown ad opens and closes at once.
+// Stand-in for the mobile ads SDK's interstitial ad (GoogleMobileAds.Api.InterstitialAd): every load succeeds a frame later (fails with no fill, see AdEventScheduler), and a shown ad opens and closes at once.
 using System;
 
 namespace GoogleMobileAds.Api
@@ -36,6 +36,12 @@ namespace GoogleMobileAds.Api
             {
                 if (load != generation)
                 {
+                    return;
+                }
+                if (AdEventScheduler.NoFill)
+                {
+                    Console.Error.WriteLine("[Ads stand-in] Interstitial failed to load: no fill");
+                    OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs());
                     return;
                 }
                 loaded = true;

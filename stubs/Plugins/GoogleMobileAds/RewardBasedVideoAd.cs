@@ -1,4 +1,4 @@
-// Stand-in for the mobile ads SDK's shared rewarded video (GoogleMobileAds.Api.RewardBasedVideoAd): every load succeeds a frame later, and a shown video is watched through and rewards.
+// Stand-in for the mobile ads SDK's shared rewarded video (GoogleMobileAds.Api.RewardBasedVideoAd): every load succeeds a frame later (fails with no fill, see AdEventScheduler), and a shown video is watched through and rewards.
 using System;
 
 namespace GoogleMobileAds.Api
@@ -42,6 +42,12 @@ namespace GoogleMobileAds.Api
             Console.Error.WriteLine("[Ads stand-in] Rewarded video " + adUnitId + " loading");
             AdEventScheduler.Post(() =>
             {
+                if (AdEventScheduler.NoFill)
+                {
+                    Console.Error.WriteLine("[Ads stand-in] Rewarded video failed to load: no fill");
+                    OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs());
+                    return;
+                }
                 loaded = true;
                 Console.Error.WriteLine("[Ads stand-in] Rewarded video loaded");
                 OnAdLoaded?.Invoke(this, EventArgs.Empty);
