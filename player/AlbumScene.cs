@@ -27,6 +27,7 @@ namespace Player
             Common.UpperPanel(ui.transform);
             LowerPanel(ui.transform, albumManager, images);
             PromoButton(ui.transform);
+            SceneExtras.Album(ui.transform);
             TrainingController training = Common.Training();
             // The inspector target of story 30 (the tutorial's end in the Album): the planet button.
             training.storyStack[30] = ui.transform.Find("LowerPanel/PlanetButton").gameObject;

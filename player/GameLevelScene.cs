@@ -49,6 +49,7 @@ namespace Player
 
             Build.Go("CoreTips").AddComponent<CoreTips>().matEffect = Resources.Load<Material>("Material/Emission");
             Build.Go("GameEndingManager").AddComponent<GameEndingManager>().UICanvas = ui.gameObject;
+            SceneExtras.GameLevel(ui.transform);
             // Last, so that the scripts it drives in its Start (the cell mode button, the input
             // controller, the stars panel) have run their own Start first.
             Session(ui.transform, puzzleTypeImage);

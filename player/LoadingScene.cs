@@ -70,6 +70,7 @@ namespace Player
             GameObject sound = Build.Go("SoundManager", null, "SoundManager");
             sound.AddComponent<AudioSource>();
             sound.AddComponent<SoundManagerScript>().SoundEffectObject = SoundEffectPrefab();
+            SceneExtras.Loading(managers, GameObject.Find("SplashScreenCanvas").transform);
         }
 
         /// <summary>One sound effect: an AudioSource and the SoundEffectScript that plays it (its field set, as Init runs before Start).</summary>

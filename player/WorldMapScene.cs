@@ -37,6 +37,7 @@ namespace Player
             TravelManagerScript travel = TravelManagerObject(player, skip, uiCanvas, main.transform);
             map.gameCamera = CameraControllerOn(Common.Camera(), player.transform, travel);
             HelperPassesTaps(Common.Training());
+            SceneExtras.WorldMap(main.transform);
         }
 
         /// <summary>
