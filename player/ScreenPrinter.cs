@@ -46,7 +46,7 @@ namespace Player
             {
                 if (camera != null && TapPoint(go, camera, out Vector2 p))
                 {
-                    lines.Add("[tap] " + PathOf(go) + " @ " + Number(p.x) + " " + Number(p.y));
+                    lines.Add("[tap] " + PathOf(go) + " @ " + Number(p.x) + " " + Number(p.y) + Cell(go));
                 }
             }
             output.WriteLine(string.Join("\n", lines));
@@ -135,6 +135,33 @@ namespace Player
             Vector3 s = camera.WorldToScreenPoint(bounds.Value.center);
             point = new Vector2(s.x, s.y);
             return s.z > 0f && s.x >= 0f && s.x <= Screen.width && s.y >= 0f && s.y <= Screen.height;
+        }
+
+        /// <summary>
+        /// What a display shows of a puzzle cell: the piece of the level's image that its picture holds
+        /// (column,row of the board's grid, from the bottom left) and its turn in degrees; "empty" for the
+        /// slide's hidden cell. Nothing for other objects.
+        /// </summary>
+        static string Cell(GameObject go)
+        {
+            CellGeneration board = Object.FindObjectOfType<CellGeneration>();
+            if (board == null || go.GetComponent<CellOptions>() == null)
+            {
+                return "";
+            }
+            foreach (SpriteRenderer picture in go.GetComponentsInChildren<SpriteRenderer>())
+            {
+                Sprite s = picture.sprite;
+                if (picture.enabled && s != null && s.texture == board.sourceTex)
+                {
+                    // The pivot is the centre of the piece's own tile, margins of a jigsaw piece aside.
+                    Vector2 centre = s.rect.position + s.pivot;
+                    int column = (int)(centre.x * board.sizeX / s.texture.width);
+                    int row = (int)(centre.y * board.sizeY / s.texture.height);
+                    return " piece " + column + "," + row + " turn " + Number((go.transform.rotation.eulerAngles.z % 360f + 360f) % 360f);
+                }
+            }
+            return " empty";
         }
 
         static string Number(float v) => Mathf.RoundToInt(v).ToString(CultureInfo.InvariantCulture);
