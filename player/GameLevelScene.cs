@@ -33,6 +33,8 @@ namespace Player
             var mic = Build.Go("GameController").AddComponent<MouseInputController>();
             mic.layerMask = new LayerMask[] { AllLayers };
             GameObject cellPanel = Build.Go("CellPanel");
+            // The side panel's area: a drag on it scrolls it (MouseInputController hits it).
+            cellPanel.AddComponent<BoxCollider>();
             GameObject backdrop = CellPanelBackdrop();
             CameraControl(camera, cellPanel, backdrop);
 
@@ -85,6 +87,8 @@ namespace Player
             puzzle.BlockBorder = Build.Sprite("Gameplay/PuzzleBlockBorder");
             puzzle.AngleBlock = Build.Sprite("Gameplay/PuzzleAngleBlock");
             board.AddComponent<LineController>();
+            // The board's area: a piece dragged over it follows the finger's hit on it.
+            board.AddComponent<BoxCollider>();
 
             GameObject picture = Build.Go("BackgroundImage", board.transform);
             picture.AddComponent<SpriteRenderer>();

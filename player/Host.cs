@@ -142,9 +142,16 @@ namespace Player
                         Input.SimulateTap(new Vector2(tap[0], tap[1]));
                         break;
                     case "drag":
-                        float[] drag = Numbers(rest, 4);
-                        Input.SimulateDrag(new Vector2(drag[0], drag[1]), new Vector2(drag[2], drag[3]));
-                        framesLeft += DragFrames;
+                        // A finger's path: X1 Y1 X2 Y2, then optionally more points it passes through.
+                        int count = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Length;
+                        float[] drag = Numbers(rest, Math.Max(4, count + count % 2));
+                        var path = new Vector2[drag.Length / 2 - 1];
+                        for (int i = 0; i < path.Length; i++)
+                        {
+                            path[i] = new Vector2(drag[2 * i + 2], drag[2 * i + 3]);
+                        }
+                        Input.SimulateDrag(new Vector2(drag[0], drag[1]), path);
+                        framesLeft += DragFrames * path.Length;
                         break;
                     case "scroll":
                         Input.SimulateScroll(Numbers(rest, 1)[0]);

@@ -42,11 +42,25 @@ namespace Player
                 }
             }
             Camera camera = Camera.main;
+            CellGeneration board = Object.FindObjectOfType<CellGeneration>();
+            if (camera != null && board != null && board.cellPack != null && board.cellPack.Count > 0)
+            {
+                // The board's frame on the screen and its grid: a cell's place in the picture is its slot there.
+                Vector3 a = camera.WorldToScreenPoint(board.transform.position - board.transform.localScale / 2);
+                Vector3 b = camera.WorldToScreenPoint(board.transform.position + board.transform.localScale / 2);
+                lines.Add("[board] " + PathOf(board.gameObject) + " " + board.sizeX + "x" + board.sizeY + " @ " + Number(a.x) + " " + Number(a.y) + " - " + Number(b.x) + " " + Number(b.y));
+            }
             foreach (GameObject go in objects)
             {
                 if (camera != null && TapPoint(go, camera, out Vector2 p))
                 {
                     lines.Add("[tap] " + PathOf(go) + " @ " + Number(p.x) + " " + Number(p.y) + Cell(go));
+                }
+                else if (camera != null && board != null && go.GetComponent<CellOptions>() != null && OnScreen(camera.WorldToScreenPoint(go.transform.position)))
+                {
+                    // A cell that takes no tap (a jigsaw piece fixed in its place) still shows.
+                    Vector3 c = camera.WorldToScreenPoint(go.transform.position);
+                    lines.Add("[cell] " + PathOf(go) + " @ " + Number(c.x) + " " + Number(c.y) + Cell(go));
                 }
             }
             output.WriteLine(string.Join("\n", lines));
@@ -134,8 +148,10 @@ namespace Player
             }
             Vector3 s = camera.WorldToScreenPoint(bounds.Value.center);
             point = new Vector2(s.x, s.y);
-            return s.z > 0f && s.x >= 0f && s.x <= Screen.width && s.y >= 0f && s.y <= Screen.height;
+            return OnScreen(s);
         }
+
+        static bool OnScreen(Vector3 s) => s.z > 0f && s.x >= 0f && s.x <= Screen.width && s.y >= 0f && s.y <= Screen.height;
 
         /// <summary>
         /// What a display shows of a puzzle cell: the piece of the level's image that its picture holds

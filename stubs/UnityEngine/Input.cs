@@ -92,19 +92,23 @@ namespace UnityEngine
             queue.Enqueue(new FrameInput { touch = MakeTouch(screen, Vector2.zero, TouchPhase.Ended), release = true });
         }
 
-        /// <summary>A drag: Began at from, Moved over six frames, Ended at to.</summary>
-        public static void SimulateDrag(Vector2 from, Vector2 to)
+        /// <summary>A drag: Began at from, Moved over six frames to each point of the path in turn, Ended at the last.</summary>
+        public static void SimulateDrag(Vector2 from, params Vector2[] path)
         {
             const int steps = 6;
             queue.Enqueue(new FrameInput { touch = MakeTouch(from, Vector2.zero, TouchPhase.Began), press = true });
             Vector2 last = from;
-            for (int i = 1; i <= steps; i++)
+            foreach (Vector2 to in path)
             {
-                Vector2 p = Vector2.Lerp(from, to, (float)i / steps);
-                queue.Enqueue(new FrameInput { touch = MakeTouch(p, p - last, TouchPhase.Moved) });
-                last = p;
+                Vector2 start = last;
+                for (int i = 1; i <= steps; i++)
+                {
+                    Vector2 p = Vector2.Lerp(start, to, (float)i / steps);
+                    queue.Enqueue(new FrameInput { touch = MakeTouch(p, p - last, TouchPhase.Moved) });
+                    last = p;
+                }
             }
-            queue.Enqueue(new FrameInput { touch = MakeTouch(to, Vector2.zero, TouchPhase.Ended), release = true });
+            queue.Enqueue(new FrameInput { touch = MakeTouch(last, Vector2.zero, TouchPhase.Ended), release = true });
         }
 
         /// <summary>One frame in which GetAxis("Mouse ScrollWheel") is d.</summary>
