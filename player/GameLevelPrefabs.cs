@@ -18,7 +18,7 @@ namespace Player
         {
             Resources.RegisterPrefab("Prefabs/Gameplay/CellSprite", CellSprite);
             Resources.RegisterPrefab("Prefabs/Gameplay/ClassicCell", ClassicCell);
-            Resources.RegisterPrefab("Prefabs/Gameplay/CellBlackBorder", () => SpriteObject("CellBlackBorder"));
+            Resources.RegisterPrefab("Prefabs/Gameplay/CellBlackBorder", () => SpriteObject("CellBlackBorder").AddComponent<BorderAnimation>().gameObject);
             Resources.RegisterPrefab("Prefabs/Gameplay/InvisibleCell", InvisibleCell);
             Resources.RegisterPrefab("Prefabs/Gameplay/BlackCellForViewImage", () => SpriteObject("BlackCellForViewImage"));
             Resources.RegisterPrefab("Prefabs/Gameplay/LinePref", LinePref);

@@ -37,7 +37,8 @@ namespace Player
 
         /// <summary>
         /// The album: the planet's frame animation on the planet button's Image, the header with the
-        /// city's top user, and the idle reset on the start-level button's animator.
+        /// city's top user, the idle reset on the start-level button's animator, and the shine sweeping
+        /// over the promo button (its Image with the emission material); the gem burst.
         /// </summary>
         public static void Album(Transform ui)
         {
@@ -52,17 +53,23 @@ namespace Player
             GameObject play = ui.Find("LowerPanel/StartLevelButton").gameObject;
             Build.Animator(play, ("idle", 1f));
             play.AddComponent<ButtonAnimationReset>();
+
+            Image promo = ui.Find("PromoButton").GetComponent<Image>();
+            promo.material = Resources.Load<Material>("Material/Emission");
+            promo.gameObject.AddComponent<BlickAnimation>().Active(true);
+            GemBurst(ui);
         }
 
-        /// <summary>The world map: the patch notes on the main UI canvas (tagged MainUICanvas), shown once a version.</summary>
+        /// <summary>The world map: the patch notes on the main UI canvas (tagged MainUICanvas), shown once a version; the gem burst.</summary>
         public static void WorldMap(Transform main)
         {
             main.gameObject.AddComponent<PatchNoteScript>();
+            GemBurst(main);
         }
 
         /// <summary>
         /// The level: the help button's countdown (an Animator with "active", its child 0 Text), the side
-        /// menu (its handlers are the inspector's), and the gem burst with its particle system.
+        /// menu (its handlers are the inspector's), and the gem burst.
         /// </summary>
         public static void GameLevel(Transform ui)
         {
@@ -72,10 +79,19 @@ namespace Player
             help.AddComponent<HelpButtonController>();
 
             Build.Ui("SideMenu", ui).AddComponent<UISideMenuController>().settingsModalWindowPrefab = Resources.Load("Prefabs/UI/Modals/SettingsModalWindow") as GameObject;
+            GemBurst(ui);
+        }
 
-            GameObject gem = Build.Ui("GemEmission", ui);
-            gem.AddComponent<Gem_Emission>().pSystem = Build.Go("Particles", gem.transform);
-            gem.GetComponent<Gem_Emission>().pSystem.AddComponent<ParticleSystem>();
+        /// <summary>
+        /// The gem burst on the upper panel's gem button, whose "gem_anim" animation calls Emit (an animation
+        /// event), with its particle system "Particles".
+        /// </summary>
+        static void GemBurst(Transform ui)
+        {
+            GameObject gem = ui.Find("UpperPanel/UIPanelTextBox (Gem)/ButtonPlus").gameObject;
+            GameObject particles = Build.Go("Particles", gem.transform);
+            particles.AddComponent<ParticleSystem>();
+            gem.AddComponent<Gem_Emission>().pSystem = particles;
         }
     }
 }
