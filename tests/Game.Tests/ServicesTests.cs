@@ -198,4 +198,20 @@ public class ServicesTests : IDisposable
         Assert.Matches("^00[0-9]{2}$", planet.sprite.name);
         Assert.Equal(GameManagersScript.Localization.album_topUserHeader, GameObject.Find("UI/AlbumTopUser/Header").GetComponent<Text>().text);
     }
+
+    [Fact]
+    public void HelpersThatNothingCallsWorkWhenCalled()
+    {
+        BootToAlbum("helpers");
+        string file = Path.Combine(Application.persistentDataPath, "picture.png");
+        File.WriteAllBytes(file, new Texture2D(6, 4).EncodeToPNG());
+        Texture2D loaded = null;
+        string pickError = null;
+
+        Harness.Run(SceneManagerScript.instance, new MultiThreadTextureLoader().LoadTexture(file, texture => loaded = texture));
+        selrorex.Utils.IOSImagePicker.Show(texture => pickError = "picked", message => pickError = message);
+
+        Assert.Equal((6, 4), (loaded.width, loaded.height));
+        Assert.Equal("No image picker on this device", pickError);
+    }
 }
