@@ -36,7 +36,10 @@ namespace Player
             return modalBase;
         }
 
-        /// <summary>ErrorModalScript's window: header, message, the cross, close and try-again buttons with their labels.</summary>
+        /// <summary>
+        /// ErrorModalScript's window: header, message, the cross, close and try-again buttons with their labels. Each
+        /// button also closes the window (the prefab's own listener), so a window given actions still closes.
+        /// </summary>
         static GameObject ErrorWindow(string name, ErrorModalType type)
         {
             GameObject root = Build.Ui(name);
@@ -46,12 +49,12 @@ namespace Player
             window.animator = root.GetComponent<Animator>();
             window.headerText = Build.Text("HeaderText", modalBase);
             window.errorTextBox = Build.Text("MessageText", modalBase);
-            window.crossCloseButton = Build.Button("CrossButton", modalBase);
-            window.closeButton = Build.Button("CloseButton", modalBase, null, "");
+            window.crossCloseButton = Build.Button("CrossButton", modalBase, window.CloseWindow);
+            window.closeButton = Build.Button("CloseButton", modalBase, window.CloseWindow, "");
             window.closeButtonImage = window.closeButton.GetComponent<Image>();
             window.closeText = window.closeButton.GetComponentInChildren<Text>();
             // The prefab's own label; Init may replace it.
-            window.tryAgainButton = Build.Button("TryAgainButton", modalBase, null, GameManagersScript.Localization.commonModal_tryAgain);
+            window.tryAgainButton = Build.Button("TryAgainButton", modalBase, window.CloseWindow, GameManagersScript.Localization.commonModal_tryAgain);
             window.tryAgainButtonImage = window.tryAgainButton.GetComponent<Image>();
             window.tryButtonText = window.tryAgainButton.GetComponentInChildren<Text>();
             return root;
