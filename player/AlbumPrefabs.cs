@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -34,8 +35,9 @@ namespace Player
             Build.Animator(badges, ("idle", 1f), ("idle_alter", 1f));
             item.levelTypeImage = Build.Image("LevelType", badges.transform);
             item.complexityTypeImage = Build.Image("Complexity", frame);
-            item.complexitySprites = Build.Sprites("Album/Complexity", 3);
-            item.levelTypeSprites = Build.Sprites("Album/LevelType", 5);
+            // Blank badges named after what they show (EASY.., ROTATE..), in the enums' order.
+            item.complexitySprites = Array.ConvertAll(Enum.GetNames<LevelComplexity>(), n => Build.Sprite("Album/Complexity/" + n));
+            item.levelTypeSprites = Array.ConvertAll(Enum.GetNames<LevelType>(), n => Build.Sprite("Album/LevelType/" + n));
 
             var topUser = Build.Ui<AlbumTopUserAvatar>("TopUser", frame);
             topUser.avatarImage = Build.Image("Avatar", topUser.transform);

@@ -72,8 +72,8 @@ namespace Player
         }
 
         /// <summary>
-        /// The out-of-energy window has no script: its texts are the prefab's own, and its close button
-        /// hides it (a listener on GameObject.SetActive(false)).
+        /// The out-of-energy window has no script: its texts are the prefab's own, its store button opens
+        /// the store on energy and hides it, and its close button hides it (GameObject.SetActive(false)).
         /// </summary>
         static GameObject TiredWindow()
         {
@@ -82,6 +82,8 @@ namespace Player
             Transform modalBase = ModalRoot(root);
             Build.Text("HeaderText", modalBase, texts.tiredModal_header);
             Build.Text("MainText", modalBase, texts.tiredModal_mainText);
+            Button store = Build.Button("StoreButton", modalBase, () => ServerInteractionScript.GetStoreModal(ResourceType.Life), texts.tiredModal_buyFood);
+            store.onClick.AddListener(Build.Call(store.gameObject, root, nameof(GameObject.SetActive), false));
             Build.Button("CloseButton", modalBase, Build.Call(root, root, nameof(GameObject.SetActive), false), texts.tiredModal_goAsleep);
             return root;
         }

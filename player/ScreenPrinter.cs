@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -29,11 +30,12 @@ namespace Player
             foreach (GameObject go in objects)
             {
                 Text text = go.GetComponent<Text>();
-                if (text != null && text.isActiveAndEnabled && !string.IsNullOrEmpty(text.text))
+                if (text != null && text.isActiveAndEnabled && !string.IsNullOrEmpty(text.text) && CanvasShown(go))
                 {
                     lines.Add(PathOf(go) + ": \"" + text.text.Replace("\r", "").Replace("\n", "\\n") + "\"");
                 }
             }
+            lines.AddRange(AlbumPictures(objects));
             foreach (GameObject go in objects)
             {
                 if (IsClickable(go))
@@ -135,6 +137,36 @@ namespace Player
             Vector3 s = camera.WorldToScreenPoint(bounds.Value.center);
             point = new Vector2(s.x, s.y);
             return s.z > 0f && s.x >= 0f && s.x <= Screen.width && s.y >= 0f && s.y <= Screen.height;
+        }
+
+        /// <summary>False under a switched-off canvas, which draws nothing (the album hides far pictures so).</summary>
+        static bool CanvasShown(GameObject go)
+        {
+            for (Transform t = go.transform; t != null; t = t.parent)
+            {
+                Canvas canvas = t.GetComponent<Canvas>();
+                if (canvas != null && !canvas.enabled)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// What a display shows of the album's carousel: each shown picture from left to right, named by
+        /// its level, with its kind and complexity badges; the front one (nearest, in the centre) is the
+        /// current level.
+        /// </summary>
+        static IEnumerable<string> AlbumPictures(List<GameObject> objects)
+        {
+            var shown = objects.Select(go => go.GetComponent<ImageContainerScript>())
+                .Where(item => item != null && item.LevelEntity != null && item.canvas.enabled)
+                .OrderBy(item => item.transform.localPosition.x).ToList();
+            float front = shown.Count > 0 ? shown.Min(item => item.transform.localPosition.z) : 0f;
+            return shown.Select(item => "[picture] " + PathOf(item.gameObject) + ": \"" + item.LevelEntity.Display + "\" "
+                + item.levelTypeImage.sprite?.name + " " + item.complexityTypeImage.sprite?.name
+                + (item.transform.localPosition.z == front ? " (front)" : ""));
         }
 
         static string Number(float v) => Mathf.RoundToInt(v).ToString(CultureInfo.InvariantCulture);
