@@ -202,7 +202,7 @@ namespace Player
         }
 
         /// <summary>Sets a private [SerializeField] field, as the inspector does.</summary>
-        static void SetField(object target, string name, object value)
+        internal static void SetField(object target, string name, object value)
         {
             target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
         }

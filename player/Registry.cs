@@ -10,6 +10,7 @@ namespace Player
             WorldMapScene.Register();
             AlbumScene.Register();
             GameLevelScene.Register();
+            LevelEndPrefabs.Register();
         }
     }
 }

@@ -29,7 +29,7 @@ namespace Player
             foreach (GameObject go in objects)
             {
                 Text text = go.GetComponent<Text>();
-                if (text != null && text.isActiveAndEnabled && !string.IsNullOrEmpty(text.text))
+                if (text != null && text.isActiveAndEnabled && !string.IsNullOrWhiteSpace(text.text))
                 {
                     lines.Add(PathOf(go) + ": \"" + text.text.Replace("\r", "").Replace("\n", "\\n") + "\"");
                 }
