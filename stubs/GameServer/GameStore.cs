@@ -52,7 +52,7 @@ namespace GameServer
         public Result Result;
     }
 
-    /// <summary>The result object of a won session, serialized as it is.</summary>
+    /// <summary>The result object of an ended session, serialized as it is.</summary>
     public sealed class Result
     {
         public int time, softCoin, stars;
@@ -344,6 +344,11 @@ namespace GameServer
             if (win)
             {
                 Win(p, s);
+            }
+            else
+            {
+                // A lost session's result: its time, no stars and no coins (the lose window reports it).
+                s.Result = new Result { time = (int)(s.End - s.Start).TotalSeconds };
             }
             return Wire.Data(SessionJson(s));
         }
