@@ -30,7 +30,7 @@ namespace Player
             foreach (GameObject go in objects)
             {
                 Text text = go.GetComponent<Text>();
-                if (text != null && text.isActiveAndEnabled && !string.IsNullOrEmpty(text.text) && CanvasShown(go))
+                if (text != null && text.isActiveAndEnabled && !string.IsNullOrWhiteSpace(text.text) && CanvasShown(go))
                 {
                     lines.Add(PathOf(go) + ": \"" + text.text.Replace("\r", "").Replace("\n", "\\n") + "\"");
                 }
