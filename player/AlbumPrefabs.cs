@@ -77,7 +77,11 @@ namespace Player
             profile.nameText = Build.Text("NameText", window);
             Transform nameEdit = Build.Image("NameEdit", window).transform;
             Text nameField = Build.Text("NameField", nameEdit);
-            nameField.gameObject.AddComponent<InputField>();
+            InputField input = nameField.gameObject.AddComponent<InputField>();
+            input.textComponent = nameField;
+            // The typed name is cleaned of the characters a nickname may not hold when the edit ends.
+            var validate = (PersistentCall)Build.Call(nameField.gameObject, profile, nameof(ProfileModalWindowScript.ValidateNickName)).Target;
+            input.onEndEdit.AddListener(validate.Invoke);
             profile.userNameField = nameField;
             social.InputFieldTextBox = nameField.gameObject;
 

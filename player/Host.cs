@@ -201,14 +201,24 @@ namespace Player
             return result;
         }
 
-        /// <summary>An active object by its path: from a root, or the end of a longer path (GameObject.Find's rule).</summary>
+        /// <summary>
+        /// An active object by its path: from a root, or the end of a longer path (GameObject.Find's rule).
+        /// `PATH#N` is the N-th of the objects that the screen prints with that path (e.g. a store's cells).
+        /// </summary>
         static GameObject Resolve(string path)
         {
+            int nth = 1;
+            int mark = path.LastIndexOf('#');
+            if (mark > 0 && int.TryParse(path.Substring(mark + 1), out int n) && n > 0)
+            {
+                nth = n;
+                path = path.Substring(0, mark);
+            }
             if (path.Length == 0)
             {
                 throw new ArgumentException("no path given");
             }
-            GameObject found = GameObject.Find(path);
+            GameObject found = nth == 1 ? GameObject.Find(path) : null;
             if (found != null)
             {
                 return found;
@@ -216,7 +226,7 @@ namespace Player
             foreach (GameObject go in ScreenPrinter.ActiveObjects())
             {
                 string full = ScreenPrinter.PathOf(go);
-                if (full == path || full.EndsWith("/" + path))
+                if ((full == path || full.EndsWith("/" + path)) && --nth == 0)
                 {
                     return go;
                 }

@@ -42,6 +42,12 @@ namespace Player
             m.Invoke(target, args);
         }
 
+        /// <summary>The same call for an InputField's text event.</summary>
+        public void Invoke(string text)
+        {
+            Invoke();
+        }
+
         /// <summary>The same call for an EventTrigger entry.</summary>
         public void Invoke(BaseEventData eventData)
         {

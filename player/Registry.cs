@@ -7,6 +7,7 @@ namespace Player
         {
             LoadingScene.Register();
             CommonPrefabs.Register();
+            StorePrefabs.Register();
             WorldMapScene.Register();
             AlbumScene.Register();
             GameLevelScene.Register();

@@ -268,7 +268,7 @@ namespace Player
         /// texts, icon, the icon containers, the resource (Life, SoftCoin, HardCoin, Time) and currency
         /// (SoftCoin, HardCoin, Real) icon prefabs, and the buy button (→ BuyButtonClick).
         /// </summary>
-        static StoreItemContainer StoreCell(Transform parent)
+        internal static StoreItemContainer StoreCell(Transform parent)
         {
             var cell = Build.Ui<StoreItemContainer>("StoreItemContainer", parent);
             Build.Animator(cell.gameObject, ("Item_Container_Popup", 0.3f), ("Item_Container_Click", 0.2f));

@@ -124,7 +124,7 @@ namespace GameServer
             Post("/v1/shop/ticket/{ticket}/{abbr}", c => s.BuyTicket(c.Player, c.Route("ticket"), c.Route("abbr")));
             Post("/v1/shop/vehicle/{item}/{abbr}", c => s.BuyTicket(c.Player, c.Route("item"), c.Route("abbr")));
             Post("/v1/shop/vehicle/bus_autostop", c => s.BuyAutostop(c.Player));
-            Post("/v1/purchase/validate", c => c.Checked(s.ValidatePurchase));
+            Post("/v1/purchase/validate", c => s.ValidatePurchase(c.Player, c.Field("product"), c.Field("purchaseToken")));
 
             Get("/v1/bonus/daily", c => s.Daily(c.Player));
             Post("/v1/bonus/daily", c => s.ClaimDaily(c.Player));

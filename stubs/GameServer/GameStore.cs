@@ -65,6 +65,7 @@ namespace GameServer
         readonly List<Player> players = new List<Player>();
         readonly Dictionary<string, Player> byUid = new Dictionary<string, Player>(), byToken = new Dictionary<string, Player>();
         readonly Dictionary<string, byte[]> images = new Dictionary<string, byte[]>();
+        readonly HashSet<string> purchaseTokens = new HashSet<string>();
         readonly Random random = new Random();
         public readonly List<(string Name, string Text)> Reviews = new List<(string, string)>();
         /// <summary>http://127.0.0.1:{port}, the start of every image address.</summary>
@@ -576,7 +577,20 @@ namespace GameServer
             return Wire.Data(new { name = item.name, cost = item.price });
         }
 
-        public object ValidatePurchase() => throw new Refusal(400, "The purchase could not be validated");
+        /// <summary>
+        /// A paid gem pack (a Real shop item named by its store product id): its purchase token counts once, then
+        /// the pack's resource is given. The store's receipt itself can't be checked here.
+        /// </summary>
+        public object ValidatePurchase(Player p, string product, string purchaseToken)
+        {
+            ItemData item = data.shop.FirstOrDefault(i => i.name == product && i.currency == "Real");
+            if (item == null || string.IsNullOrEmpty(purchaseToken) || !purchaseTokens.Add(purchaseToken))
+            {
+                throw new Refusal(400, "The purchase could not be validated");
+            }
+            Give(p, item.resource, item.value);
+            return Wire.Data(new { product = item.name, value = item.value });
+        }
 
         void Pay(Player p, string currency, int cost)
         {

@@ -197,6 +197,8 @@ namespace UnityEngine.UI
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         public int characterLimit { get; set; }
         public ContentType contentType { get; set; } = ContentType.Standard;
+        /// <summary>The Text that shows the field's text: it takes each new value.</summary>
+        public Text textComponent { get; set; }
 
         public string text
         {
@@ -213,6 +215,10 @@ namespace UnityEngine.UI
                     return;
                 }
                 textValue = v;
+                if (textComponent != null)
+                {
+                    textComponent.text = v;
+                }
                 onValueChanged.Invoke(v);
             }
         }
