@@ -79,9 +79,12 @@ namespace Player
             Text nameField = Build.Text("NameField", nameEdit);
             InputField input = nameField.gameObject.AddComponent<InputField>();
             input.textComponent = nameField;
-            // The typed name is cleaned of the characters a nickname may not hold when the edit ends.
+            // When the edit ends the typed name is cleaned of the characters a nickname may not hold, then taken
+            // (3 to 22 characters) or the old one shown again.
             var validate = (PersistentCall)Build.Call(nameField.gameObject, profile, nameof(ProfileModalWindowScript.ValidateNickName)).Target;
             input.onEndEdit.AddListener(validate.Invoke);
+            var change = (PersistentCall)Build.Call(nameField.gameObject, social, nameof(SocialController.ChangeNickName)).Target;
+            input.onEndEdit.AddListener(change.Invoke);
             profile.userNameField = nameField;
             social.InputFieldTextBox = nameField.gameObject;
 

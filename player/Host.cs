@@ -272,7 +272,8 @@ namespace Player
         }
 
         /// <summary>
-        /// `type PATH TEXT`: the InputField at PATH (or under it) is selected, takes the text, and ends its edit.
+        /// `type PATH TEXT`: the InputField at PATH (or under it) is selected, takes the text, and ends its edit;
+        /// a Slider at PATH takes TEXT as its value.
         /// PATH may hold spaces: the first split whose path leads to an InputField is taken.
         /// </summary>
         static void Type(string rest)
@@ -296,8 +297,15 @@ namespace Player
                     field.onEndEdit.Invoke(field.text);
                     return;
                 }
+                Slider slider = go.GetComponent<Slider>();
+                if (slider != null && float.TryParse(rest.Substring(space + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out float value))
+                {
+                    // A slider's knob moved to the value.
+                    slider.value = value;
+                    return;
+                }
             }
-            throw new ArgumentException("no InputField at the path in 'type " + rest + "' (type PATH TEXT)");
+            throw new ArgumentException("no InputField or Slider at the path in 'type " + rest + "' (type PATH TEXT)");
         }
     }
 }

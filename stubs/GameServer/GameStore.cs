@@ -184,6 +184,10 @@ namespace GameServer
             if (name != null)
             {
                 CheckName(name);
+                if (players.Any(o => o != p && o.Name == name))
+                {
+                    throw new Refusal(422, "This name is taken");
+                }
                 p.Name = name;
             }
             return UserState(p);
