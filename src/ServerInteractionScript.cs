@@ -740,7 +740,7 @@ public class ServerInteractionScript : MonoBehaviour
         }
         
         setLateUserUpdate = UpdateUserAfterTime(time);
-        yield return instance.StartCoroutine(UpdateUserAfterTime(time));
+        yield return instance.StartCoroutine(setLateUserUpdate);
     }
     
     public static IEnumerator UpdateUserAfterTime(TimeSpan time)

@@ -17,7 +17,7 @@ public class SoundEffectScript : MonoBehaviour
     public IEnumerator Init(SoundEffect soundType)
     {
         audioSource.clip = GetAudioClip(soundType);
-        audioSource.mute = false;
+        audioSource.mute = GameManagersScript.Settings.isMuted;
         // The volume is read once here, so changing the setting later does not affect a sound that
         // is already playing.
         audioSource.volume = GameManagersScript.Settings.soundVolume;

@@ -252,9 +252,15 @@ namespace UnityEngine
         byte[] body = Array.Empty<byte>();
         string err;
 
+        /// <summary>A local file (file://) is read at once, as the engine reads it; other addresses download in the background.</summary>
         public WWW(string url)
         {
             this.url = url;
+            if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+            {
+                Fetch().Wait();
+                return;
+            }
             Task.Run(Fetch);
         }
 
