@@ -109,7 +109,7 @@ namespace Player
         /// <summary>
         /// The tutorial: "TrainingCanvas" (Canvas, Animator, AnimationController, TrainingController) whose
         /// child 0 "TrainingPanel" (hidden until a story plays) holds "TrainingMask" (TrainingMask below)
-        /// and "TraningBackground"; child 1 "HelperBaba" (Animator; shown with the panel) with "HelperImage/HelperDialog/HelperText"
+        /// "TraningBackground" and "SkipTutorButton" (SkipTutor); child 1 "HelperBaba" (Animator; shown with the panel) with "HelperImage/HelperDialog/HelperText"
         /// and "HelperImage/Baba-Helper (1)" (Animator, "baba_idle"); and the root "ArrowCanvas"-tagged object with its "Arrow".
         /// </summary>
         public static TrainingController Training(Transform parent = null)
@@ -126,6 +126,9 @@ namespace Player
             GameObject panel = Build.Ui("TrainingPanel", go.transform);
             TrainingMask(panel.transform);
             Build.Image("TraningBackground", panel.transform);
+            // SkipTutor's button: saves the tutorial's first steps on the server.
+            Button skip = Build.Button("SkipTutorButton", panel.transform, null, GameManagersScript.Localization.promoButton_skipTutor);
+            skip.onClick.AddListener(skip.gameObject.AddComponent<SkipTutor>().SlipTutor);
             panel.SetActive(false);
 
             GameObject helper = Build.Ui("HelperBaba", go.transform);
