@@ -1,0 +1,136 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>The tutorial's stories as a new user meets them, through the scenes that player/ builds.</summary>
+public class TutorialTests
+{
+    static TextLocalization Texts => GameManagersScript.Localization;
+
+    static TrainingController Training => Object.FindObjectOfType<TrainingController>();
+
+    /// <summary>The helper's text while a story is shown (the training panel is active), else null.</summary>
+    static string Story()
+    {
+        TrainingController tc = Training;
+        if (tc == null || !tc.transform.GetChild(0).gameObject.activeSelf)
+        {
+            return null;
+        }
+        return tc.transform.Find("HelperBaba/HelperImage/HelperDialog/HelperText").GetComponent<Text>().text;
+    }
+
+    static void Click(string path)
+    {
+        GameObject go = GameObject.Find(path);
+        Assert.NotNull(go);
+        go.GetComponent<Button>().onClick.Invoke();
+    }
+
+    static void TapCenter()
+    {
+        Input.SimulateTap(new Vector2(Screen.width / 2f, Screen.height / 2f));
+    }
+
+    /// <summary>A new user who skips the first steps (SkipTutor) and starts again: on the world map.</summary>
+    static void SkippedToTheMap(string device)
+    {
+        Harness.NewDevice(device);
+        Harness.Launch();
+        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_4, 30));
+        Click("TrainingCanvas/TrainingPanel/SkipTutorButton");
+        Assert.True(Harness.RunUntil(() => ServerInteractionScript.CurrentUser.TutorialStep == 5, 10));
+
+        Engine.Reset();
+        Harness.Launch();
+        Assert.True(Harness.RunUntil(() => Harness.Scene == "WorldMap" && Story() == Texts.TutorString_27, 30));
+    }
+
+    /// <summary>From the map's first story to the arrival story: the tickets, the plane and the free skip.</summary>
+    static void FlyToNorthport()
+    {
+        TapCenter();
+        Assert.True(Harness.RunUntil(() => Story() == null, 5));
+        Assert.True(Harness.RunUntil(() => !Object.FindObjectOfType<CameraController>().isCameraMove, 10));
+        CityScript northport = Object.FindObjectsOfType<CityScript>().First(c => c.CityEntity.Abbreviation == "NPT");
+        Vector3 at = Camera.main.WorldToScreenPoint(northport.GetComponent<Collider2D>().bounds.center);
+        Input.SimulateTap(new Vector2(at.x, at.y));
+        Assert.True(Harness.RunUntil(() => Object.FindObjectOfType<CityInfoModalWindowScript>()?.isInitiated == true, 10));
+        Click("UICanvas/CityInfoModalWindow(Clone)/ModalBase/BasePanel/VisitButton");
+
+        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_35, 10));
+        Assert.True(GameManagersScript.BlockBuyTransport);
+        TapCenter();
+        Harness.Frames(30);
+        Assert.Equal(Texts.TutorString_35, Story());
+        Click("UI/TravelModalWindow(Clone)/ModalBase/BuyTicketButton");
+
+        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_36, 10));
+        Click("UI/TransportModalWindow(Clone)/ModalBase/PlaneButton");
+        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_37, 10));
+        Assert.Equal(TransportType.Plane, ServerInteractionScript.CurrentUserMove.VehicleType.VehicleType);
+        Assert.Equal("0", GameObject.Find("UICanvas/SkipTravelButton/GemCount").GetComponent<Text>().text);
+        int gems = ServerInteractionScript.CurrentUser.HardCoin;
+        Click("UICanvas/SkipTravelButton");
+
+        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_38, 10));
+        Assert.Equal("NPT", ServerInteractionScript.CurrentCity.Abbreviation);
+        Assert.Equal(gems, ServerInteractionScript.CurrentUser.HardCoin);
+    }
+
+    [Fact]
+    public void AlbumStoryClosesOnATapAndTheLevelStartStoryFollows()
+    {
+        Harness.NewDevice("tutor-album");
+        Harness.Launch();
+
+        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_4, 30));
+        Assert.True(GameManagersScript.BlockAlbumControl);
+        Assert.True(GameManagersScript.BlockButtonMap);
+        TapCenter();
+        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_8, 10));
+        // This story waits for the start button: a tap does not close it.
+        TapCenter();
+        Harness.Frames(30);
+        Assert.Equal(Texts.TutorString_8, Story());
+        Assert.True(GameObject.FindGameObjectWithTag("startlevel").GetComponent<BlickAnimation>() != null);
+    }
+
+    [Fact]
+    public void SkipTutorSavesTheFirstStepsAndTheNextStartIsOnTheMap()
+    {
+        SkippedToTheMap("tutor-skip");
+
+        Assert.True(GameManagersScript.TutorialComplete.All(done => done));
+        Assert.True(GameManagersScript.EnableTutorial);
+        Assert.True(GameManagersScript.BlockBuyTickets);
+    }
+
+    [Fact]
+    public void TutorialTravelFliesByPlaneAndSkipsForFree()
+    {
+        SkippedToTheMap("tutor-travel");
+        FlyToNorthport();
+    }
+
+    [Fact]
+    public void EnteringTheFirstCityCompletesTheTutorialAndLaterStartsHaveNoStories()
+    {
+        SkippedToTheMap("tutor-end");
+        FlyToNorthport();
+
+        Click("UICanvas/CityInfoModalWindow(Clone)/ModalBase/BasePanel/VisitButton");
+        Assert.True(Harness.RunUntil(() => Harness.Scene == "Album" && ServerInteractionScript.CurrentUser.IsTutorialCompleted, 30));
+        Assert.False(GameManagersScript.EnableTutorial);
+        Assert.False(GameManagersScript.BlockControl || GameManagersScript.BlockAlbumControl || GameManagersScript.BlockButtonMap);
+
+        Engine.Reset();
+        Harness.Launch();
+        Assert.True(Harness.RunUntil(() => Harness.Scene == "Album", 30));
+        Harness.Frames(60);
+        Assert.False(GameManagersScript.EnableTutorial);
+        Assert.Null(Story());
+        Assert.Equal("NPT", ServerInteractionScript.CurrentCity.Abbreviation);
+    }
+}
