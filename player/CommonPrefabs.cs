@@ -5,7 +5,7 @@ namespace Player
 {
     /// <summary>
     /// The prefabs that the boot and every scene load: the error/info, exit, settings and tired windows,
-    /// the loading shadow, the bonus gift, the coin pop-up and the tutorial's mask and arrow.
+    /// the loading shadow, the bonus gift, the coin pop-up and the tutorial's mask, arrow and yellow board.
     /// </summary>
     public static class CommonPrefabs
     {
@@ -21,6 +21,8 @@ namespace Player
             Resources.RegisterPrefab("Prefabs/UI/Pop-up", Popup);
             Resources.RegisterPrefab("Prefabs/Training/TrainingMask", () => Common.TrainingMask(null));
             Resources.RegisterPrefab("Prefabs/Training/Tip_Arrow", TipArrow);
+            // The tutorial's frame behind the piece a level story points at: a plain sprite.
+            Resources.RegisterPrefab("YellowBoard", () => { GameObject board = Build.Go("YellowBoard"); board.AddComponent<SpriteRenderer>(); return board; });
         }
 
         /// <summary>

@@ -10,8 +10,8 @@ namespace Player
 {
     /// <summary>
     /// Prints the screen as text: the scene, the open windows, each active text, each button that a click
-    /// reaches, and each collider that a tap reaches with its screen position. Every group is in hierarchy
-    /// order (roots in creation order, children in sibling order); paths are full, from the root.
+    /// reaches, each object a tutorial story makes shine, and each collider that a tap reaches with its screen
+    /// position. Every group is in hierarchy order (roots in creation order, children in sibling order); paths are full, from the root.
     /// </summary>
     public static class ScreenPrinter
     {
@@ -39,6 +39,15 @@ namespace Player
                 if (IsClickable(go))
                 {
                     lines.Add("[button] " + PathOf(go));
+                }
+            }
+            foreach (GameObject go in objects)
+            {
+                // What a tutorial story makes shine: the object it asks the player to use.
+                BlickAnimation shine = go.GetComponent<BlickAnimation>();
+                if (shine != null && shine.isActiveAndEnabled)
+                {
+                    lines.Add("[shine] " + PathOf(go));
                 }
             }
             Camera camera = Camera.main;
@@ -104,7 +113,7 @@ namespace Player
             return path;
         }
 
-        /// <summary>A window: a copy of a prefab, or an object with a ModalWindowBlocker, placed right under a tagged canvas.</summary>
+        /// <summary>A window: a copy of a prefab (not a sprite), or an object with a ModalWindowBlocker, placed right under a tagged canvas.</summary>
         static bool IsWindow(GameObject go)
         {
             Transform parent = go.transform.parent;
@@ -112,7 +121,7 @@ namespace Player
             {
                 return false;
             }
-            return go.name.EndsWith("(Clone)") || go.GetComponent<ModalWindowBlocker>() != null;
+            return (go.name.EndsWith("(Clone)") && go.GetComponent<SpriteRenderer>() == null) || go.GetComponent<ModalWindowBlocker>() != null;
         }
 
         /// <summary>An active, interactable Button, or an enabled EventTrigger with a click entry.</summary>

@@ -151,6 +151,13 @@ public class CellOptions : MonoBehaviour
             return;
         }
         SetRotation(rotation + QUARTER_TURN);
+        // A tutorial story that points at this piece (ROTATE's "tap this piece") ends once the
+        // piece is upright; the other kinds end theirs from the input controller's moves.
+        TrainingController training = FindObjectOfType<TrainingController>();
+        if (GameManagersScript.EnableTutorial && rotation == 0 && training != null && training.isActive && !training.clickOFF && GetComponent<TrainingMember>() != null)
+        {
+            training.OFF(false);
+        }
     }
 
     /// <summary>
