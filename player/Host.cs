@@ -208,14 +208,24 @@ namespace Player
             return result;
         }
 
-        /// <summary>An active object by its path: from a root, or the end of a longer path (GameObject.Find's rule).</summary>
+        /// <summary>
+        /// An active object by its path: from a root, or the end of a longer path (GameObject.Find's rule).
+        /// `PATH#N` is the N-th of the objects that the screen prints with that path (e.g. a store's cells).
+        /// </summary>
         static GameObject Resolve(string path)
         {
+            int nth = 1;
+            int mark = path.LastIndexOf('#');
+            if (mark > 0 && int.TryParse(path.Substring(mark + 1), out int n) && n > 0)
+            {
+                nth = n;
+                path = path.Substring(0, mark);
+            }
             if (path.Length == 0)
             {
                 throw new ArgumentException("no path given");
             }
-            GameObject found = GameObject.Find(path);
+            GameObject found = nth == 1 ? GameObject.Find(path) : null;
             if (found != null)
             {
                 return found;
@@ -223,7 +233,7 @@ namespace Player
             foreach (GameObject go in ScreenPrinter.ActiveObjects())
             {
                 string full = ScreenPrinter.PathOf(go);
-                if (full == path || full.EndsWith("/" + path))
+                if ((full == path || full.EndsWith("/" + path)) && --nth == 0)
                 {
                     return go;
                 }
@@ -269,7 +279,8 @@ namespace Player
         }
 
         /// <summary>
-        /// `type PATH TEXT`: the InputField at PATH (or under it) is selected, takes the text, and ends its edit.
+        /// `type PATH TEXT`: the InputField at PATH (or under it) is selected, takes the text, and ends its edit;
+        /// a Slider at PATH takes TEXT as its value.
         /// PATH may hold spaces: the first split whose path leads to an InputField is taken.
         /// </summary>
         static void Type(string rest)
@@ -293,8 +304,15 @@ namespace Player
                     field.onEndEdit.Invoke(field.text);
                     return;
                 }
+                Slider slider = go.GetComponent<Slider>();
+                if (slider != null && float.TryParse(rest.Substring(space + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out float value))
+                {
+                    // A slider's knob moved to the value.
+                    slider.value = value;
+                    return;
+                }
             }
-            throw new ArgumentException("no InputField at the path in 'type " + rest + "' (type PATH TEXT)");
+            throw new ArgumentException("no InputField or Slider at the path in 'type " + rest + "' (type PATH TEXT)");
         }
     }
 }

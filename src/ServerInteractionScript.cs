@@ -741,7 +741,7 @@ public class ServerInteractionScript : MonoBehaviour
         }
         
         setLateUserUpdate = UpdateUserAfterTime(time);
-        yield return instance.StartCoroutine(UpdateUserAfterTime(time));
+        yield return instance.StartCoroutine(setLateUserUpdate);
     }
     
     public static IEnumerator UpdateUserAfterTime(TimeSpan time)
