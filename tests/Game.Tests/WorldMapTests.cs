@@ -29,6 +29,9 @@ public class WorldMapTests
         SceneManagerScript.instance.StartCoroutine(SceneManagerScript.LoadScene(Scenes.WorldMap));
         Assert.True(Harness.RunUntil(() => Harness.Scene == "WorldMap", 30));
         Harness.Frames(40);
+        // The patch notes open on the map once a version after the tutorial; the user closes them.
+        Object.FindObjectOfType<ErrorModalScript>().closeButton.onClick.Invoke();
+        Harness.Frames(40);
     }
 
     static T Open<T>(Func<T, bool> ready = null) where T : Component
