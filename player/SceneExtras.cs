@@ -36,27 +36,17 @@ namespace Player
         }
 
         /// <summary>
-        /// The album: the planet's frame animation on the planet button's Image, the header with the
-        /// city's top user, the idle reset on the start-level button's animator, and the shine sweeping
-        /// over the promo button (its Image with the emission material); the gem burst.
+        /// The album: the planet's frame animation on the planet button's Image, the idle reset on the
+        /// start-level button's animator; the gem burst. (The top user's header is in the album item prefab.)
         /// </summary>
         public static void Album(Transform ui)
         {
             ui.Find("LowerPanel/PlanetButton").gameObject.AddComponent<PlanetAnimationController>();
 
-            GameObject header = Build.Ui("AlbumTopUser", ui);
-            var top = header.AddComponent<AlbumTopUserAvatar>();
-            top.avatarImage = Build.Image("Avatar", header.transform);
-            top.header = Build.Text("Header", header.transform);
-            top.userNameText = Build.Text("UserName", header.transform);
-
             GameObject play = ui.Find("LowerPanel/StartLevelButton").gameObject;
             Build.Animator(play, ("idle", 1f));
             play.AddComponent<ButtonAnimationReset>();
 
-            Image promo = ui.Find("PromoButton").GetComponent<Image>();
-            promo.material = Resources.Load<Material>("Material/Emission");
-            promo.gameObject.AddComponent<BlickAnimation>().Active(true);
             GemBurst(ui);
         }
 

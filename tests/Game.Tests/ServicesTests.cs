@@ -188,7 +188,7 @@ public class ServicesTests : IDisposable
     }
 
     [Fact]
-    public void TheAlbumRunsItsPlanetAnimationAndTopUserHeader()
+    public void TheAlbumRunsItsPlanetAnimation()
     {
         BootToAlbum("extras");
         Image planet = GameObject.Find("UI/LowerPanel/PlanetButton").GetComponent<Image>();
@@ -196,7 +196,6 @@ public class ServicesTests : IDisposable
 
         Assert.True(Harness.RunUntil(() => planet.sprite.name != first, 2));
         Assert.Matches("^00[0-9]{2}$", planet.sprite.name);
-        Assert.Equal(GameManagersScript.Localization.album_topUserHeader, GameObject.Find("UI/AlbumTopUser/Header").GetComponent<Text>().text);
     }
 
     [Fact]
