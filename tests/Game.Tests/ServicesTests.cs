@@ -122,7 +122,9 @@ public class ServicesTests : IDisposable
     [Fact]
     public void FacebookShareOfATopResultAnswersAndTheShareBonusFollows()
     {
-        BootToAlbum("share");
+        // A server of its own: this win with no moves would lead the shared server's level ranking.
+        using var server = GameServerHost.Start(0);
+        BootToAlbum("share", server.Urls.First().TrimEnd('/'));
         Serve(ServerInteractionScript.StartGameSession(ServerInteractionScript.Levels[0].Name), ServerResponceType.GameSession);
         Serve(ServerInteractionScript.WinGameSession(), ServerResponceType.GameSession);
         Harness.Run(ServerInteractionScript.instance, ServerInteractionScript.GetUser());
