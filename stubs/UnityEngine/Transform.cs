@@ -59,7 +59,16 @@ namespace UnityEngine
             set => localRotationField = parentField == null ? value : Quaternion.Inverse(parentField.rotation) * value;
         }
 
-        public Vector3 lossyScale => parentField == null ? localScaleField : Vector3.Scale(parentField.lossyScale, localScaleField);
+        /// <summary>The world length of each local axis: a child turned a quarter under a stretched parent takes the stretch of the axis it lies along.</summary>
+        public Vector3 lossyScale => parentField == null ? localScaleField : Vector3.Scale(parentField.AxisScale(localRotationField), localScaleField);
+
+        /// <summary>The world lengths of the unit axes of a child turned by rot.</summary>
+        Vector3 AxisScale(Quaternion rot)
+        {
+            Vector3 origin = TransformPoint(Vector3.zero);
+            return new Vector3((TransformPoint(rot * Vector3.right) - origin).magnitude, (TransformPoint(rot * Vector3.up) - origin).magnitude,
+                (TransformPoint(rot * Vector3.forward) - origin).magnitude);
+        }
 
         public Vector3 right => rotation * Vector3.right;
 
@@ -116,7 +125,7 @@ namespace UnityEngine
             {
                 rotation = worldRot;
                 position = worldPos;
-                localScaleField = p == null ? worldScale : Divide(worldScale, p.lossyScale);
+                localScaleField = p == null ? worldScale : Divide(worldScale, p.AxisScale(localRotationField));
             }
             Engine.ParentChanged(this, wasActive);
         }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -50,9 +51,24 @@ public class PuzzleTests
     static void Drag(Vector3 from, params Vector3[] path)
     {
         Input.SimulateDrag(Screen(from), System.Array.ConvertAll(path, p => Screen(p)));
-        Harness.Frames(7 * path.Length + 2);
+        Harness.Frames(7 * path.Length + 15);
         Assert.True(Harness.RunUntil(() => Board.fallCount == 0 && !Board.pauseMove, 10, paced: true));
     }
+
+    /// <summary>A tap on a world point, then the frames a cell's move takes.</summary>
+    static void Tap(Vector3 at)
+    {
+        Input.SimulateTap(Screen(at));
+        Harness.Frames(20);
+    }
+
+    /// <summary>A panel piece that a press on its centre takes: on the screen and not under another piece.</summary>
+    static GameObject Reachable() => Board.CellPanelList.Find(p =>
+        Screen(p.transform.position).y is > 0 and < 1080 &&
+        Physics.Raycast(Camera.main.ScreenPointToRay(Screen(p.transform.position)), out RaycastHit hit) && hit.transform.gameObject == p);
+
+    static CellOptions At(Vector3 place) =>
+        Board.cellPack.Find(c => Vector2.Distance(c.transform.position, place) < 0.1f).GetComponent<CellOptions>();
 
     static string Steps => GameObject.Find("UICanvas/Steps/StepsText").GetComponent<Text>().text;
 
@@ -68,7 +84,7 @@ public class PuzzleTests
         int moves = 0;
         while (board.CellPanelList.Count > 0)
         {
-            GameObject piece = board.CellPanelList.Find(p => Screen(p.transform.position).y is > 0 and < 1080);
+            GameObject piece = Reachable();
             Vector3 place = piece.GetComponent<CellOptions>().StatusOriginPosition;
             // Out of the panel to the left first (a vertical start scrolls the panel), then near the place.
             Drag(piece.transform.position, piece.transform.position - new Vector3(2f, 0f, 0f), place + new Vector3(0.4f, -0.3f, 0f));
@@ -77,6 +93,154 @@ public class PuzzleTests
         }
 
         Assert.True(won);
-        Assert.Equal((30 - moves).ToString(), Steps);
+        Assert.Equal((mic.stepstart - moves).ToString(), Steps);
+    }
+
+    [Fact]
+    public void RotateIsSolvedByTappingEachCellUpright()
+    {
+        MouseInputController mic = Open("NPT_1");
+        bool won = false;
+        EventManager.onWinGameSession.Subscribe(() => won = true);
+        int taps = 0;
+        foreach (GameObject cell in Board.cellPack.ToArray().TakeWhile(_ => !won))
+        {
+            for (int turn = cell.GetComponent<CellOptions>().rotation; turn != 0 && !won; turn = (turn + 90) % 360)
+            {
+                Tap(cell.transform.position);
+                taps++;
+                Assert.True(won || cell.GetComponent<CellOptions>().rotation == (turn + 90) % 360);
+            }
+        }
+
+        Assert.True(taps > 0);
+        Assert.True(won);
+        Assert.Equal((mic.stepstart - taps).ToString(), Steps);
+    }
+
+    [Fact]
+    public void SwitchIsSolvedBySwipingCellsWithTheirNeighbours()
+    {
+        MouseInputController mic = Open("NPT_2");
+        bool won = false;
+        EventManager.onWinGameSession.Subscribe(() => won = true);
+        CellGeneration board = Board;
+        float size = board.CellSizeX;
+        int swipes = 0;
+        // Row by row from the bottom: each cell is swiped along its row to its column, then down to its row.
+        foreach (GameObject cell in board.cellPack.ToArray().TakeWhile(_ => !won))
+        {
+            CellOptions options = cell.GetComponent<CellOptions>();
+            while (!won && !options.GetStatus())
+            {
+                Vector3 off = options.StatusOriginPosition - cell.transform.position;
+                Vector3 step = Mathf.Abs(off.x) > 0.1f ? new Vector3(Mathf.Sign(off.x) * size, 0f, 0f) : new Vector3(0f, Mathf.Sign(off.y) * size, 0f);
+                Drag(cell.transform.position, cell.transform.position + step * 0.6f);
+                swipes++;
+            }
+        }
+
+        Assert.True(won);
+        Assert.Equal((mic.stepstart - swipes).ToString(), Steps);
+    }
+
+    [Fact]
+    public void SlideIsSolvedByTappingCellsIntoTheEmptyOne()
+    {
+        MouseInputController mic = Open("NPT_3");
+        bool won = false;
+        EventManager.onWinGameSession.Subscribe(() => won = true);
+        CellGeneration board = Board;
+        Assert.False(board.blackObject.GetComponent<SpriteRenderer>().enabled);
+        // The board as slots (row-major from the bottom, the order of cellPack): which cell lies in each.
+        Vector3[] slots = board.cellPack.ConvertAll(c => c.GetComponent<CellOptions>().StatusOriginPosition).ToArray();
+        int[] at = System.Array.ConvertAll(slots, slot => board.cellPack.IndexOf(At(slot).gameObject));
+
+        List<int> taps = SlideSolution(at, board.sizeX, board.cellPack.IndexOf(board.blackObject));
+        foreach (int slot in taps)
+        {
+            Tap(slots[slot]);
+        }
+
+        Assert.True(won);
+        Assert.Equal((mic.stepstart - taps.Count).ToString(), Steps);
+    }
+
+    /// <summary>The slots to tap, in turn, to bring every cell home (iterative deepening on the cells' distances home).</summary>
+    static List<int> SlideSolution(int[] at, int width, int empty)
+    {
+        var path = new List<int>();
+        int Distance()
+        {
+            int d = 0;
+            for (int p = 0; p < at.Length; p++)
+            {
+                d += at[p] == empty ? 0 : Mathf.Abs(p % width - at[p] % width) + Mathf.Abs(p / width - at[p] / width);
+            }
+            return d;
+        }
+        bool Search(int hole, int done, int bound, int back)
+        {
+            int left = Distance();
+            if (left == 0 || done + left > bound)
+            {
+                return left == 0;
+            }
+            foreach (int n in new[] { hole - width, hole + width, hole % width > 0 ? hole - 1 : -1, hole % width < width - 1 ? hole + 1 : -1 })
+            {
+                if (n < 0 || n >= at.Length || n == back)
+                {
+                    continue;
+                }
+                (at[hole], at[n]) = (at[n], at[hole]);
+                path.Add(n);
+                if (Search(n, done + 1, bound, hole))
+                {
+                    return true;
+                }
+                path.RemoveAt(path.Count - 1);
+                (at[hole], at[n]) = (at[n], at[hole]);
+            }
+            return false;
+        }
+        int start = System.Array.IndexOf(at, empty);
+        for (int bound = Distance(); !Search(start, 0, bound, -1); bound++)
+        {
+        }
+        return path;
+    }
+
+    [Fact]
+    public void ClassicIsSolvedByDraggingPiecesHomeAndTappingThemUpright()
+    {
+        MouseInputController mic = Open("NPT_5");
+        bool won = false;
+        EventManager.onWinGameSession.Subscribe(() => won = true);
+        CellGeneration board = Board;
+        for (int tries = 0; !won; tries++)
+        {
+            Assert.True(tries < 40, "the board is not solved");
+            GameObject piece = Reachable();
+            if (piece == null)
+            {
+                // The panel scrolled by a vertical drag on it, to bring its first piece to the middle.
+                Vector3 panel = board.CellPanel.transform.position;
+                Drag(new Vector3(panel.x, 0f, 0f), new Vector3(panel.x, -board.CellPanelList[0].transform.position.y, 0f));
+                continue;
+            }
+            CellOptions options = piece.GetComponent<CellOptions>();
+            Vector3 place = options.StatusOriginPosition;
+            Drag(piece.transform.position, piece.transform.position - new Vector3(2f, 0f, 0f), place + new Vector3(0.4f, -0.3f, 0f));
+            Assert.True(Vector2.Distance(place, piece.transform.position) < 0.01f);
+            while (!won && options.rotation != 0)
+            {
+                int turn = options.rotation;
+                Tap(piece.transform.position + new Vector3(0.3f, 0.3f, 0f));
+                Assert.True(won || options.rotation == (turn + 90) % 360);
+            }
+        }
+
+        Assert.Equal(0, board.CellPanelList.Count);
+        Assert.Equal((mic.stepstart - mic.step).ToString(), Steps);
     }
 }
