@@ -49,6 +49,22 @@ namespace Player
                 Vector3 a = camera.WorldToScreenPoint(board.transform.position - board.transform.localScale / 2);
                 Vector3 b = camera.WorldToScreenPoint(board.transform.position + board.transform.localScale / 2);
                 lines.Add("[board] " + PathOf(board.gameObject) + " " + board.sizeX + "x" + board.sizeY + " @ " + Number(a.x) + " " + Number(a.y) + " - " + Number(b.x) + " " + Number(b.y));
+                // The whole picture over the board: while the level opens, on ViewImageButton, and at the win.
+                Animator picture = board.backgroundImage.GetComponent<Animator>();
+                AnimatorStateInfo state = picture.GetCurrentAnimatorStateInfo(0);
+                if (state.IsName("idle") || state.IsName("open") || state.IsName("BackgroundWinGame"))
+                {
+                    lines.Add("[picture] " + PathOf(picture.gameObject) + ": the whole image");
+                }
+            }
+            foreach (GameObject go in objects)
+            {
+                // The star bar: how far the steps used have moved its pointer (stars are lost at 33% and 66%).
+                StarsPanelScript stars = go.GetComponent<StarsPanelScript>();
+                if (stars != null)
+                {
+                    lines.Add("[bar] " + PathOf(go) + " " + Number(stars.value * 100f) + "%");
+                }
             }
             foreach (GameObject go in objects)
             {
@@ -174,7 +190,9 @@ namespace Player
                     Vector2 centre = s.rect.position + s.pivot;
                     int column = (int)(centre.x * board.sizeX / s.texture.width);
                     int row = (int)(centre.y * board.sizeY / s.texture.height);
-                    return " piece " + column + "," + row + " turn " + Number((go.transform.rotation.eulerAngles.z % 360f + 360f) % 360f);
+                    // The hint (CoreTips) shines the picture.
+                    string shine = picture.sharedMaterial != null && picture.sharedMaterial.HasProperty("_ShineLocation") ? " shine" : "";
+                    return " piece " + column + "," + row + " turn " + Number((go.transform.rotation.eulerAngles.z % 360f + 360f) % 360f) + shine;
                 }
             }
             return " empty";
