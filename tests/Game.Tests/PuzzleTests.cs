@@ -243,4 +243,47 @@ public class PuzzleTests
         Assert.Equal(0, board.CellPanelList.Count);
         Assert.Equal((mic.stepstart - mic.step).ToString(), Steps);
     }
+
+    [Fact]
+    public void TheMoveThatReachesTheStepLimitLosesAndInputStops()
+    {
+        MouseInputController mic = Open("NPT_1");
+        CellOptions cell = Board.cellPack.Find(c => c.GetComponent<CellOptions>().rotation != 90).GetComponent<CellOptions>();
+        mic.step = mic.stepstart - 1;
+
+        Tap(cell.transform.position);
+        Assert.Equal("0", Steps);
+        Assert.False(mic.isDefeat);
+        Harness.Frames(30);
+        Assert.True(mic.isDefeat);
+        int turn = cell.rotation;
+        Tap(cell.transform.position);
+        Assert.Equal(turn, cell.rotation);
+    }
+
+    [Fact]
+    public void APieceSnapsOnlyNearAPlaceAndIsFixedOnlyOnItsOwn()
+    {
+        MouseInputController mic = Open("NPT_4");
+        CellGeneration board = Board;
+        GameObject piece = Reachable();
+        CellOptions options = piece.GetComponent<CellOptions>();
+        Vector3 place = options.StatusOriginPosition;
+        Vector3 between = board.transform.position + new Vector3(1.3f, 0.2f, 0f);
+
+        // Dropped more than 1.2 from every place's centre: it stays where it fell, not in place.
+        Drag(piece.transform.position, piece.transform.position - new Vector3(2f, 0f, 0f), between);
+        Assert.Equal(1, mic.step);
+        Assert.True(Vector2.Distance(between, piece.transform.position) < 0.2f);
+        Assert.False(options.GetStatus());
+        Assert.False(options.blockInput);
+
+        // Then dragged on the board to near its place: it snaps onto it and is fixed there.
+        Drag(piece.transform.position, place + new Vector3(-0.5f, 0.6f, 0f));
+        Assert.Equal(2, mic.step);
+        Assert.True(Vector2.Distance(place, piece.transform.position) < 0.01f);
+        Assert.True(options.GetStatus());
+        Assert.True(options.blockInput);
+        Assert.DoesNotContain(piece, board.CellPanelList);
+    }
 }
