@@ -286,4 +286,27 @@ public class PuzzleTests
         Assert.True(options.blockInput);
         Assert.DoesNotContain(piece, board.CellPanelList);
     }
+
+    [Fact]
+    public void AUserInAGameResumesItWithItsSavedSteps()
+    {
+        MouseInputController mic = Open("NPT_1");
+        System.DateTime start = ServerInteractionScript.CurrentGameSession.StartTime;
+        Tap(Board.cellPack[0].transform.position);
+        Tap(Board.cellPack[1].transform.position);
+        GameSessionInitiator session = Object.FindObjectOfType<GameSessionInitiator>();
+        session.SaveGameSession();
+        Harness.Frames(30);
+
+        Engine.Reset();
+        Harness.Launch();
+
+        mic = Started();
+        Assert.True(ServerInteractionScript.CurrentUser.InGame);
+        Assert.Equal("NPT_1", ServerInteractionScript.CurrentLevel.Name);
+        Assert.Equal(start, ServerInteractionScript.CurrentGameSession.StartTime);
+        Assert.Equal(2, mic.step);
+        Assert.Equal((mic.stepstart - 2).ToString(), Steps);
+        Assert.Equal(12, Board.cellPack.Count);
+    }
 }
