@@ -5,7 +5,7 @@ namespace Player
 {
     /// <summary>
     /// The prefabs that the boot and every scene load: the error/info, exit, settings and tired windows,
-    /// the loading shadow, the bonus gift, the coin pop-up and the tutorial's mask and arrow.
+    /// the loading shadow, the bonus gift, the coin pop-up and the tutorial's mask, arrow and yellow board.
     /// </summary>
     public static class CommonPrefabs
     {
@@ -21,6 +21,8 @@ namespace Player
             Resources.RegisterPrefab("Prefabs/UI/Pop-up", Popup);
             Resources.RegisterPrefab("Prefabs/Training/TrainingMask", () => Common.TrainingMask(null));
             Resources.RegisterPrefab("Prefabs/Training/Tip_Arrow", TipArrow);
+            // The tutorial's frame behind the piece a level story points at: a plain sprite.
+            Resources.RegisterPrefab("YellowBoard", () => { GameObject board = Build.Go("YellowBoard"); board.AddComponent<SpriteRenderer>(); return board; });
         }
 
         /// <summary>
@@ -36,7 +38,10 @@ namespace Player
             return modalBase;
         }
 
-        /// <summary>ErrorModalScript's window: header, message, the cross, close and try-again buttons with their labels.</summary>
+        /// <summary>
+        /// ErrorModalScript's window: header, message, the cross, close and try-again buttons with their labels. Each
+        /// button also closes the window (the prefab's own listener), so a window given actions still closes.
+        /// </summary>
         static GameObject ErrorWindow(string name, ErrorModalType type)
         {
             GameObject root = Build.Ui(name);
@@ -46,12 +51,12 @@ namespace Player
             window.animator = root.GetComponent<Animator>();
             window.headerText = Build.Text("HeaderText", modalBase);
             window.errorTextBox = Build.Text("MessageText", modalBase);
-            window.crossCloseButton = Build.Button("CrossButton", modalBase);
-            window.closeButton = Build.Button("CloseButton", modalBase, null, "");
+            window.crossCloseButton = Build.Button("CrossButton", modalBase, window.CloseWindow);
+            window.closeButton = Build.Button("CloseButton", modalBase, window.CloseWindow, "");
             window.closeButtonImage = window.closeButton.GetComponent<Image>();
             window.closeText = window.closeButton.GetComponentInChildren<Text>();
             // The prefab's own label; Init may replace it.
-            window.tryAgainButton = Build.Button("TryAgainButton", modalBase, null, GameManagersScript.Localization.commonModal_tryAgain);
+            window.tryAgainButton = Build.Button("TryAgainButton", modalBase, window.CloseWindow, GameManagersScript.Localization.commonModal_tryAgain);
             window.tryAgainButtonImage = window.tryAgainButton.GetComponent<Image>();
             window.tryButtonText = window.tryAgainButton.GetComponentInChildren<Text>();
             return root;
@@ -72,8 +77,8 @@ namespace Player
         }
 
         /// <summary>
-        /// The out-of-energy window has no script: its texts are the prefab's own, and its close button
-        /// hides it (a listener on GameObject.SetActive(false)).
+        /// The out-of-energy window has no script: its texts are the prefab's own, its store button opens
+        /// the store on energy and hides it, and its close button hides it (GameObject.SetActive(false)).
         /// </summary>
         static GameObject TiredWindow()
         {
@@ -82,6 +87,8 @@ namespace Player
             Transform modalBase = ModalRoot(root);
             Build.Text("HeaderText", modalBase, texts.tiredModal_header);
             Build.Text("MainText", modalBase, texts.tiredModal_mainText);
+            Button store = Build.Button("StoreButton", modalBase, () => ServerInteractionScript.GetStoreModal(ResourceType.Life), texts.tiredModal_buyFood);
+            store.onClick.AddListener(Build.Call(store.gameObject, root, nameof(GameObject.SetActive), false));
             Build.Button("CloseButton", modalBase, Build.Call(root, root, nameof(GameObject.SetActive), false), texts.tiredModal_goAsleep);
             return root;
         }

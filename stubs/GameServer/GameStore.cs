@@ -52,7 +52,7 @@ namespace GameServer
         public Result Result;
     }
 
-    /// <summary>The result object of a won session, serialized as it is.</summary>
+    /// <summary>The result object of an ended session, serialized as it is.</summary>
     public sealed class Result
     {
         public int time, softCoin, stars;
@@ -349,6 +349,11 @@ namespace GameServer
             if (win)
             {
                 Win(p, s);
+            }
+            else
+            {
+                // A lost session's result: its time, no stars and no coins (the lose window reports it).
+                s.Result = new Result { time = (int)(s.End - s.Start).TotalSeconds };
             }
             return Wire.Data(SessionJson(s));
         }
@@ -697,6 +702,9 @@ namespace GameServer
         }
 
         /// <summary>Sharing a medal result pays once per such result.</summary>
+        /// <summary>The game version that the server takes as current (data.json's "version").</summary>
+        public object Version() => new { status_code = 200, data = new[] { new { item = new { data.version } } } };
+
         public object Share(Player p) => Wire.Items(new[] { BonusJson(data.share, data.share.value, p.SharePending) });
 
         public object ClaimShare(Player p)
