@@ -236,7 +236,9 @@ namespace Player
             SetField(vote, "FirstFrame", first);
             SetField(vote, "SecondFrame", second);
             SetField(vote, "ThirdFrame", third);
-            SetField(vote, "IF", field.gameObject.AddComponent<InputField>());
+            InputField review = field.gameObject.AddComponent<InputField>();
+            review.textComponent = field;
+            SetField(vote, "IF", review);
             SetField(vote, "stars", stars);
             SetField(vote, "ColorStar", Build.Sprite("RateStarColor"));
             SetField(vote, "nonColorStar", Build.Sprite("RateStar"));
