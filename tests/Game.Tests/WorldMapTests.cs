@@ -9,7 +9,8 @@ public class WorldMapTests
 {
     /// <summary>
     /// A new user boots into the album; the game's own requests end the tutorial, claim the day's reward (unless the
-    /// test shows it) and run prepare; a second start of the same device lands in the album, which goes to the map.
+    /// test shows it) and run prepare; a second start of the same device lands in the album, which goes to the map,
+    /// where the patch notes of the version show once and are closed.
     /// </summary>
     static void OnTheMap(bool claimDaily = true, Action prepare = null)
     {
@@ -28,6 +29,8 @@ public class WorldMapTests
         Assert.False(GameManagersScript.EnableTutorial);
         SceneManagerScript.instance.StartCoroutine(SceneManagerScript.LoadScene(Scenes.WorldMap));
         Assert.True(Harness.RunUntil(() => Harness.Scene == "WorldMap", 30));
+        Open<ErrorModalScript>().closeButton.onClick.Invoke();
+        Closed<ErrorModalScript>();
         Harness.Frames(40);
     }
 
