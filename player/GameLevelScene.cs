@@ -43,6 +43,9 @@ namespace Player
             GameObject puzzleTypeImage = LowerPanel(ui.transform);
             Buttons(ui.transform, camera);
             TrainingController training = Common.Training();
+            // The inspector's first story of a level: the ROTATE one, which MouseInputController's first
+            // close (StartTutorialOFF) chains into; Start sets the other kinds' own.
+            training.currentStory = 7;
             // The inspector targets of the "this is mode X" stories, one per level kind: the kind badge.
             foreach (int story in new[] { 7, 18, 40, 50, 60 })
             {
@@ -51,6 +54,7 @@ namespace Player
 
             Build.Go("CoreTips").AddComponent<CoreTips>().matEffect = Resources.Load<Material>("Material/Emission");
             Build.Go("GameEndingManager").AddComponent<GameEndingManager>().UICanvas = ui.gameObject;
+            SceneExtras.GameLevel(ui.transform);
             // Last, so that the scripts it drives in its Start (the cell mode button, the input
             // controller, the stars panel) have run their own Start first.
             Session(ui.transform, puzzleTypeImage);
@@ -206,7 +210,7 @@ namespace Player
         }
 
         /// <summary>Sets a private [SerializeField] field, as the inspector does.</summary>
-        static void SetField(object target, string name, object value)
+        internal static void SetField(object target, string name, object value)
         {
             target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
         }

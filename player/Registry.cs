@@ -7,9 +7,11 @@ namespace Player
         {
             LoadingScene.Register();
             CommonPrefabs.Register();
+            StorePrefabs.Register();
             WorldMapScene.Register();
             AlbumScene.Register();
             GameLevelScene.Register();
+            LevelEndPrefabs.Register();
         }
     }
 }
