@@ -309,4 +309,33 @@ public class PuzzleTests
         Assert.Equal((mic.stepstart - 2).ToString(), Steps);
         Assert.Equal(12, Board.cellPack.Count);
     }
+
+    [Fact]
+    public void PiecesLaidRightlySideBySideJoinAndMoveTogether()
+    {
+        MouseInputController mic = Open("NPT_4");
+        CellGeneration board = Board;
+        CellOptions left = board.cellPack[0].GetComponent<CellOptions>();
+        CellOptions right = board.cellPack[1].GetComponent<CellOptions>();
+        Vector3 shift = new Vector3(0f, board.CellSizeY, 0f);
+
+        // Both one row above their places (left piece's place 0,0, right piece's 1,0): off place, but rightly side by side.
+        foreach (CellOptions piece in new[] { left, right })
+        {
+            for (int tries = 0; Reachable() != piece.gameObject; tries++)
+            {
+                Assert.True(tries < 10, "the panel does not bring the piece on the screen");
+                Vector3 panel = board.CellPanel.transform.position;
+                Drag(new Vector3(panel.x, 0f, 0f), new Vector3(panel.x, -piece.transform.position.y, 0f));
+            }
+            Drag(piece.transform.position, piece.transform.position - new Vector3(2f, 0f, 0f), piece.StatusOriginPosition + shift);
+            Assert.False(piece.GetStatus());
+        }
+        Assert.Contains(right.gameObject, left.friendCells);
+
+        Drag(left.transform.position, left.StatusOriginPosition + new Vector3(0.3f, 0.2f, 0f));
+
+        Assert.True(left.GetStatus());
+        Assert.True(right.GetStatus());
+    }
 }
