@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -10,8 +11,8 @@ namespace Player
 {
     /// <summary>
     /// Prints the screen as text: the scene, the open windows, each active text, each button that a click
-    /// reaches, and each collider that a tap reaches with its screen position. Every group is in hierarchy
-    /// order (roots in creation order, children in sibling order); paths are full, from the root.
+    /// reaches, each object a tutorial story makes shine, and each collider that a tap reaches with its screen
+    /// position. Every group is in hierarchy order (roots in creation order, children in sibling order); paths are full, from the root.
     /// </summary>
     public static class ScreenPrinter
     {
@@ -29,16 +30,26 @@ namespace Player
             foreach (GameObject go in objects)
             {
                 Text text = go.GetComponent<Text>();
-                if (text != null && text.isActiveAndEnabled && !string.IsNullOrWhiteSpace(text.text))
+                if (text != null && text.isActiveAndEnabled && !string.IsNullOrWhiteSpace(text.text) && CanvasShown(go))
                 {
                     lines.Add(PathOf(go) + ": \"" + text.text.Replace("\r", "").Replace("\n", "\\n") + "\"");
                 }
             }
+            lines.AddRange(AlbumPictures(objects));
             foreach (GameObject go in objects)
             {
                 if (IsClickable(go))
                 {
                     lines.Add("[button] " + PathOf(go));
+                }
+            }
+            foreach (GameObject go in objects)
+            {
+                // What a tutorial story makes shine: the object it asks the player to use.
+                BlickAnimation shine = go.GetComponent<BlickAnimation>();
+                if (shine != null && shine.isActiveAndEnabled)
+                {
+                    lines.Add("[shine] " + PathOf(go));
                 }
             }
             Camera camera = Camera.main;
@@ -104,7 +115,7 @@ namespace Player
             return path;
         }
 
-        /// <summary>A window: a copy of a prefab, or an object with a ModalWindowBlocker, placed right under a tagged canvas.</summary>
+        /// <summary>A window: a copy of a prefab (not a sprite), or an object with a ModalWindowBlocker, placed right under a tagged canvas.</summary>
         static bool IsWindow(GameObject go)
         {
             Transform parent = go.transform.parent;
@@ -112,7 +123,7 @@ namespace Player
             {
                 return false;
             }
-            return go.name.EndsWith("(Clone)") || go.GetComponent<ModalWindowBlocker>() != null;
+            return (go.name.EndsWith("(Clone)") && go.GetComponent<SpriteRenderer>() == null) || go.GetComponent<ModalWindowBlocker>() != null;
         }
 
         /// <summary>An active, interactable Button, or an enabled EventTrigger with a click entry.</summary>
@@ -178,6 +189,36 @@ namespace Player
                 }
             }
             return " empty";
+        }
+
+        /// <summary>False under a switched-off canvas, which draws nothing (the album hides far pictures so).</summary>
+        static bool CanvasShown(GameObject go)
+        {
+            for (Transform t = go.transform; t != null; t = t.parent)
+            {
+                Canvas canvas = t.GetComponent<Canvas>();
+                if (canvas != null && !canvas.enabled)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// What a display shows of the album's carousel: each shown picture from left to right, named by
+        /// its level, with its kind and complexity badges; the front one (nearest, in the centre) is the
+        /// current level.
+        /// </summary>
+        static IEnumerable<string> AlbumPictures(List<GameObject> objects)
+        {
+            var shown = objects.Select(go => go.GetComponent<ImageContainerScript>())
+                .Where(item => item != null && item.LevelEntity != null && item.canvas.enabled)
+                .OrderBy(item => item.transform.localPosition.x).ToList();
+            float front = shown.Count > 0 ? shown.Min(item => item.transform.localPosition.z) : 0f;
+            return shown.Select(item => "[picture] " + PathOf(item.gameObject) + ": \"" + item.LevelEntity.Display + "\" "
+                + item.levelTypeImage.sprite?.name + " " + item.complexityTypeImage.sprite?.name
+                + (item.transform.localPosition.z == front ? " (front)" : ""));
         }
 
         static string Number(float v) => Mathf.RoundToInt(v).ToString(CultureInfo.InvariantCulture);
