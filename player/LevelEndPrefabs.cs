@@ -130,7 +130,7 @@ namespace Player
             var flip = letter.AddComponent<AirportText>();
             GameObject content = Build.Ui("Content", letter.transform);
             SetField(flip, "content", content);
-            SetField(flip, "text", Build.Text("Text", content.transform));
+            SetField(flip, "text", Build.Text("Text", content.transform, "0"));
             SetField(flip, "transparentText", new[] { Build.Text("Upper", letter.transform), Build.Text("Lower", letter.transform), null, null });
         }
 
