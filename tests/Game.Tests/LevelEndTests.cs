@@ -59,11 +59,10 @@ public class LevelEndTests
         Assert.Equal("+" + result.softCoin, win.getX2Text.text);
         Assert.Equal(300 + result.softCoin, ServerInteractionScript.CurrentUser.SoftCoin);
         Assert.True(Harness.RunUntil(() => win.stars.All(s => s.transform.Find("Star").gameObject.activeSelf)));
-        RatingModalElementScript row = Shown<RatingModalElementScript>(r => true);
-        Assert.Equal("1.", row.numText.text);
-        Func<string> shown = () => string.Concat(row.airportTextController.GetComponentsInChildren<AirportText>()
+        // The player's row among the table's (other players of the shared server may rank around it).
+        Func<RatingModalElementScript, string> shown = r => string.Concat(r.airportTextController.GetComponentsInChildren<AirportText>()
             .Select(l => l.transform.Find("Content/Text").GetComponent<Text>().text)).Trim();
-        Assert.True(Harness.RunUntil(() => shown() == ServerInteractionScript.CurrentUser.Name), shown() + "|" + ServerInteractionScript.CurrentUser.Name);
+        Assert.True(Harness.RunUntil(() => Object.FindObjectsOfType<RatingModalElementScript>().Any(r => shown(r) == ServerInteractionScript.CurrentUser.Name)));
         Assert.NotNull(Object.FindObjectOfType<MedalScript>());
 
         win.ReloadButtonClick();
