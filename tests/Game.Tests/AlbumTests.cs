@@ -160,11 +160,12 @@ public class AlbumTests
         start.onClick.Invoke();
         Harness.Frames(10);
         tired = GameObject.Find("ModalCanvas/TiredModalWindow(Clone)");
-        // The store's own window is another job's: here a bare prefab only records that the store is asked for.
-        bool asked = false;
-        Resources.RegisterPrefab("Prefabs/UI/Modals/StoreModalWindow", () => { asked = true; return new GameObject("StoreModalWindow"); });
-        Assert.ThrowsAny<System.Exception>(() => tired.transform.Find("ModalBase/StoreButton").GetComponent<Button>().onClick.Invoke());
-        Assert.True(asked);
+        tired.transform.Find("ModalBase/StoreButton").GetComponent<Button>().onClick.Invoke();
+        StoreModalWindow store = Object.FindObjectOfType<StoreModalWindow>();
+        Assert.True(Harness.RunUntil(() => store.isInitiated, 10));
+        Assert.False(tired.activeSelf);
+        // The energy page: the shop's two energy items.
+        Assert.Equal(2, store.itemsContainer.childCount);
     }
 
     [Fact]
