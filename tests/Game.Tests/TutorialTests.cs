@@ -98,6 +98,44 @@ public class TutorialTests
     }
 
     [Fact]
+    public void FirstLevelStoriesNameTheKindAndThePieceStoryEndsWhenThePieceIsUpright()
+    {
+        Harness.NewDevice("tutor-level");
+        Harness.Launch();
+        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_4, 30));
+        TapCenter();
+        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_8, 10));
+        Click("UI/LowerPanel/StartLevelButton");
+
+        Assert.True(Harness.RunUntil(() => Harness.Scene == "GameLevel" && Story()?.StartsWith(Texts.TutorString_this) == true, 30));
+        TapCenter();
+        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_10, 10));
+        TapCenter();
+        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_11, 10));
+        CellGeneration board = Object.FindObjectOfType<CellGeneration>();
+        CellOptions piece = board.cellPack[board.sizeX * (board.sizeY - 2) + 3].GetComponent<CellOptions>();
+        CellOptions other = board.cellPack[0].GetComponent<CellOptions>();
+        int otherTurn = other.rotation;
+        TapCell(other);
+        Assert.Equal(otherTurn, other.rotation);
+        int taps = 0;
+        do
+        {
+            TapCell(piece);
+        }
+        while (piece.rotation != 0 && ++taps < 4);
+        Assert.Equal(0, piece.rotation);
+        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_12, 10));
+    }
+
+    static void TapCell(CellOptions cell)
+    {
+        Vector3 at = Camera.main.WorldToScreenPoint(cell.GetComponent<Collider>().bounds.center);
+        Input.SimulateTap(new Vector2(at.x, at.y));
+        Harness.Frames(10);
+    }
+
+    [Fact]
     public void SkipTutorSavesTheFirstStepsAndTheNextStartIsOnTheMap()
     {
         SkippedToTheMap("tutor-skip");
