@@ -113,7 +113,7 @@ namespace Player
             return path;
         }
 
-        /// <summary>A window: a copy of a prefab (not a sprite), or an object with a ModalWindowBlocker, placed right under a tagged canvas.</summary>
+        /// <summary>A window: a copy of a prefab with contents (not a lone arrow or frame), or an object with a ModalWindowBlocker, placed right under a tagged canvas.</summary>
         static bool IsWindow(GameObject go)
         {
             Transform parent = go.transform.parent;
@@ -121,7 +121,7 @@ namespace Player
             {
                 return false;
             }
-            return (go.name.EndsWith("(Clone)") && go.GetComponent<SpriteRenderer>() == null) || go.GetComponent<ModalWindowBlocker>() != null;
+            return (go.name.EndsWith("(Clone)") && go.transform.childCount > 0) || go.GetComponent<ModalWindowBlocker>() != null;
         }
 
         /// <summary>An active, interactable Button, or an enabled EventTrigger with a click entry.</summary>
