@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -34,8 +35,9 @@ namespace Player
             Build.Animator(badges, ("idle", 1f), ("idle_alter", 1f));
             item.levelTypeImage = Build.Image("LevelType", badges.transform);
             item.complexityTypeImage = Build.Image("Complexity", frame);
-            item.complexitySprites = Build.Sprites("Album/Complexity", 3);
-            item.levelTypeSprites = Build.Sprites("Album/LevelType", 5);
+            // Blank badges named after what they show (EASY.., ROTATE..), in the enums' order.
+            item.complexitySprites = Array.ConvertAll(Enum.GetNames<LevelComplexity>(), n => Build.Sprite("Album/Complexity/" + n));
+            item.levelTypeSprites = Array.ConvertAll(Enum.GetNames<LevelType>(), n => Build.Sprite("Album/LevelType/" + n));
 
             var topUser = Build.Ui<AlbumTopUserAvatar>("TopUser", frame);
             topUser.avatarImage = Build.Image("Avatar", topUser.transform);
@@ -77,7 +79,14 @@ namespace Player
             profile.nameText = Build.Text("NameText", window);
             Transform nameEdit = Build.Image("NameEdit", window).transform;
             Text nameField = Build.Text("NameField", nameEdit);
-            nameField.gameObject.AddComponent<InputField>();
+            InputField input = nameField.gameObject.AddComponent<InputField>();
+            input.textComponent = nameField;
+            // When the edit ends the typed name is cleaned of the characters a nickname may not hold, then taken
+            // (3 to 22 characters) or the old one shown again.
+            var validate = (PersistentCall)Build.Call(nameField.gameObject, profile, nameof(ProfileModalWindowScript.ValidateNickName)).Target;
+            input.onEndEdit.AddListener(validate.Invoke);
+            var change = (PersistentCall)Build.Call(nameField.gameObject, social, nameof(SocialController.ChangeNickName)).Target;
+            input.onEndEdit.AddListener(change.Invoke);
             profile.userNameField = nameField;
             social.InputFieldTextBox = nameField.gameObject;
 

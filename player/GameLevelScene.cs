@@ -54,6 +54,7 @@ namespace Player
 
             Build.Go("CoreTips").AddComponent<CoreTips>().matEffect = Resources.Load<Material>("Material/Emission");
             Build.Go("GameEndingManager").AddComponent<GameEndingManager>().UICanvas = ui.gameObject;
+            SceneExtras.GameLevel(ui.transform);
             // Last, so that the scripts it drives in its Start (the cell mode button, the input
             // controller, the stars panel) have run their own Start first.
             Session(ui.transform, puzzleTypeImage);
@@ -209,7 +210,7 @@ namespace Player
         }
 
         /// <summary>Sets a private [SerializeField] field, as the inspector does.</summary>
-        static void SetField(object target, string name, object value)
+        internal static void SetField(object target, string name, object value)
         {
             target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
         }
