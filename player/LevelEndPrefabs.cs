@@ -65,11 +65,18 @@ namespace Player
             window.buttonTrigger = Build.ClickTrigger(window.X2ButtonImage.gameObject, window.X2Click);
             window.getX2Text = Build.Text("Text", window.X2ButtonImage.transform);
             window.buttonSkins = Build.Sprites("WinX2Button", 2);
-            window.didYouKnowText = Build.Button("DidYouKnowButton", modalBase, window.DidYouKnowButtonClick, "").GetComponentInChildren<Text>();
+            // "InfoButton" and the images of its "Did_You Know_button_Prefab", which the tutorial lights.
+            Button info = Build.Button("InfoButton", modalBase, window.DidYouKnowButtonClick, "");
+            window.didYouKnowText = info.GetComponentInChildren<Text>();
+            Transform didYouKnow = Build.Ui("Did_You Know_button_Prefab", info.transform).transform;
+            Build.Image("Did_you_know_button_side", didYouKnow);
+            Build.Image("Did_you_know_button_top", didYouKnow);
             window.newCityPanel = Build.Ui("NewCityPanel", modalBase);
             window.newCityOpenText = Build.Text("Text", window.newCityPanel.transform);
 
-            window.nextButton = Build.Button("NextButton", modalBase, window.CloseButtonClick);
+            // Next sits on the window's root, with the "icon" the tutorial points at.
+            window.nextButton = Build.Button("NextButton", root.transform, window.CloseButtonClick);
+            Build.Image("icon", window.nextButton.transform);
             window.nextButtonAnimator = Build.Animator(window.nextButton.gameObject, ("open", 0.3f));
             window.reloadButton = Build.Button("ReloadButton", modalBase, window.ReloadButtonClick);
             window.reloadButtonAnimator = Build.Animator(window.reloadButton.gameObject, ("open", 0.3f));

@@ -45,7 +45,7 @@ namespace Player
             }
             foreach (GameObject go in objects)
             {
-                // What a tutorial story makes shine: the object it asks the player to use.
+                // What shines: a tutorial story lights the object it asks the player to use.
                 BlickAnimation shine = go.GetComponent<BlickAnimation>();
                 if (shine != null && shine.isActiveAndEnabled)
                 {
