@@ -45,7 +45,7 @@ namespace Player
             }
             foreach (GameObject go in objects)
             {
-                // What a tutorial story makes shine: the object it asks the player to use.
+                // What shines: a tutorial story lights the object it asks the player to use.
                 BlickAnimation shine = go.GetComponent<BlickAnimation>();
                 if (shine != null && shine.isActiveAndEnabled)
                 {
@@ -131,7 +131,7 @@ namespace Player
             return path;
         }
 
-        /// <summary>A window: a copy of a prefab (not a sprite), or an object with a ModalWindowBlocker, placed right under a tagged canvas.</summary>
+        /// <summary>A window: a copy of a prefab with contents (not a lone arrow or frame), or an object with a ModalWindowBlocker, placed right under a tagged canvas.</summary>
         static bool IsWindow(GameObject go)
         {
             Transform parent = go.transform.parent;
@@ -139,7 +139,7 @@ namespace Player
             {
                 return false;
             }
-            return (go.name.EndsWith("(Clone)") && go.GetComponent<SpriteRenderer>() == null) || go.GetComponent<ModalWindowBlocker>() != null;
+            return (go.name.EndsWith("(Clone)") && go.transform.childCount > 0) || go.GetComponent<ModalWindowBlocker>() != null;
         }
 
         /// <summary>An active, interactable Button, or an enabled EventTrigger with a click entry.</summary>
