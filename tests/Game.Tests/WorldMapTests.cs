@@ -32,9 +32,6 @@ public class WorldMapTests
         Open<ErrorModalScript>().closeButton.onClick.Invoke();
         Closed<ErrorModalScript>();
         Harness.Frames(40);
-        // The patch notes open on the map once a version after the tutorial; the user closes them.
-        Object.FindObjectOfType<ErrorModalScript>().closeButton.onClick.Invoke();
-        Harness.Frames(40);
     }
 
     static T Open<T>(Func<T, bool> ready = null) where T : Component
