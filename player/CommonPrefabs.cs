@@ -29,7 +29,7 @@ namespace Player
         /// A modal window's root: the window animator ("Modal Popup", "Modal Close"), a ModalWindowBlocker
         /// (it toggles the direct children, here "Background" and "ModalBase"), and "ModalBase" returned.
         /// </summary>
-        static Transform ModalRoot(GameObject root)
+        internal static Transform ModalRoot(GameObject root)
         {
             Build.ModalAnimator(root);
             Build.Image("Background", root.transform);

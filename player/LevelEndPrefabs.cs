@@ -24,16 +24,6 @@ namespace Player
             Resources.RegisterPrefab(Modals + "DidYouKnowModalWindow", DidYouKnowWindow);
         }
 
-        /// <summary>A window root: its animator, "Background" and "ModalBase" (returned), and the ModalWindowBlocker over both.</summary>
-        static Transform ModalRoot(GameObject root)
-        {
-            Build.ModalAnimator(root);
-            Build.Image("Background", root.transform);
-            Transform modalBase = Build.Ui("ModalBase", root.transform).transform;
-            root.AddComponent<ModalWindowBlocker>();
-            return modalBase;
-        }
-
         /// <summary>
         /// UIWinModalWindowController: header, steps, time, coins, three stars, the x2 button (an
         /// EventTrigger), did-you-know, the new-city panel, next and reload (each with its "open" clip),
@@ -43,7 +33,7 @@ namespace Player
         {
             GameObject root = Build.Ui("WinModalWindow");
             var window = root.AddComponent<UIWinModalWindowController>();
-            Transform modalBase = ModalRoot(root);
+            Transform modalBase = CommonPrefabs.ModalRoot(root);
             window.windowAnimator = root.GetComponent<Animator>();
             window.header = Build.Text("HeaderText", modalBase);
             window.StepsText = Build.Text("StepsText", modalBase);
@@ -149,7 +139,7 @@ namespace Player
         {
             GameObject root = Build.Ui("LoseModalWindow");
             var window = root.AddComponent<LoseModalScript>();
-            Transform modalBase = ModalRoot(root);
+            Transform modalBase = CommonPrefabs.ModalRoot(root);
             window.animator = root.GetComponent<Animator>();
             window.header = Build.Text("HeaderText", modalBase);
             window.timeTextBox = Build.Text("TimeText", modalBase);
@@ -182,7 +172,7 @@ namespace Player
         {
             GameObject root = Build.Ui("FirstWinBonusModalWindow");
             var window = root.AddComponent<FirstWinBonusModalWindow>();
-            Transform modalBase = ModalRoot(root);
+            Transform modalBase = CommonPrefabs.ModalRoot(root);
             window.animator = root.GetComponent<Animator>();
             window.header = Build.Text("HeaderText", modalBase);
             window.mainText = Build.Text("MainText", modalBase);
@@ -260,7 +250,7 @@ namespace Player
         {
             GameObject root = Build.Ui("DidYouKnowModalWindow");
             var window = root.AddComponent<DidYouKnowModal>();
-            Transform modalBase = ModalRoot(root);
+            Transform modalBase = CommonPrefabs.ModalRoot(root);
             window.animator = root.GetComponent<Animator>();
             window.nameText = Build.Text("NameText", modalBase);
             window.descriptionText = Build.Text("DescriptionText", modalBase);
