@@ -24,16 +24,6 @@ namespace Player
             Resources.RegisterPrefab(Modals + "DidYouKnowModalWindow", DidYouKnowWindow);
         }
 
-        /// <summary>A window root: its animator, "Background" and "ModalBase" (returned), and the ModalWindowBlocker over both.</summary>
-        static Transform ModalRoot(GameObject root)
-        {
-            Build.ModalAnimator(root);
-            Build.Image("Background", root.transform);
-            Transform modalBase = Build.Ui("ModalBase", root.transform).transform;
-            root.AddComponent<ModalWindowBlocker>();
-            return modalBase;
-        }
-
         /// <summary>
         /// UIWinModalWindowController: header, steps, time, coins, three stars, the x2 button (an
         /// EventTrigger), did-you-know, the new-city panel, next and reload (each with its "open" clip),
@@ -43,7 +33,7 @@ namespace Player
         {
             GameObject root = Build.Ui("WinModalWindow");
             var window = root.AddComponent<UIWinModalWindowController>();
-            Transform modalBase = ModalRoot(root);
+            Transform modalBase = CommonPrefabs.ModalRoot(root);
             window.windowAnimator = root.GetComponent<Animator>();
             window.header = Build.Text("HeaderText", modalBase);
             window.StepsText = Build.Text("StepsText", modalBase);
@@ -65,11 +55,18 @@ namespace Player
             window.buttonTrigger = Build.ClickTrigger(window.X2ButtonImage.gameObject, window.X2Click);
             window.getX2Text = Build.Text("Text", window.X2ButtonImage.transform);
             window.buttonSkins = Build.Sprites("WinX2Button", 2);
-            window.didYouKnowText = Build.Button("DidYouKnowButton", modalBase, window.DidYouKnowButtonClick, "").GetComponentInChildren<Text>();
+            // "InfoButton" and the images of its "Did_You Know_button_Prefab", which the tutorial lights.
+            Button info = Build.Button("InfoButton", modalBase, window.DidYouKnowButtonClick, "");
+            window.didYouKnowText = info.GetComponentInChildren<Text>();
+            Transform didYouKnow = Build.Ui("Did_You Know_button_Prefab", info.transform).transform;
+            Build.Image("Did_you_know_button_side", didYouKnow);
+            Build.Image("Did_you_know_button_top", didYouKnow);
             window.newCityPanel = Build.Ui("NewCityPanel", modalBase);
             window.newCityOpenText = Build.Text("Text", window.newCityPanel.transform);
 
-            window.nextButton = Build.Button("NextButton", modalBase, window.CloseButtonClick);
+            // Next sits on the window's root, with the "icon" the tutorial points at.
+            window.nextButton = Build.Button("NextButton", root.transform, window.CloseButtonClick);
+            Build.Image("icon", window.nextButton.transform);
             window.nextButtonAnimator = Build.Animator(window.nextButton.gameObject, ("open", 0.3f));
             window.reloadButton = Build.Button("ReloadButton", modalBase, window.ReloadButtonClick);
             window.reloadButtonAnimator = Build.Animator(window.reloadButton.gameObject, ("open", 0.3f));
@@ -130,7 +127,7 @@ namespace Player
             var flip = letter.AddComponent<AirportText>();
             GameObject content = Build.Ui("Content", letter.transform);
             SetField(flip, "content", content);
-            SetField(flip, "text", Build.Text("Text", content.transform));
+            SetField(flip, "text", Build.Text("Text", content.transform, "0"));
             SetField(flip, "transparentText", new[] { Build.Text("Upper", letter.transform), Build.Text("Lower", letter.transform), null, null });
         }
 
@@ -142,7 +139,7 @@ namespace Player
         {
             GameObject root = Build.Ui("LoseModalWindow");
             var window = root.AddComponent<LoseModalScript>();
-            Transform modalBase = ModalRoot(root);
+            Transform modalBase = CommonPrefabs.ModalRoot(root);
             window.animator = root.GetComponent<Animator>();
             window.header = Build.Text("HeaderText", modalBase);
             window.timeTextBox = Build.Text("TimeText", modalBase);
@@ -175,7 +172,7 @@ namespace Player
         {
             GameObject root = Build.Ui("FirstWinBonusModalWindow");
             var window = root.AddComponent<FirstWinBonusModalWindow>();
-            Transform modalBase = ModalRoot(root);
+            Transform modalBase = CommonPrefabs.ModalRoot(root);
             window.animator = root.GetComponent<Animator>();
             window.header = Build.Text("HeaderText", modalBase);
             window.mainText = Build.Text("MainText", modalBase);
@@ -236,7 +233,9 @@ namespace Player
             SetField(vote, "FirstFrame", first);
             SetField(vote, "SecondFrame", second);
             SetField(vote, "ThirdFrame", third);
-            SetField(vote, "IF", field.gameObject.AddComponent<InputField>());
+            InputField review = field.gameObject.AddComponent<InputField>();
+            review.textComponent = field;
+            SetField(vote, "IF", review);
             SetField(vote, "stars", stars);
             SetField(vote, "ColorStar", Build.Sprite("RateStarColor"));
             SetField(vote, "nonColorStar", Build.Sprite("RateStar"));
@@ -251,7 +250,7 @@ namespace Player
         {
             GameObject root = Build.Ui("DidYouKnowModalWindow");
             var window = root.AddComponent<DidYouKnowModal>();
-            Transform modalBase = ModalRoot(root);
+            Transform modalBase = CommonPrefabs.ModalRoot(root);
             window.animator = root.GetComponent<Animator>();
             window.nameText = Build.Text("NameText", modalBase);
             window.descriptionText = Build.Text("DescriptionText", modalBase);

@@ -45,7 +45,7 @@ namespace Player
             }
             foreach (GameObject go in objects)
             {
-                // What a tutorial story makes shine: the object it asks the player to use.
+                // What shines: a tutorial story lights the object it asks the player to use.
                 BlickAnimation shine = go.GetComponent<BlickAnimation>();
                 if (shine != null && shine.isActiveAndEnabled)
                 {
@@ -60,6 +60,22 @@ namespace Player
                 Vector3 a = camera.WorldToScreenPoint(board.transform.position - board.transform.localScale / 2);
                 Vector3 b = camera.WorldToScreenPoint(board.transform.position + board.transform.localScale / 2);
                 lines.Add("[board] " + PathOf(board.gameObject) + " " + board.sizeX + "x" + board.sizeY + " @ " + Number(a.x) + " " + Number(a.y) + " - " + Number(b.x) + " " + Number(b.y));
+                // The whole picture over the board: while the level opens, on ViewImageButton, and at the win.
+                Animator picture = board.backgroundImage.GetComponent<Animator>();
+                AnimatorStateInfo state = picture.GetCurrentAnimatorStateInfo(0);
+                if (state.IsName("idle") || state.IsName("open") || state.IsName("BackgroundWinGame"))
+                {
+                    lines.Add("[picture] " + PathOf(picture.gameObject) + ": the whole image");
+                }
+            }
+            foreach (GameObject go in objects)
+            {
+                // The star bar: how far the steps used have moved its pointer (stars are lost at 33% and 66%).
+                StarsPanelScript stars = go.GetComponent<StarsPanelScript>();
+                if (stars != null)
+                {
+                    lines.Add("[bar] " + PathOf(go) + " " + Number(stars.value * 100f) + "%");
+                }
             }
             foreach (GameObject go in objects)
             {
@@ -115,7 +131,7 @@ namespace Player
             return path;
         }
 
-        /// <summary>A window: a copy of a prefab (not a sprite), or an object with a ModalWindowBlocker, placed right under a tagged canvas.</summary>
+        /// <summary>A window: a copy of a prefab with contents (not a lone arrow or frame), or an object with a ModalWindowBlocker, placed right under a tagged canvas.</summary>
         static bool IsWindow(GameObject go)
         {
             Transform parent = go.transform.parent;
@@ -123,7 +139,7 @@ namespace Player
             {
                 return false;
             }
-            return (go.name.EndsWith("(Clone)") && go.GetComponent<SpriteRenderer>() == null) || go.GetComponent<ModalWindowBlocker>() != null;
+            return (go.name.EndsWith("(Clone)") && go.transform.childCount > 0) || go.GetComponent<ModalWindowBlocker>() != null;
         }
 
         /// <summary>An active, interactable Button, or an enabled EventTrigger with a click entry.</summary>
@@ -185,7 +201,9 @@ namespace Player
                     Vector2 centre = s.rect.position + s.pivot;
                     int column = (int)(centre.x * board.sizeX / s.texture.width);
                     int row = (int)(centre.y * board.sizeY / s.texture.height);
-                    return " piece " + column + "," + row + " turn " + Number((go.transform.rotation.eulerAngles.z % 360f + 360f) % 360f);
+                    // The hint (CoreTips) shines the picture.
+                    string shine = picture.sharedMaterial != null && picture.sharedMaterial.HasProperty("_ShineLocation") ? " shine" : "";
+                    return " piece " + column + "," + row + " turn " + Number((go.transform.rotation.eulerAngles.z % 360f + 360f) % 360f) + shine;
                 }
             }
             return " empty";
