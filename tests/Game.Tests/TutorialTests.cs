@@ -98,7 +98,7 @@ public class TutorialTests
     }
 
     [Fact]
-    public void FirstLevelStoriesNameTheKindAndThePieceStoryEndsWhenThePieceIsUpright()
+    public void FirstLevelStoriesNameTheKindEndWhenTheShownPieceIsUprightAndTheWinPointsAtTheSecretInfo()
     {
         Harness.NewDevice("tutor-level");
         Harness.Launch();
@@ -118,6 +118,28 @@ public class TutorialTests
         int otherTurn = other.rotation;
         TapCell(other);
         Assert.Equal(otherTurn, other.rotation);
+        TurnUpright(piece);
+        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_12, 10));
+        TurnUpright(board.cellPack[board.sizeX * (board.sizeY - 2) + 2].GetComponent<CellOptions>());
+
+        // The board solved: the win window, a tutorial step saved, and the story of its secret info.
+        Assert.True(Harness.RunUntil(() => board.cellPack.All(c => !c.GetComponent<CellOptions>().blockRotation), 5));
+        foreach (GameObject cell in board.cellPack)
+        {
+            CellOptions options = cell.GetComponent<CellOptions>();
+            for (int i = 0; i < 4 && options.rotation != 0; i++)
+            {
+                TapCell(options);
+            }
+        }
+        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_17, 30));
+        Assert.Equal(1, ServerInteractionScript.CurrentUser.TutorialStep);
+        Assert.NotNull(GameObject.Find("UICanvas/WinModalWindow(Clone)/ModalBase/InfoButton/Did_You Know_button_Prefab/Did_you_know_button_top").GetComponent<BlickAnimation>());
+    }
+
+    /// <summary>Taps the piece a story shows until it is upright (at least once: an upright piece goes round).</summary>
+    static void TurnUpright(CellOptions piece)
+    {
         int taps = 0;
         do
         {
@@ -125,7 +147,6 @@ public class TutorialTests
         }
         while (piece.rotation != 0 && ++taps < 4);
         Assert.Equal(0, piece.rotation);
-        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_12, 10));
     }
 
     static void TapCell(CellOptions cell)
