@@ -43,9 +43,6 @@ namespace Player
             GameObject puzzleTypeImage = LowerPanel(ui.transform);
             Buttons(ui.transform, camera);
             TrainingController training = Common.Training();
-            // The inspector's first story of a level: the ROTATE one, which MouseInputController's first
-            // close (StartTutorialOFF) chains into; Start sets the other kinds' own.
-            training.currentStory = 7;
             // The inspector targets of the "this is mode X" stories, one per level kind: the kind badge.
             foreach (int story in new[] { 7, 18, 40, 50, 60 })
             {

@@ -120,11 +120,11 @@ public class TrainingController : MonoBehaviour
             {
                 GameManagersScript.BlockControl = false;
             }
-            // The level type picks the first story of the matching level tutorial. CLASSIC also
+            // The level type picks the first story of the matching level tutorial. ROTATE also
             // unlocks stories 7 and 94 so that a replay can show them again.
             if (ServerInteractionScript.CurrentLevel != null)
             {
-                if (ServerInteractionScript.CurrentLevel.Type == LevelType.CLASSIC)
+                if (ServerInteractionScript.CurrentLevel.Type == LevelType.ROTATE)
                 {
                     GameManagersScript.blockTrainingStory[7] = false;
                     GameManagersScript.blockTrainingStory[94] = false;
