@@ -124,10 +124,9 @@ public class TutorialTests
 
         // The board solved: the win window, a tutorial step saved, and the story of its secret info.
         Assert.True(Harness.RunUntil(() => board.cellPack.All(c => !c.GetComponent<CellOptions>().blockRotation), 5));
-        foreach (GameObject cell in board.cellPack)
+        foreach (CellOptions options in board.cellPack.Select(c => c.GetComponent<CellOptions>()).ToList())
         {
-            CellOptions options = cell.GetComponent<CellOptions>();
-            for (int i = 0; i < 4 && options.rotation != 0; i++)
+            for (int i = 0; i < 4 && options != null && options.rotation != 0; i++)
             {
                 TapCell(options);
             }
