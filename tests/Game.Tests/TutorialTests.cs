@@ -136,6 +136,36 @@ public class TutorialTests
         Assert.NotNull(GameObject.Find("UICanvas/WinModalWindow(Clone)/ModalBase/InfoButton/Did_You Know_button_Prefab/Did_you_know_button_top").GetComponent<BlickAnimation>());
     }
 
+    [Fact]
+    public void SecondLevelShowsTwoNeighboursToSwapAndTheSwapEndsTheStory()
+    {
+        Harness.NewDevice("tutor-switch");
+        Harness.Launch();
+        Assert.True(Harness.RunUntil(() => Harness.Scene == "Album", 30));
+        Harness.Run(ServerInteractionScript.instance, ServerInteractionScript.TutorialStep());
+        Engine.Reset();
+        Harness.Launch();
+        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_45, 30));
+        Click("UI/ProfileModalWindow(Clone)/ModalWindow/CloseButton");
+        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_41, 10));
+        Click("UI/LowerPanel/StartLevelButton");
+
+        Assert.True(Harness.RunUntil(() => Harness.Scene == "GameLevel" && Story()?.StartsWith(Texts.TutorString_this) == true, 30));
+        Assert.Equal(LevelType.SWITCH, ServerInteractionScript.CurrentLevel.Type);
+        TapCenter();
+        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_26, 10));
+        TapCenter();
+        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_40, 10));
+        Transform upper = GameObject.Find("CellSprite(Clone) 14").transform;
+        Transform lower = GameObject.Find("CellSprite(Clone) 24").transform;
+        Vector3 from = Camera.main.WorldToScreenPoint(upper.position);
+        Vector3 to = Camera.main.WorldToScreenPoint(lower.position);
+        Assert.Equal(from.x, to.x, 1f);
+        Input.SimulateDrag(new Vector2(from.x, from.y), new Vector2(to.x, to.y));
+        Assert.True(Harness.RunUntil(() => Story() == null, 10));
+        Assert.True(upper.GetComponent<CellOptions>().GetStatus());
+    }
+
     /// <summary>Taps the piece a story shows until it is upright (at least once: an upright piece goes round).</summary>
     static void TurnUpright(CellOptions piece)
     {
