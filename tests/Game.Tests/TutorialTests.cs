@@ -98,7 +98,7 @@ public class TutorialTests
     }
 
     [Fact]
-    public void FirstLevelStoriesNameTheKindAndThePieceStoryEndsWhenThePieceIsUpright()
+    public void FirstLevelStoriesNameTheKindEndWhenTheShownPieceIsUprightAndTheWinPointsAtTheSecretInfo()
     {
         Harness.NewDevice("tutor-level");
         Harness.Launch();
@@ -118,6 +118,57 @@ public class TutorialTests
         int otherTurn = other.rotation;
         TapCell(other);
         Assert.Equal(otherTurn, other.rotation);
+        TurnUpright(piece);
+        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_12, 10));
+        TurnUpright(board.cellPack[board.sizeX * (board.sizeY - 2) + 2].GetComponent<CellOptions>());
+
+        // The board solved: the win window, a tutorial step saved, and the story of its secret info.
+        Assert.True(Harness.RunUntil(() => board.cellPack.All(c => !c.GetComponent<CellOptions>().blockRotation), 5));
+        foreach (CellOptions options in board.cellPack.Select(c => c.GetComponent<CellOptions>()).ToList())
+        {
+            for (int i = 0; i < 4 && options != null && options.rotation != 0; i++)
+            {
+                TapCell(options);
+            }
+        }
+        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_17, 30));
+        Assert.Equal(1, ServerInteractionScript.CurrentUser.TutorialStep);
+        Assert.NotNull(GameObject.Find("UICanvas/WinModalWindow(Clone)/ModalBase/InfoButton/Did_You Know_button_Prefab/Did_you_know_button_top").GetComponent<BlickAnimation>());
+    }
+
+    [Fact]
+    public void SecondLevelShowsTwoNeighboursToSwapAndTheSwapEndsTheStory()
+    {
+        Harness.NewDevice("tutor-switch");
+        Harness.Launch();
+        Assert.True(Harness.RunUntil(() => Harness.Scene == "Album", 30));
+        Harness.Run(ServerInteractionScript.instance, ServerInteractionScript.TutorialStep());
+        Engine.Reset();
+        Harness.Launch();
+        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_45, 30));
+        Click("UI/ProfileModalWindow(Clone)/ModalWindow/CloseButton");
+        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_41, 10));
+        Click("UI/LowerPanel/StartLevelButton");
+
+        Assert.True(Harness.RunUntil(() => Harness.Scene == "GameLevel" && Story()?.StartsWith(Texts.TutorString_this) == true, 30));
+        Assert.Equal(LevelType.SWITCH, ServerInteractionScript.CurrentLevel.Type);
+        TapCenter();
+        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_26, 10));
+        TapCenter();
+        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_40, 10));
+        Transform upper = GameObject.Find("CellSprite(Clone) 14").transform;
+        Transform lower = GameObject.Find("CellSprite(Clone) 24").transform;
+        Vector3 from = Camera.main.WorldToScreenPoint(upper.position);
+        Vector3 to = Camera.main.WorldToScreenPoint(lower.position);
+        Assert.Equal(from.x, to.x, 1f);
+        Input.SimulateDrag(new Vector2(from.x, from.y), new Vector2(to.x, to.y));
+        Assert.True(Harness.RunUntil(() => Story() == null, 10));
+        Assert.True(upper.GetComponent<CellOptions>().GetStatus());
+    }
+
+    /// <summary>Taps the piece a story shows until it is upright (at least once: an upright piece goes round).</summary>
+    static void TurnUpright(CellOptions piece)
+    {
         int taps = 0;
         do
         {
@@ -125,7 +176,6 @@ public class TutorialTests
         }
         while (piece.rotation != 0 && ++taps < 4);
         Assert.Equal(0, piece.rotation);
-        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_12, 10));
     }
 
     static void TapCell(CellOptions cell)
