@@ -165,7 +165,8 @@ namespace Player
 
         /// <summary>
         /// The board buttons: the full picture ("ViewImageButton", tagged "viewFullImage", three lit
-        /// children), the panel mode toggle (CellVisibleMode with "Image1"/"Image2"), the interface
+        /// children, TrainingOFF: its first click ends the story that points at it), the panel mode
+        /// toggle (CellVisibleMode with "Image1"/"Image2"), the interface
         /// toggle (HideInterface) and "ResetButton" with the images the tutorial lights.
         /// </summary>
         static void Buttons(Transform ui, Camera camera)
@@ -173,6 +174,7 @@ namespace Player
             Button view = Build.Button("ViewImageButton", ui);
             view.gameObject.tag = "viewFullImage";
             view.gameObject.AddComponent<ViewImageButton>();
+            view.gameObject.AddComponent<TrainingOFF>();
             for (int i = 0; i < 3; i++)
             {
                 Build.Image("Image" + i, view.transform);

@@ -148,8 +148,13 @@ namespace Player
             window.stepsCostTextBox = Build.Text("StepsCostText", modalBase);
             window.continueText2 = Build.Text("ContinueText2", modalBase);
             window.gemTextBox = Build.Text("GemText", modalBase);
-            window.nextButton = Build.Button("ContinueButton", modalBase, window.ContinueClick, "");
-            window.continueButtonText = window.nextButton.GetComponentInChildren<Text>();
+            // The offer's Continue stays shown (the tutorial's lose story points at its "Image"); the
+            // window's next button is its own, hidden during the tutorial.
+            Transform continuePanel = Build.Ui("ContinuePanel", Build.Ui("BackgroundPanel", root.transform).transform).transform;
+            Button continueButton = Build.Button("ContinueButton", continuePanel, window.ContinueClick, "");
+            window.continueButtonText = continueButton.GetComponentInChildren<Text>();
+            Build.Image("Image", continueButton.transform);
+            window.nextButton = Build.Button("NextButton", modalBase);
             window.nextButtonAnimator = Build.Animator(window.nextButton.gameObject, ("open", 0.3f));
 
             window.tryAgainText = Build.Text("TryAgainText", modalBase);
