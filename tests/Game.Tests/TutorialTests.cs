@@ -166,6 +166,68 @@ public class TutorialTests
         Assert.True(upper.GetComponent<CellOptions>().GetStatus());
     }
 
+    /// <summary>A new user whose first tutorial levels are won (saved steps), in the album's next level.</summary>
+    static void StartTutorialLevel(string device, int wonLevels, string albumStory, LevelType kind)
+    {
+        Harness.NewDevice(device);
+        Harness.Launch();
+        Assert.True(Harness.RunUntil(() => Harness.Scene == "Album", 30));
+        for (int i = 0; i < wonLevels; i++)
+        {
+            Harness.Run(ServerInteractionScript.instance, ServerInteractionScript.TutorialStep());
+        }
+        Engine.Reset();
+        Harness.Launch();
+        Assert.True(Harness.RunUntil(() => Story() == albumStory, 30));
+        Click("UI/LowerPanel/StartLevelButton");
+        Assert.True(Harness.RunUntil(() => Harness.Scene == "GameLevel" && Story() != null, 30));
+        Assert.Equal(kind, ServerInteractionScript.CurrentLevel.Type);
+    }
+
+    static void TapAt(Vector3 world)
+    {
+        Vector3 at = Camera.main.WorldToScreenPoint(world);
+        Input.SimulateTap(new Vector2(at.x, at.y));
+        Harness.Frames(15);
+    }
+
+    [Fact]
+    public void LaterLevelsStoriesCloseOnTheFullImageButtonTheSlideAndTheLoseWindowsContinue()
+    {
+        // The third level (CLASSIC_WITHOUT_ROTATE): the steps story, then the full image button's story.
+        StartTutorialLevel("tutor-later-3", 2, Texts.TutorString_42, LevelType.CLASSIC_WITHOUT_ROTATE);
+        Assert.Equal(Texts.TutorString_9, Story());
+        TapCenter();
+        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_15, 10));
+        Click("UICanvas/ViewImageButton");
+        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_29, 10));
+        Assert.NotNull(Object.FindObjectOfType<CellGeneration>().TutorialPuzzleTarget);
+
+        // The fourth level (SLIDE): the shown piece lies beside the empty cell; sliding it frees the board.
+        Engine.Reset();
+        StartTutorialLevel("tutor-later-4", 3, Texts.TutorString_43, LevelType.SLIDE);
+        TapCenter();
+        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_21, 10));
+        CellGeneration board = Object.FindObjectOfType<CellGeneration>();
+        Transform piece = GameObject.Find("CellSprite(Clone) 21").transform;
+        Vector3 empty = board.blackObject.transform.position;
+        Assert.Equal(board.globalCellSizeY, Vector3.Distance(piece.position, empty), 1f);
+        TapAt(piece.position);
+        Assert.True(Harness.RunUntil(() => Story() == null, 10));
+        Assert.Equal(empty.x, piece.position.x, 1f);
+
+        // Its steps run out: the lose story points at Continue, which ends it and adds the level's steps.
+        for (int i = 0; i < 60 && Object.FindObjectOfType<LoseModalScript>() == null; i++)
+        {
+            TapAt(piece.position);
+        }
+        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_19, 15));
+        Assert.NotNull(GameObject.Find("UICanvas/LoseModalWindow(Clone)/BackgroundPanel/ContinuePanel/ContinueButton/Image").GetComponent<BlickAnimation>());
+        Click("UICanvas/LoseModalWindow(Clone)/BackgroundPanel/ContinuePanel/ContinueButton");
+        Assert.True(Harness.RunUntil(() => Story() == null && Object.FindObjectOfType<LoseModalScript>() == null, 10));
+        Assert.True(ServerInteractionScript.CurrentGameSession.IsContinued);
+    }
+
     /// <summary>Taps the piece a story shows until it is upright (at least once: an upright piece goes round).</summary>
     static void TurnUpright(CellOptions piece)
     {
