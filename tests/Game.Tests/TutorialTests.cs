@@ -244,7 +244,8 @@ public class TutorialTests
     {
         Vector3 at = Camera.main.WorldToScreenPoint(cell.GetComponent<Collider>().bounds.center);
         Input.SimulateTap(new Vector2(at.x, at.y));
-        Harness.Frames(10);
+        // Paced, so that the cell's turn plays out in real time before the next tap.
+        Harness.RunUntil(() => false, 0.35, paced: true);
     }
 
     [Fact]
