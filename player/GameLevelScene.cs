@@ -41,8 +41,9 @@ namespace Player
             Common.UpperPanel(ui.transform);
             StepsAndTimer(ui.transform);
             GameObject puzzleTypeImage = LowerPanel(ui.transform);
-            Buttons(ui.transform, camera);
+            Buttons(ui.transform);
             TrainingController training = Common.Training();
+            training.layerMask = new LayerMask[] { AllLayers };
             // The inspector targets of the "this is mode X" stories, one per level kind: the kind badge.
             foreach (int story in new[] { 7, 18, 40, 50, 60 })
             {
@@ -55,6 +56,13 @@ namespace Player
             // Last, so that the scripts it drives in its Start (the cell mode button, the input
             // controller, the stars panel) have run their own Start first.
             Session(ui.transform, puzzleTypeImage);
+            // After the session, whose Start sizes the camera to the board (CellGeneration: rows x 2),
+            // so that HideInterface's Start takes that size as the one to ease back to, as CoreCamera does.
+            Button hide = Build.Button("HideInterfaceButton", ui.transform);
+            var hideInterface = hide.gameObject.AddComponent<HideInterface>();
+            SetField(hideInterface, "UI", ui.gameObject);
+            SetField(hideInterface, "cam", camera);
+            hide.onClick.AddListener(hideInterface.Click);
         }
 
         /// <summary>
@@ -166,10 +174,10 @@ namespace Player
         /// <summary>
         /// The board buttons: the full picture ("ViewImageButton", tagged "viewFullImage", three lit
         /// children, TrainingOFF: its first click ends the story that points at it), the panel mode
-        /// toggle (CellVisibleMode with "Image1"/"Image2"), the interface
-        /// toggle (HideInterface) and "ResetButton" with the images the tutorial lights.
+        /// toggle (CellVisibleMode with "Image1"/"Image2") and "ResetButton" with the images the tutorial
+        /// lights. The interface toggle (HideInterface) is built last.
         /// </summary>
-        static void Buttons(Transform ui, Camera camera)
+        static void Buttons(Transform ui)
         {
             Button view = Build.Button("ViewImageButton", ui);
             view.gameObject.tag = "viewFullImage";
@@ -186,12 +194,6 @@ namespace Player
             visible.Image1 = Build.Image("Image1", mode.transform).gameObject;
             visible.Image2 = Build.Image("Image2", mode.transform).gameObject;
             mode.onClick.AddListener(() => visible.ChangeMode());
-
-            Button hide = Build.Button("HideInterfaceButton", ui);
-            var hideInterface = hide.gameObject.AddComponent<HideInterface>();
-            SetField(hideInterface, "UI", ui.gameObject);
-            SetField(hideInterface, "cam", camera);
-            hide.onClick.AddListener(hideInterface.Click);
 
             GameObject reset = Build.Ui("ResetButton", ui);
             Build.Image("Image", reset.transform);

@@ -201,7 +201,14 @@ public class TutorialTests
         Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_15, 10));
         Click("UICanvas/ViewImageButton");
         Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_29, 10));
-        Assert.NotNull(Object.FindObjectOfType<CellGeneration>().TutorialPuzzleTarget);
+        // The shown panel piece, on the screen, dropped on its place: the next story shows another.
+        Transform shown = Object.FindObjectOfType<CellGeneration>().TutorialPuzzleTarget.transform;
+        Vector3 from = Camera.main.WorldToScreenPoint(shown.position);
+        Vector3 to = Camera.main.WorldToScreenPoint(shown.GetComponent<CellOptions>().StatusOriginPosition);
+        Assert.InRange(from.x, 0f, Screen.width);
+        Assert.True(Harness.RunUntil(() => !Object.FindObjectOfType<MouseInputController>().blockPuzzle, 5));
+        Input.SimulateDrag(new Vector2(from.x, from.y), new Vector2(from.x - 170, from.y), new Vector2(to.x, to.y));
+        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_30, 10));
 
         // The fourth level (SLIDE): the shown piece lies beside the empty cell; sliding it frees the board.
         Engine.Reset();
