@@ -151,10 +151,12 @@ public class CellOptions : MonoBehaviour
             return;
         }
         SetRotation(rotation + QUARTER_TURN);
-        // A tutorial story that points at this piece (ROTATE's "tap this piece") ends once the
-        // piece is upright; the other kinds end theirs from the input controller's moves.
+        // A tutorial story that points at this piece (ROTATE's "tap this piece", CLASSIC's "now turn
+        // it" on the tutorial's puzzle target) ends once the piece is upright; the other kinds end
+        // theirs from the input controller's moves.
         TrainingController training = FindObjectOfType<TrainingController>();
-        if (GameManagersScript.EnableTutorial && rotation == 0 && training != null && training.isActive && !training.clickOFF && GetComponent<TrainingMember>() != null)
+        if (GameManagersScript.EnableTutorial && rotation == 0 && training != null && training.isActive && !training.clickOFF
+            && (GetComponent<TrainingMember>() != null || FindObjectOfType<CellGeneration>().TutorialPuzzleTarget == gameObject))
         {
             training.OFF(false);
         }

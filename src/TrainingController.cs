@@ -965,14 +965,8 @@ public class TrainingController : MonoBehaviour
             ChangeMaskSize(new Vector3(0.98f, 0.98f, 0.98f));
 
             MouseInputController MIC = GameObject.Find("GameController").GetComponent<MouseInputController>();
-            // Each type has its own follow-up: CLASSIC continues at 91 and SLIDE at 21 (each value
-            // plus the closing increment). The third test only takes effect for
-            // CLASSIC_WITHOUT_ROTATE, because CLASSIC is already caught above.
-            if (ServerInteractionScript.CurrentLevel.Type ==LevelType.CLASSIC)
-            {
-                currentStory = 90;
-            }
-            else
+            // Each type has its own follow-up: SLIDE continues at 21 (the value plus the closing
+            // increment); CLASSIC goes on to its own stories from 61, with the pieces blocked.
             if (ServerInteractionScript.CurrentLevel.Type == LevelType.SLIDE)
             {
                 currentStory = 20;

@@ -201,13 +201,8 @@ public class TutorialTests
         Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_15, 10));
         Click("UICanvas/ViewImageButton");
         Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_29, 10));
-        // The shown panel piece, on the screen, dropped on its place: the next story shows another.
-        Transform shown = Object.FindObjectOfType<CellGeneration>().TutorialPuzzleTarget.transform;
-        Vector3 from = Camera.main.WorldToScreenPoint(shown.position);
-        Vector3 to = Camera.main.WorldToScreenPoint(shown.GetComponent<CellOptions>().StatusOriginPosition);
-        Assert.InRange(from.x, 0f, Screen.width);
-        Assert.True(Harness.RunUntil(() => !Object.FindObjectOfType<MouseInputController>().blockPuzzle, 5));
-        Input.SimulateDrag(new Vector2(from.x, from.y), new Vector2(from.x - 170, from.y), new Vector2(to.x, to.y));
+        // The shown panel piece dropped on its place: the next story shows another.
+        LayShownPiece();
         Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_30, 10));
 
         // The fourth level (SLIDE): the shown piece lies beside the empty cell; sliding it frees the board.
@@ -233,6 +228,31 @@ public class TutorialTests
         Click("UICanvas/LoseModalWindow(Clone)/BackgroundPanel/ContinuePanel/ContinueButton");
         Assert.True(Harness.RunUntil(() => Story() == null && Object.FindObjectOfType<LoseModalScript>() == null, 10));
         Assert.True(ServerInteractionScript.CurrentGameSession.IsContinued);
+    }
+
+    /// <summary>Drags the story's panel piece, which must be on the screen, onto its place.</summary>
+    static CellOptions LayShownPiece()
+    {
+        Transform shown = Object.FindObjectOfType<CellGeneration>().TutorialPuzzleTarget.transform;
+        Vector3 from = Camera.main.WorldToScreenPoint(shown.position);
+        Vector3 to = Camera.main.WorldToScreenPoint(shown.GetComponent<CellOptions>().StatusOriginPosition);
+        Assert.InRange(from.x, 0f, Screen.width);
+        Assert.True(Harness.RunUntil(() => !Object.FindObjectOfType<MouseInputController>().blockPuzzle, 5));
+        Input.SimulateDrag(new Vector2(from.x, from.y), new Vector2(from.x - 170, from.y), new Vector2(to.x, to.y));
+        return shown.GetComponent<CellOptions>();
+    }
+
+    [Fact]
+    public void FifthLevelStoriesLayTheShownPieceThenTurnItUpright()
+    {
+        StartTutorialLevel("tutor-later-5", 4, Texts.TutorString_44, LevelType.CLASSIC);
+        TapCenter();
+        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_32, 10));
+        CellOptions shown = LayShownPiece();
+        Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_33, 10));
+        TurnUpright(shown);
+        Assert.True(Harness.RunUntil(() => Story() == null, 10));
+        Assert.True(shown.GetStatus());
     }
 
     /// <summary>Taps the piece a story shows until it is upright (at least once: an upright piece goes round).</summary>
