@@ -1,4 +1,6 @@
 // Stand-in for the engine's web requests: UnityWebRequest (UnityEngine.Networking), WWW and WWWForm, sent over one shared HttpClient.
+// One connection a server: the server takes the requests in the order they were sent and the replies come back in that order,
+// as they mostly do over a phone's network (on this machine's loopback, parallel connections let a later request overtake one sent before).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -140,7 +142,7 @@ namespace UnityEngine.Networking
     /// <summary>Transfers in flight; the frame loop completes each finished one's operation on the main thread.</summary>
     internal static class WebTransfers
     {
-        internal static readonly HttpClient Client = new HttpClient(new HttpClientHandler { UseCookies = false });
+        internal static readonly HttpClient Client = new HttpClient(new HttpClientHandler { UseCookies = false, MaxConnectionsPerServer = 1 });
         static readonly List<(Task task, AsyncOperation op)> pending = new List<(Task, AsyncOperation)>();
 
         static WebTransfers()
