@@ -63,9 +63,11 @@ public class PuzzleTests
     }
 
     /// <summary>A panel piece that a press on its centre takes: on the screen and not under another piece.</summary>
-    static GameObject Reachable() => Board.CellPanelList.Find(p =>
+    static GameObject Reachable() => Board.CellPanelList.Find(IsReachable);
+
+    static bool IsReachable(GameObject p) =>
         Screen(p.transform.position).y is > 0 and < 1080 &&
-        Physics.Raycast(Camera.main.ScreenPointToRay(Screen(p.transform.position)), out RaycastHit hit) && hit.transform.gameObject == p);
+        Physics.Raycast(Camera.main.ScreenPointToRay(Screen(p.transform.position)), out RaycastHit hit) && hit.transform.gameObject == p;
 
     static CellOptions At(Vector3 place) =>
         Board.cellPack.Find(c => Vector2.Distance(c.transform.position, place) < 0.1f).GetComponent<CellOptions>();
@@ -322,7 +324,7 @@ public class PuzzleTests
         // Both one row above their places (left piece's place 0,0, right piece's 1,0): off place, but rightly side by side.
         foreach (CellOptions piece in new[] { left, right })
         {
-            for (int tries = 0; Reachable() != piece.gameObject; tries++)
+            for (int tries = 0; !IsReachable(piece.gameObject); tries++)
             {
                 Assert.True(tries < 10, "the panel does not bring the piece on the screen");
                 Vector3 panel = board.CellPanel.transform.position;
