@@ -3,7 +3,7 @@ using UnityEngine.SceneManagement;
 
 namespace Player
 {
-    /// <summary>The start: registers the scenes and prefabs, loads the loading scene and runs the host loop.</summary>
+    /// <summary>The start: registers the scenes and prefabs, loads the loading scene (or GAME_SCENE) and runs the host loop.</summary>
     public static class Program
     {
         public static int Main()
@@ -12,7 +12,8 @@ namespace Player
             // on, so that the log reaches standard error beside the engine's.
             typeof(DgLog).GetField("enableLoggingToConsole", BindingFlags.Static | BindingFlags.NonPublic)?.SetValue(null, true);
             Registry.RegisterAll();
-            SceneManager.LoadScene(SceneManagerScript.LoadingSceneName);
+            // GAME_SCENE starts another registered scene, as the editor plays the scene open in it (the prototype scene).
+            SceneManager.LoadScene(System.Environment.GetEnvironmentVariable("GAME_SCENE") ?? SceneManagerScript.LoadingSceneName);
             return new Host().Run();
         }
     }

@@ -11,6 +11,7 @@ namespace Player
             WorldMapScene.Register();
             AlbumScene.Register();
             GameLevelScene.Register();
+            PrototypeScene.Register();
             LevelEndPrefabs.Register();
         }
     }

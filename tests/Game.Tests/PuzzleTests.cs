@@ -225,9 +225,11 @@ public class PuzzleTests
             GameObject piece = Reachable();
             if (piece == null)
             {
-                // The panel scrolled by a vertical drag on it, to bring its first piece to the middle.
+                // The panel scrolled by a vertical drag on it, to bring its first piece to the middle; the finger
+                // rests before it lifts, so the panel does not coast on.
                 Vector3 panel = board.CellPanel.transform.position;
-                Drag(new Vector3(panel.x, 0f, 0f), new Vector3(panel.x, -board.CellPanelList[0].transform.position.y, 0f));
+                Vector3 to = new Vector3(panel.x, -board.CellPanelList[0].transform.position.y, 0f);
+                Drag(new Vector3(panel.x, 0f, 0f), to, to);
                 continue;
             }
             CellOptions options = piece.GetComponent<CellOptions>();
@@ -328,7 +330,8 @@ public class PuzzleTests
             {
                 Assert.True(tries < 10, "the panel does not bring the piece on the screen");
                 Vector3 panel = board.CellPanel.transform.position;
-                Drag(new Vector3(panel.x, 0f, 0f), new Vector3(panel.x, -piece.transform.position.y, 0f));
+                Vector3 to = new Vector3(panel.x, -piece.transform.position.y, 0f);
+                Drag(new Vector3(panel.x, 0f, 0f), to, to);
             }
             Drag(piece.transform.position, piece.transform.position - new Vector3(2f, 0f, 0f), piece.StatusOriginPosition + shift);
             Assert.False(piece.GetStatus());

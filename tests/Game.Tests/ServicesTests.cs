@@ -201,6 +201,51 @@ public class ServicesTests : IDisposable
     }
 
     [Fact]
+    public void ThePrototypeSceneRunsTheCubeModeTheCellBakeAndTheWindowsThatNoCodeOpens()
+    {
+        Harness.NewDevice("prototype");
+        Player.Registry.RegisterAll();
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Prototype");
+        Harness.Frames(2);
+        Camera camera = Camera.main;
+        var friends = (List<GameObject>)typeof(CubeMode).GetField("friends", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Object.FindObjectOfType<CubeMode>());
+        GameObject start = GameObject.Find("CellSprite(Clone) 10");
+        Vector2 from = camera.WorldToScreenPoint(start.transform.position);
+
+        // A drag to the right takes the whole row of the held tile, and the release lets it go.
+        Input.SimulateDrag(from, from + new Vector2(200f, 0f));
+        var row = new List<GameObject>();
+        for (int i = 0; i < 8; i++)
+        {
+            Harness.Frames(1);
+            row = friends.Count > row.Count ? new List<GameObject>(friends) : row;
+        }
+        Harness.Frames(2);
+        Assert.Equal(Enumerable.Range(7, 7).Select(i => "CellSprite(Clone) " + i).OrderBy(n => n), row.Select(c => c.name).OrderBy(n => n));
+        Assert.Empty(friends);
+
+        // A click on the test cell unbakes and bakes it: in its place, it is fixed there again.
+        GameObject cell = GameObject.Find("TestCell");
+        Input.SimulateTap(camera.WorldToScreenPoint(cell.transform.position));
+        Harness.Frames(3);
+        Assert.True(cell.GetComponent<CellOptions>().blockInput);
+
+        // The facts panel steps through its facts both ways and wraps; it counts as an open window until closed.
+        Text fact = GameObject.Find("ModalCanvas/InfoModalWindow/FactText").GetComponent<Text>();
+        GameObject.Find("ModalCanvas/InfoModalWindow/LeftButton").GetComponent<Button>().onClick.Invoke();
+        Assert.Equal("fact2", fact.text);
+        GameObject.Find("ModalCanvas/InfoModalWindow/RightButton").GetComponent<Button>().onClick.Invoke();
+        GameObject.Find("ModalCanvas/InfoModalWindow/RightButton").GetComponent<Button>().onClick.Invoke();
+        Assert.Equal("fact6", fact.text);
+        Assert.True(ModalWindowsManager.isModalWindowActive);
+        GameObject.Find("ModalCanvas/InfoModalWindow/CloseButton").GetComponent<Button>().onClick.Invoke();
+        GameObject.Find("ModalCanvas/UIModalWindow/BackButton").GetComponent<Button>().onClick.Invoke();
+        Harness.Frames(1);
+        Assert.False(ModalWindowsManager.isModalWindowActive);
+        Assert.Null(GameObject.Find("ModalCanvas/UIModalWindow"));
+    }
+
+    [Fact]
     public void HelpersThatNothingCallsWorkWhenCalled()
     {
         BootToAlbum("helpers");

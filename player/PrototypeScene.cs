@@ -1,0 +1,70 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Player
+{
+    /// <summary>
+    /// The "Prototype" scene, outside the game's scene list (start it with GAME_SCENE=Prototype): the cube
+    /// mode's 7x4 grid (CubeMode cuts its 1024x512 picture, a blank placeholder), a cell with TestCellBake,
+    /// and the two windows that no code opens, UIModalWindow and InfoModalScript, with the "ModalWindowsManager"
+    /// that UIModalWindow finds.
+    /// </summary>
+    public static class PrototypeScene
+    {
+        /// <summary>Every layer: CubeMode's neighbour queries take the cells' layer.</summary>
+        const int AllLayers = -1;
+
+        static GameObject modalButtonPrefab;
+
+        public static void Register()
+        {
+            SceneManager.RegisterScene("Prototype", BuildScene);
+        }
+
+        static void BuildScene()
+        {
+            Common.Camera().orthographicSize = 8f;
+            (_, Canvas modal) = Common.Canvases();
+            Build.Go("ModalWindowsManager").AddComponent<ModalWindowsManager>();
+
+            GameObject cube = Build.Go("CubeMode");
+            cube.transform.position = new Vector3(0f, 1.5f, 0f);
+            var mode = cube.AddComponent<CubeMode>();
+            GameLevelScene.SetField(mode, "sourceTex", new Texture2D(1024, 512) { name = "Images/CubeMode" });
+            GameLevelScene.SetField(mode, "layerMask", new LayerMask[] { AllLayers });
+
+            GameObject cell = Object.Instantiate(Resources.Load("Prefabs/Gameplay/CellSprite") as GameObject);
+            cell.name = "TestCell";
+            cell.transform.position = new Vector3(0f, -6f, 0f);
+            cell.transform.localScale = new Vector3(2.7f, 2.7f, 0.1f);
+            cell.GetComponent<CellOptions>().StatusOriginPosition = cell.transform.position;
+            cell.AddComponent<TestCellBake>();
+
+            // The generic dialog: "HeaderText", and the back button first among its buttons.
+            var dialog = Build.Ui<UIModalWindow>("UIModalWindow", modal.transform);
+            Build.Text("HeaderText", dialog.transform);
+            Build.Button("BackButton", dialog.transform, dialog.CloseWindow);
+            dialog.modalButtonPref = ModalButtonPrefab();
+
+            // The facts panel: its texts, the arrows and the close button (the inspector's handlers).
+            var facts = Build.Ui<InfoModalScript>("InfoModalWindow", modal.transform);
+            facts.nameText = Build.Text("NameText", facts.transform);
+            facts.descriptionText = Build.Text("DescriptionText", facts.transform);
+            facts.factText = Build.Text("FactText", facts.transform);
+            Build.Button("LeftButton", facts.transform, facts.LeftButtonClick);
+            Build.Button("RightButton", facts.transform, facts.RightButtonClick);
+            Build.Button("CloseButton", facts.transform, facts.CloseWindow);
+        }
+
+        /// <summary>UIModalWindow's generated button: a Button with a "Text" label.</summary>
+        static GameObject ModalButtonPrefab()
+        {
+            if (modalButtonPrefab == null)
+            {
+                modalButtonPrefab = Engine.CreatePrefab(() => Build.Button("ModalButton", null, null, "").gameObject);
+            }
+            return modalButtonPrefab;
+        }
+    }
+}
