@@ -15,7 +15,7 @@ namespace Player
     public static class GameLevelScene
     {
         /// <summary>Every layer: the inspector masks of the board queries take the cells' layer.</summary>
-        const int AllLayers = -1;
+        internal const int AllLayers = -1;
 
         public static void Register()
         {

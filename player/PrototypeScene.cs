@@ -12,9 +12,6 @@ namespace Player
     /// </summary>
     public static class PrototypeScene
     {
-        /// <summary>Every layer: CubeMode's neighbour queries take the cells' layer.</summary>
-        const int AllLayers = -1;
-
         static GameObject modalButtonPrefab;
 
         public static void Register()
@@ -32,7 +29,7 @@ namespace Player
             cube.transform.position = new Vector3(0f, 1.5f, 0f);
             var mode = cube.AddComponent<CubeMode>();
             GameLevelScene.SetField(mode, "sourceTex", new Texture2D(1024, 512) { name = "Images/CubeMode" });
-            GameLevelScene.SetField(mode, "layerMask", new LayerMask[] { AllLayers });
+            GameLevelScene.SetField(mode, "layerMask", new LayerMask[] { GameLevelScene.AllLayers });
 
             GameObject cell = Object.Instantiate(Resources.Load("Prefabs/Gameplay/CellSprite") as GameObject);
             cell.name = "TestCell";

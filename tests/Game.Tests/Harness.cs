@@ -25,11 +25,11 @@ static class Harness
         Engine.Reset();
     }
 
-    /// <summary>Starts the game as the player does: every scene and prefab registered, the loading scene first.</summary>
-    public static void Launch()
+    /// <summary>Starts the game as the player does: every scene and prefab registered, the loading scene first (or GAME_SCENE's).</summary>
+    public static void Launch(string scene = SceneManagerScript.LoadingSceneName)
     {
         Player.Registry.RegisterAll();
-        UnityEngine.SceneManagement.SceneManager.LoadScene(SceneManagerScript.LoadingSceneName);
+        UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
     }
 
     public static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;

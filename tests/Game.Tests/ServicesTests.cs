@@ -204,8 +204,7 @@ public class ServicesTests : IDisposable
     public void ThePrototypeSceneRunsTheCubeModeTheCellBakeAndTheWindowsThatNoCodeOpens()
     {
         Harness.NewDevice("prototype");
-        Player.Registry.RegisterAll();
-        UnityEngine.SceneManagement.SceneManager.LoadScene("Prototype");
+        Harness.Launch("Prototype");
         Harness.Frames(2);
         Camera camera = Camera.main;
         var friends = (List<GameObject>)typeof(CubeMode).GetField("friends", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Object.FindObjectOfType<CubeMode>());
