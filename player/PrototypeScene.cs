@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -7,8 +9,8 @@ namespace Player
     /// <summary>
     /// The "Prototype" scene, outside the game's scene list (start it with GAME_SCENE=Prototype): the cube
     /// mode's 7x4 grid (CubeMode cuts its 1024x512 picture, a blank placeholder), a cell with TestCellBake,
-    /// and the two windows that no code opens, UIModalWindow and InfoModalScript, with the "ModalWindowsManager"
-    /// that UIModalWindow finds.
+    /// and the two windows that no code opens, UIModalWindow (given one example call of its Initialization) and
+    /// InfoModalScript, with the "ModalWindowsManager" that UIModalWindow finds.
     /// </summary>
     public static class PrototypeScene
     {
@@ -38,11 +40,14 @@ namespace Player
             cell.GetComponent<CellOptions>().StatusOriginPosition = cell.transform.position;
             cell.AddComponent<TestCellBake>();
 
-            // The generic dialog: "HeaderText", and the back button first among its buttons.
+            // The generic dialog: "HeaderText", and the back button first among its buttons; then the call
+            // that other code would make: a header and two actions, the first one closing the dialog.
             var dialog = Build.Ui<UIModalWindow>("UIModalWindow", modal.transform);
             Build.Text("HeaderText", dialog.transform);
-            Build.Button("BackButton", dialog.transform, dialog.CloseWindow);
+            Build.Button("BackButton", dialog.transform);
             dialog.modalButtonPref = ModalButtonPrefab();
+            dialog.Initialization(new List<UnityAction> { () => Debug.Log("[Prototype] OK clicked"), () => Debug.Log("[Prototype] More clicked") },
+                dialog.CloseWindow, "Prototype dialog", new List<string> { "OK", "More" }, new List<bool> { true, false });
 
             // The facts panel: its texts, the arrows and the close button (the inspector's handlers).
             var facts = Build.Ui<InfoModalScript>("InfoModalWindow", modal.transform);

@@ -33,6 +33,7 @@ namespace GameAnalytics
             {
                 ModalBuffer.Add($@"{{""tc"":{DateTime.Now.Ticks},""t"":""mc"",""d"":{{""n"":""{window.name.Replace("ModalWindow(Clone)", string.Empty)}""}}}}");
             });
+            SceneManager.sceneLoaded += (scene, mode) => OnSceneLoaded(scene.buildIndex);
         }
 
         /// <summary>

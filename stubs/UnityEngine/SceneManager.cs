@@ -4,6 +4,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine.SceneManagement
 {
+    public enum LoadSceneMode
+    {
+        Single,
+        Additive
+    }
+
     /// <summary>A loaded scene: its name, build index and root objects.</summary>
     public struct Scene
     {
@@ -39,6 +45,9 @@ namespace UnityEngine.SceneManagement
         static readonly List<(string name, Action build)> registered = new List<(string, Action)>();
         static readonly List<(int index, AsyncOperation op)> pending = new List<(int, AsyncOperation)>();
         static Scene active;
+
+        /// <summary>Raised when a load has built its scene (its Awake calls done, Start still to come), the scene then active.</summary>
+        public static event Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
         /// <summary>Stand-in only: registers the builder of a scene; the build index is the registration order.</summary>
         public static void RegisterScene(string name, Action build)
@@ -88,6 +97,7 @@ namespace UnityEngine.SceneManagement
                 (string name, Action build) = registered[index];
                 active = new Scene(name, index);
                 Engine.BuildDeferred(build);
+                sceneLoaded?.Invoke(active, LoadSceneMode.Single);
                 op.Complete();
             }
         }
@@ -97,6 +107,7 @@ namespace UnityEngine.SceneManagement
             registered.Clear();
             pending.Clear();
             active = default;
+            sceneLoaded = null;
         }
     }
 }

@@ -83,7 +83,7 @@ public class ServicesTests : IDisposable
     }
 
     [Fact]
-    public void TapsCarryTheWindowsOpenedSinceTheLastTapToTheMetricsStandIn()
+    public void TapsCarryTheScenesLoadedAndTheWindowsOpenedSinceTheLastTapToTheMetricsStandIn()
     {
         BootToAlbum("taps");
         Assert.Contains("[Analytics stand-in] register ;  ;  ; 0", Log);
@@ -95,8 +95,16 @@ public class ServicesTests : IDisposable
         Harness.Frames(3);
 
         string bundle = Log.Split('\n').First(l => l.StartsWith("[Metrics stand-in] ut {" + ServerInteractionScript.uid));
+        Assert.Contains("\"t\":\"sl\",\"d\":{\"i\":2}", bundle);
         Assert.Contains("\"t\":\"mo\",\"d\":{\"n\":\"Info\"}", bundle);
         Assert.Contains("\"t\":\"td\",\"d\":{\"x\":100,\"y\":200}", bundle);
+
+        // In the level the scene event carries the level's kind.
+        GameObject.FindGameObjectWithTag("startlevel").GetComponent<Button>().onClick.Invoke();
+        Assert.True(Harness.RunUntil(() => Harness.Scene == "GameLevel", 30));
+        Input.SimulateTap(new Vector2(100f, 200f));
+        Harness.Frames(3);
+        Assert.Contains($"\"t\":\"sl\",\"d\":{{\"i\":3,\"lt\":{(int)ServerInteractionScript.CurrentLevel.Type}}}", Log);
     }
 
     [Fact]
@@ -238,9 +246,17 @@ public class ServicesTests : IDisposable
         Assert.Equal("fact6", fact.text);
         Assert.True(ModalWindowsManager.isModalWindowActive);
         GameObject.Find("ModalCanvas/InfoModalWindow/CloseButton").GetComponent<Button>().onClick.Invoke();
-        GameObject.Find("ModalCanvas/UIModalWindow/BackButton").GetComponent<Button>().onClick.Invoke();
         Harness.Frames(1);
         Assert.False(ModalWindowsManager.isModalWindowActive);
+
+        // The dialog's call: its header, and of its two actions only the first closes it.
+        Assert.Equal("Prototype dialog", GameObject.Find("ModalCanvas/UIModalWindow/HeaderText").GetComponent<Text>().text);
+        GameObject.Find("ModalCanvas/UIModalWindow/ModalButton 1").GetComponent<Button>().onClick.Invoke();
+        Harness.Frames(1);
+        Assert.Contains("[Prototype] More clicked", Log);
+        GameObject.Find("ModalCanvas/UIModalWindow/ModalButton 0").GetComponent<Button>().onClick.Invoke();
+        Harness.Frames(1);
+        Assert.Contains("[Prototype] OK clicked", Log);
         Assert.Null(GameObject.Find("ModalCanvas/UIModalWindow"));
     }
 
