@@ -14,8 +14,6 @@ namespace Player
     /// </summary>
     public static class PrototypeScene
     {
-        static GameObject modalButtonPrefab;
-
         public static void Register()
         {
             SceneManager.RegisterScene("Prototype", BuildScene);
@@ -40,12 +38,13 @@ namespace Player
             cell.GetComponent<CellOptions>().StatusOriginPosition = cell.transform.position;
             cell.AddComponent<TestCellBake>();
 
-            // The generic dialog: "HeaderText", and the back button first among its buttons; then the call
-            // that other code would make: a header and two actions, the first one closing the dialog.
+            // The generic dialog: "HeaderText", the back button first among its buttons and the prefab of the
+            // generated ones (a Button with a "Text" label); then the call that other code would make: a header
+            // and two actions, the first one closing the dialog.
             var dialog = Build.Ui<UIModalWindow>("UIModalWindow", modal.transform);
             Build.Text("HeaderText", dialog.transform);
             Build.Button("BackButton", dialog.transform);
-            dialog.modalButtonPref = ModalButtonPrefab();
+            dialog.modalButtonPref = Engine.CreatePrefab(() => Build.Button("ModalButton", null, null, "").gameObject);
             dialog.Initialization(new List<UnityAction> { () => Debug.Log("[Prototype] OK clicked"), () => Debug.Log("[Prototype] More clicked") },
                 dialog.CloseWindow, "Prototype dialog", new List<string> { "OK", "More" }, new List<bool> { true, false });
 
@@ -57,16 +56,6 @@ namespace Player
             Build.Button("LeftButton", facts.transform, facts.LeftButtonClick);
             Build.Button("RightButton", facts.transform, facts.RightButtonClick);
             Build.Button("CloseButton", facts.transform, facts.CloseWindow);
-        }
-
-        /// <summary>UIModalWindow's generated button: a Button with a "Text" label.</summary>
-        static GameObject ModalButtonPrefab()
-        {
-            if (modalButtonPrefab == null)
-            {
-                modalButtonPrefab = Engine.CreatePrefab(() => Build.Button("ModalButton", null, null, "").gameObject);
-            }
-            return modalButtonPrefab;
         }
     }
 }
