@@ -51,8 +51,8 @@ public static class ADManager
     #endregion
 
     /// <summary>
-    /// The interstitial object is created once, here. The rewarded video is the SDK's shared
-    /// instance.
+    /// The interstitial object is created here, and anew by DestroyInterstitial. The rewarded
+    /// video is the SDK's shared instance.
     /// </summary>
     static ADManager()
     {
@@ -373,6 +373,8 @@ public static class ADManager
     public static void DestroyInterstitial()
     {
         _interstitialAD.Destroy();
+        // A destroyed ad loads and shows no more, so a new one takes its place.
+        _interstitialAD = new InterstitialAd(InterstitialID);
     }
 
     public static void DestroyRewarded()
@@ -394,10 +396,12 @@ public static class ADManager
         GameAnalytics.Analytics.ADMotivated(GameAnalytics.Analytics.MotivatedAD.requested);
         GameAnalytics.AnalyticsV2.Motivated(GameAnalytics.AnalyticsV2.ADEType.Requested);
         
+        var rewarded = false;
         var defaultListener = new ADListener
         {
             OnAdRewarded = (_, __) =>
             {
+                rewarded = true;
                 GameManagersScript.CloseLoadinghadow();
                 onRewarded();
                 GameAnalytics.Analytics.ADMotivated(GameAnalytics.Analytics.MotivatedAD.rewarded);
@@ -406,6 +410,11 @@ public static class ADManager
             OnAdClosed = (_, __) =>
             {
                 GameManagersScript.CloseLoadinghadow();
+                // A video watched to the end closes after its reward; that close is no abort.
+                if (rewarded)
+                {
+                    return;
+                }
                 onAborted();
                 GameAnalytics.Analytics.ADMotivated(GameAnalytics.Analytics.MotivatedAD.aborted);
                 GameAnalytics.AnalyticsV2.Motivated(GameAnalytics.AnalyticsV2.ADEType.Aborted);
@@ -487,10 +496,10 @@ public static class ADManager
             OnAdClosed = (_, __) =>
             {
                 GameManagersScript.CloseLoadinghadow();
-                // Reloading with no listener leaves defaultListener's handlers subscribed. They
-                // stay until a later show, or a load with a listener, replaces them.
-                _interstitialAD.Destroy();
-                LoadInterstitial();
+                // The shown ad is spent: a new one loads with the handlers that clear the
+                // in-flight flag.
+                DestroyInterstitial();
+                LoadInterstitialSafe();
                 onClosed();
             }
         };

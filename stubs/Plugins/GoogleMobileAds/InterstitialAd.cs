@@ -1,4 +1,4 @@
-// Stand-in for the mobile ads SDK's interstitial ad (GoogleMobileAds.Api.InterstitialAd): every load succeeds a frame later (fails with no fill, see AdEventScheduler), and a shown ad opens and closes at once.
+// Stand-in for the mobile ads SDK's interstitial ad (GoogleMobileAds.Api.InterstitialAd): every load succeeds a frame later (fails with no fill, see AdEventScheduler), a shown ad opens and closes at once, and a destroyed ad neither loads nor shows.
 using System;
 
 namespace GoogleMobileAds.Api
@@ -11,6 +11,7 @@ namespace GoogleMobileAds.Api
         /// Counts loads and destroys, so a load that Destroy overtook does not report.
         /// </summary>
         private int generation;
+        private bool destroyed;
 
         public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
@@ -30,6 +31,11 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
+            if (destroyed)
+            {
+                Console.Error.WriteLine("[Ads stand-in] Interstitial destroyed, no load");
+                return;
+            }
             int load = ++generation;
             Console.Error.WriteLine("[Ads stand-in] Interstitial " + adUnitId + " loading");
             AdEventScheduler.Post(() =>
@@ -70,6 +76,7 @@ namespace GoogleMobileAds.Api
         {
             generation++;
             loaded = false;
+            destroyed = true;
         }
     }
 }
