@@ -354,12 +354,12 @@ public class ServerInteractionScript : MonoBehaviour
         string url = $"{SERVER_ADDRESS}/{API_VERSION}/user/?token={token}";
         if (!string.IsNullOrEmpty(name))
         {
-            // Only the name is URL-escaped. The image URL and facebookId are appended as given.
+            // The name and the image URL are URL-escaped. The facebookId is appended as given.
             url += $"&name={WWW.EscapeURL(name)}";
         }
         if (!string.IsNullOrEmpty(avatarImageUrl))
         {
-            url += $"&image={avatarImageUrl}";
+            url += $"&image={WWW.EscapeURL(avatarImageUrl)}";
         }
         if (!string.IsNullOrEmpty(facebookId))
         {
@@ -449,6 +449,13 @@ public class ServerInteractionScript : MonoBehaviour
         string url = $"{SERVER_ADDRESS}/{API_VERSION}/version";
         UnityWebRequest uwr = ServerRequest(ServerRequestType.Get, url);
         yield return SendServerRequest(uwr);
+
+        // A failed request leaves another endpoint's body in the buffer, so the version stays as
+        // it was.
+        if (IsError)
+        {
+            yield break;
+        }
 
         // Expects a body shaped like {"data":[{"item":{"version":...}}]}. Any other shape throws
         // here.

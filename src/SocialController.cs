@@ -43,11 +43,10 @@ public class SocialController : MonoBehaviour
     {
         var path = str;
 
-        var www = new WWW("file://" + path);
-        // The 2x2 size is a placeholder; LoadImageIntoTexture resizes the texture to the loaded
-        // image.
+        // The 2x2 size is a placeholder; LoadImage resizes the texture to the file's image, read
+        // whole before it is used.
         var newTexture = new Texture2D(2, 2, TextureFormat.ETC2_RGBA1, false);
-        www.LoadImageIntoTexture(newTexture);
+        newTexture.LoadImage(System.IO.File.ReadAllBytes(path));
 
         // The square copy is kept, so the source texture can be destroyed right after.
         GameManagersScript.uncompessedUserAvatar = TextureUtils.CutTextureToSquare(newTexture);

@@ -51,11 +51,17 @@ namespace selrorex
         }
 
         /// <summary>
-        /// Empties the pending queue only. A gift already on screen is not hidden.
+        /// Empties the pending queue only. A gift already on screen is not hidden, and stays at
+        /// the head until its animation ends.
         /// </summary>
         public static void Clear()
         {
-            GetInstance("BonusGiftManager").Queue.Clear();
+            var manager = GetInstance("BonusGiftManager");
+            manager.Queue.Clear();
+            if (manager._gift != null)
+            {
+                manager.Queue.Enqueue(manager._gift);
+            }
         }
 
         private IEnumerator EndAnimation(Animator animator)

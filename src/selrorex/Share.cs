@@ -73,11 +73,15 @@ namespace selrorex
         }
 
         /// <summary>
-        /// This always sends to Android, whatever the platform.
+        /// An iOS build takes the iOS path; every other build sends to Android.
         /// </summary>
         public static IEnumerator Go(string message, string imagePath, string chooseDialogCaption)
         {
+#if UNITY_IOS
+                yield return IOS(message, imagePath, chooseDialogCaption);
+#else
                 yield return Android(message, imagePath, chooseDialogCaption);
+#endif
         }
 
         /// <summary>

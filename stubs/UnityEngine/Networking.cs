@@ -254,15 +254,10 @@ namespace UnityEngine
         byte[] body = Array.Empty<byte>();
         string err;
 
-        /// <summary>A local file (file://) is read at once, as the engine reads it; other addresses download in the background.</summary>
+        /// <summary>Reads a local file (file://) or downloads in the background, as the engine does; until isDone the data is empty.</summary>
         public WWW(string url)
         {
             this.url = url;
-            if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
-            {
-                Fetch().Wait();
-                return;
-            }
             Task.Run(Fetch);
         }
 

@@ -25,12 +25,9 @@ namespace selrorex.Utils
         }
 
         static Texture2D LoadImage(string path) {
-            WWW www = new WWW("file://" + path);
-
-            // Spins until the local file has loaded, so the calling thread blocks until then.
-            while (!www.isDone) { }
-
-            Texture2D texture = www.texture;
+            // The local file is read whole at once; the image sets the texture's size.
+            Texture2D texture = new Texture2D(2, 2);
+            texture.LoadImage(System.IO.File.ReadAllBytes(path));
 
             return texture;
         }
