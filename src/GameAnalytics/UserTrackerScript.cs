@@ -109,7 +109,7 @@ namespace GameAnalytics
         /// </summary>
         private void Start()
         {        
-            if (!_isInitialized)
+            if (!_isInitialized && AnalyticsSettings.TapTracker)
             {
                 InitTrackers();
                 // Scales tap positions to a 1920x1080 reference; on a 1280x720 screen, x is
@@ -124,8 +124,7 @@ namespace GameAnalytics
                 Destroy(gameObject);
             }
 
-            // Turning off TapTracker removes the object even after initialization, so
-            // subscriptions stay active while taps stop.
+            // With TapTracker off the trackers are not subscribed and the object is removed.
             if (!AnalyticsSettings.TapTracker)
             {
                 Destroy(gameObject);
@@ -134,18 +133,16 @@ namespace GameAnalytics
 
         private void Update()
         {                    
-            // Uses Input.mousePosition for every touch, so each began touch reports the same
-            // position.
             Input.touches.OrderBy(t => t.fingerId).Where(touch => touch.phase == TouchPhase.Began).ToList().ForEach(touch =>
             {
-                OnTapDown(new Vector2(Input.mousePosition.x * tapPosScaleX, Input.mousePosition.y * tapPosScaleY));
+                OnTapDown(new Vector2(touch.position.x * tapPosScaleX, touch.position.y * tapPosScaleY));
 
                 if (AnalyticsSettings.TapTrackerLog) DgLog.Log("[GA] TOUCH BEGAN TRACKED");
             });
 
             Input.touches.OrderBy(t => t.fingerId).Where(touch => touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled).ToList().ForEach(touch =>
             {
-                OnTapUp(new Vector2(Input.mousePosition.x * tapPosScaleX, Input.mousePosition.y * tapPosScaleY));
+                OnTapUp(new Vector2(touch.position.x * tapPosScaleX, touch.position.y * tapPosScaleY));
 
                 if (AnalyticsSettings.TapTrackerLog) DgLog.Log("[GA] TOUCH BEGAN TRACKED");
             });

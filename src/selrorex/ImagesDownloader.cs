@@ -54,13 +54,18 @@ namespace selrorex
             {
                 foreach (Request request in requests)
                 {
+                    if (!request.replace && File.Exists(request.filePath))
+                    {
+                        continue;
+                    }
+
                     try
                     {
                         // Sets a process-wide callback that accepts only certificates with no
                         // policy errors.
                         ServicePointManager.ServerCertificateValidationCallback = ValidateRemoteCertificate;
                         
-                        WebClient c = new WebClient();                       
+                        using WebClient c = new WebClient();                       
                          c.DownloadFile(new Uri(request.imageURL), request.filePath);
                     }
                     catch (Exception ex)
@@ -92,11 +97,16 @@ namespace selrorex
             {
                 foreach (Request request in requests)
                 {
+                    if (!request.replace && File.Exists(request.filePath))
+                    {
+                        continue;
+                    }
+
                     try
                     {
                         ServicePointManager.ServerCertificateValidationCallback = ValidateRemoteCertificate;
 
-                        WebClient c = new WebClient();
+                        using WebClient c = new WebClient();
                         c.DownloadFile(new Uri(request.imageURL), request.filePath);
                     }
                     catch (Exception ex)
@@ -115,9 +125,8 @@ namespace selrorex
             {
                 if (File.Exists(request.filePath))
                 {
-                    // Throws on a duplicate fileName, because Dictionary.Add rejects an existing
-                    // key.
-                    callbackDict.Add(request.fileName, request.filePath);
+                    // A duplicate fileName keeps the last request's path.
+                    callbackDict[request.fileName] = request.filePath;
                 }
             }
 
