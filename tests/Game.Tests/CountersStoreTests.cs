@@ -97,6 +97,22 @@ public class CountersStoreTests
     }
 
     [Fact]
+    public void AGiftQueuedAfterTheWinWindowClearsTheQueueIsShown()
+    {
+        Harness.NewDevice("gifts");
+        Harness.Launch();
+        Assert.True(Harness.RunUntil(() => Harness.Scene == "Album", 30));
+        selrorex.BonusGiftManager.Show(BonusGift.Icon.SoftCoin, "+1");
+        Assert.True(Harness.RunUntil(() => Object.FindObjectOfType<BonusGift>()?.text.text == "+1", 5));
+
+        // The win window clears the queue as it closes, while this gift is open.
+        selrorex.BonusGiftManager.Clear();
+        selrorex.BonusGiftManager.Show(BonusGift.Icon.SoftCoin, "+2");
+
+        Assert.True(Harness.RunUntil(() => Object.FindObjectOfType<BonusGift>()?.text.text == "+2", 5));
+    }
+
+    [Fact]
     public void LateUserUpdateScheduledAgainReplacesTheFirst()
     {
         Harness.NewDevice("late");
@@ -234,6 +250,7 @@ public class CountersStoreTests
         Assert.True(Harness.RunUntil(() => Object.FindObjectOfType<ProfileModalWindowScript>()?.isInitiated == true, 10));
         string oldHash = ServerInteractionScript.CurrentUser.ImageHash;
         var picture = new Texture2D(300, 200);
+        picture.SetPixels(Enumerable.Repeat(Color.white, 300 * 200).ToArray());
         string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "avatar-" + System.Guid.NewGuid().ToString("N") + ".png");
         System.IO.File.WriteAllBytes(path, picture.EncodeToPNG());
 
@@ -242,6 +259,7 @@ public class CountersStoreTests
         Assert.True(Harness.RunUntil(() => ServerInteractionScript.CurrentUser.ImageHash != oldHash, 10));
         Assert.True(Harness.RunUntil(() => GameManagersScript.UserAvatar.texture.width == 256, 10));
         Assert.Equal(256, GameManagersScript.UserAvatar.texture.height);
+        Assert.Equal(Color.white, GameManagersScript.UserAvatar.texture.GetPixel(128, 128));
         Assert.Same(GameManagersScript.UserAvatar, Object.FindObjectOfType<ProfileModalWindowScript>().avatarImage.sprite);
     }
 

@@ -56,6 +56,10 @@ public class ServicesTests : IDisposable
         Assert.True(Harness.RunUntil(() => Log.Contains("[Ads stand-in] Interstitial shown") && ADManager.IsInterstitialLoaded, 5));
         Assert.Contains("[Analytics stand-in] ad ; unmotivated ; request ; 0", Log);
         Assert.Contains("[Metrics stand-in] ad {unmotivated: request}", Log);
+
+        // The reloaded ad is kept when a level's start loads the ads again.
+        ADManager.LoadBothSafe();
+        Assert.True(ADManager.IsInterstitialLoaded);
     }
 
     [Fact]
@@ -67,8 +71,10 @@ public class ServicesTests : IDisposable
         var outcomes = new List<string>();
 
         ADManager.TryShowRewardedVideo(host, () => outcomes.Add("rewarded"), () => outcomes.Add("closed"), () => outcomes.Add("failed"), Utils.Ref(false), 10);
-        Assert.True(Harness.RunUntil(() => outcomes.Count == 2, 5));
-        Assert.Equal(new[] { "rewarded", "closed" }, outcomes);
+        Assert.True(Harness.RunUntil(() => outcomes.Count > 0, 5));
+        Harness.Frames(2);
+        Assert.Equal(new[] { "rewarded" }, outcomes);
+        Assert.DoesNotContain("[Metrics stand-in] ad {motivated: aborted}", Log);
 
         // Online, but the network has no ad: the load fails, the shadow goes and the failed callback runs.
         Environment.SetEnvironmentVariable("GAME_ADS_NO_FILL", "1");
@@ -195,6 +201,20 @@ public class ServicesTests : IDisposable
         window.tryAgainButton.onClick.Invoke();
         Assert.Contains("Application.OpenURL market://details?id=" + Application.identifier, Log);
         Assert.True(quit);
+    }
+
+    [Fact]
+    public void AVersionCheckThatCannotReachTheServerReadsNoOtherReply()
+    {
+        using var server = GameServerHost.Start(0);
+        BootToAlbum("offline", server.Urls.First().TrimEnd('/'));
+        server.StopAsync().Wait();
+
+        Harness.Run(ServerInteractionScript.instance, ServerInteractionScript.GetVersion());
+
+        Assert.Contains("Server does not respond", Log);
+        Assert.DoesNotContain("at ServerInteractionScript.GetVersion", Log);
+        Assert.True(ServerInteractionScript.isActualGameVersion);
     }
 
     [Fact]
