@@ -289,11 +289,9 @@ public class CameraController : MonoBehaviour
 
     private void MoveTo()
     {
-        // Rounded to two decimals so the lerp can count as arrived; movement stops when either
-        // axis matches the target.
-        Vector2 temp = Utils.RoundVector2(gameCamera.transform.position, 2);
-
-        if (temp.x != currentTargetCameraPosition.x && temp.y != currentTargetCameraPosition.y)
+        // Within half a hundredth of the target the lerp counts as arrived, since it only
+        // approaches it; movement goes on while either axis is farther.
+        if (Vector2.Distance(gameCamera.transform.position, currentTargetCameraPosition) > 0.005f)
         {
             isCameraMove = true;
 
@@ -458,7 +456,9 @@ public class CameraController : MonoBehaviour
                         Input.GetTouch(0).phase == TouchPhase.Began ||
                         Input.GetTouch(0).phase == TouchPhase.Ended)
                     {
-                        isAfterPitchSpreadTracked = false;
+                        // A finger lifted without moving after the pinch keeps the flag, so its
+                        // release below is no tap.
+                        isAfterPitchSpreadTracked = Input.GetTouch(0).phase == TouchPhase.Ended;
                         firstPressPos = new Vector2(Input.GetTouch(0).position.x, Input.GetTouch(0).position.y);
                         currentPressPosStart = firstPressPos;
                     }
@@ -511,7 +511,7 @@ public class CameraController : MonoBehaviour
                         {
                             currentTargetCameraPosition += TransformSwipeToCameraPos(currentPressPosStart, secondPressPos);
                         }
-                        else
+                        else if (!isAfterPitchSpreadTracked)
                         {
                             Tap();
                         }
@@ -584,9 +584,11 @@ public class CameraController : MonoBehaviour
 
                 if (isNormalTouch || isEditor)
                 {
+                    // The editor's mouse path taps with no finger on the screen.
+                    Vector3 screenPos = Input.touchCount > 0 ? (Vector3)Input.GetTouch(0).position : Input.mousePosition;
                     Vector2 pos = new Vector2(
-                        gameCamera.ScreenToWorldPoint(Input.GetTouch(0).position).x,
-                        gameCamera.ScreenToWorldPoint(Input.GetTouch(0).position).y);
+                        gameCamera.ScreenToWorldPoint(screenPos).x,
+                        gameCamera.ScreenToWorldPoint(screenPos).y);
 
                     RaycastHit2D hit = Physics2D.Raycast(
                         pos,
