@@ -96,16 +96,19 @@ public class VehicleStoreModalScript : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Does nothing until InitFields has finished, and nothing again once WaitAndClose has started.
+	/// Does nothing until InitFields has finished, nothing while a purchase is under way, and nothing
+	/// again once WaitAndClose has started.
 	/// </summary>
 	public void BuyVehicle() {
 		if (isInitiated) {
+			isInitiated = false;
 			StartCoroutine(CheckCarAndBuy());
 		}
 	}
 	
 	public void BuyItem(Vehicle item) {
 		if (isInitiated) {
+			isInitiated = false;
 			StartCoroutine(CheckCarAndBuy());
 		}
 	}
@@ -143,6 +146,7 @@ public class VehicleStoreModalScript : MonoBehaviour {
 				UnityEngine.Events.UnityAction storeAction = () => ServerInteractionScript.GetStoreModal(ResourceType.HardCoin);
 				parameters.Add(ModalWindowsParameters.TryAction, storeAction);
 				ModalWindowsManager.CreateModalWindow(ModalWindowsType.InfoModal, GameObject.FindGameObjectWithTag("MainUICanvas").transform, parameters);
+				isInitiated = true;
 			} else {
 				yield return StartCoroutine(ServerInteractionScript.BuyCar());
 
@@ -169,6 +173,8 @@ public class VehicleStoreModalScript : MonoBehaviour {
 			// The car is already owned, so travel starts without a purchase.
 			DgLog.Log("[Vehicle modal] User has a car");
 			FindObjectOfType<TravelManagerScript>().StartCarMove();
+			isCarBought = true;
+			CloseWindow();
 		}
 	}
 
@@ -185,7 +191,7 @@ public class VehicleStoreModalScript : MonoBehaviour {
 		isInitiated = false;
 		animator.Play("Modal Close");
 		yield return new WaitForSeconds(AnimationUtils.GetAnimationTime(animator, "Modal Close"));
-		// Without a purchase the player goes back to the travel modal.
+		// Without a car the player goes back to the travel modal.
 		if (!isCarBought) {
 			ModalWindowsManager.CreateModalWindow(ModalWindowsType.TravelModal, GameObject.FindGameObjectWithTag("MainUICanvas").transform);
 		}
