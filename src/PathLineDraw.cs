@@ -38,8 +38,8 @@ public class PathLineDraw : MonoBehaviour
 
     public void ClearLines()
     {
-        Destroy(doneLineObject);
-        Destroy(undoneLineObject);
+        Destroy(doneLineObject.gameObject);
+        Destroy(undoneLineObject.gameObject);
     }
 
     /// <summary>
