@@ -27,6 +27,7 @@ public class AnimationController : MonoBehaviour
     }
     public void ChangeAnimationSpeed(float speed)
     {
+        this.speed = speed;
         animator.speed = speed;
     }
     void AnimationPlay() {

@@ -65,6 +65,12 @@ public class ChunkScript : MonoBehaviour
         ResourceRequest request = Resources.LoadAsync<Sprite>($"Images/WorldMap/{level}/{x+1}_{y+1}");
         yield return request;
 
+        if (level != currentTextureLevel)
+        {
+            // A later UpdateTexture or ResetTexture has replaced this load.
+            yield break;
+        }
+
         if (request.asset != null)
         {
             var sprite = request.asset as Sprite;
@@ -96,6 +102,8 @@ public class ChunkScript : MonoBehaviour
         // Resetting the level to -1 makes the next UpdateTexture reload even at the same level.
         currentTextureLevel = -1;
         spriteRenderer.sprite = null;
+        // A load still running is dropped, so none is pending.
+        isTextureUpdated = true;
     }
 
     private void Update()

@@ -83,13 +83,12 @@ public class CityPlacement : MonoBehaviour
 
         // Спавн нових міст
         citiesList.Clear();
+        GameManagersScript.oldCitiesInfo.Clear();
         for (var i = 0; i < ServerInteractionScript.AllCities.Length; i++)
         {
             var newCity = Instantiate(cityPrefab);
             newCity.GetComponent<CityScript>().InitCity(ServerInteractionScript.AllCities[i]);
             citiesList.Add(newCity.GetComponent<CityScript>());
-            // Appends to the existing list without clearing it, so each reload adds another full
-            // set of entries.
             GameManagersScript.oldCitiesInfo.Add(citiesList[i].CityEntity);
         }
 

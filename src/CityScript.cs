@@ -137,14 +137,14 @@ public class CityScript : MonoBehaviour
 
     IEnumerator FillAnimation(float duration)
     {
-        // Fills to the completed share of levels over about 30 fixed steps per second. The last
-        // step reaches (length-1)/length of that share, not all of it.
+        // Fills to the completed share of levels over about 30 fixed steps per second; the last
+        // step reaches all of it.
         var procent = (float)CityEntity.UserLevelCount / (float)CityEntity.MaxLevelCount;
         var length = 30 * duration;
         for (var i = 0; i < length; i++)
         {
             yield return new WaitForFixedUpdate();
-            indicator.fillAmount = (i * procent / length);
+            indicator.fillAmount = ((i + 1) * procent / length);
         }
     }
 

@@ -35,7 +35,11 @@ public class MultiThreadTextureLoader
         {
             // The 2x2 size is a placeholder; LoadImage resizes the texture to the decoded image.
             texture = new Texture2D(2, 2);
-            texture.LoadImage(fileData);
+            if (!texture.LoadImage(fileData))
+            {
+                // Bytes that are no image give null, as a failed read does.
+                texture = null;
+            }
         }
 
         callback.Invoke(texture);
