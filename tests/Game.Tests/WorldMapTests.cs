@@ -81,9 +81,15 @@ public class WorldMapTests
         Assert.NotEmpty(Object.FindObjectsOfType<ChunkScript>());
         Camera camera = Camera.main;
         Vector3 start = camera.transform.position;
+        Input.SimulateDrag(new Vector2(960, 540), new Vector2(660, 540));
+        Harness.Frames(40);
+        Assert.True(camera.transform.position.x > start.x + 1);
+        start = camera.transform.position;
         Input.SimulateDrag(new Vector2(960, 540), new Vector2(660, 340));
         Harness.Frames(40);
         Assert.True(camera.transform.position.x > start.x + 1 && camera.transform.position.y > start.y + 1);
+        // The camera comes to rest at the drag's target (the tutorial's stories wait for that).
+        Assert.True(Harness.RunUntil(() => !Object.FindObjectOfType<CameraController>().isCameraMove, 5));
         Input.SimulateScroll(5);
         Harness.Frames(90);
         Assert.Equal(15f, camera.orthographicSize, 0.2f);
@@ -131,6 +137,7 @@ public class WorldMapTests
         Assert.True(clock.Elapsed >= trip - TimeSpan.FromSeconds(1));
         Assert.Equal("NPT", SIS.CurrentCity.Abbreviation);
         Assert.True(Harness.RunUntil(() => Object.FindObjectsOfType<LineRenderer>().Length == 0, 5));
+        Assert.Null(GameObject.Find("Line(Clone)"));
     }
 
     [Fact]
@@ -213,7 +220,24 @@ public class WorldMapTests
         int price = int.Parse(store.container.priceText.text);
 
         store.container.BuyButtonClick();
+        store.container.BuyButtonClick();
         Assert.True(Harness.RunUntil(() => SIS.CurrentUser.InMove && SIS.CurrentUser.HardCoin == gems - price));
+        Closed<VehicleStoreModalScript>();
+        Assert.Equal(TransportType.Car, SIS.CurrentUserMove.VehicleType.VehicleType);
+        Assert.Null(Object.FindObjectOfType<UITravelModalWindow>());
+        Assert.Null(Object.FindObjectOfType<ErrorModalScript>());
+    }
+
+    [Fact]
+    public void VehicleStoreWithTheCarBoughtMeanwhileDrivesAndCloses()
+    {
+        OnTheMap();
+        Departure("Northport").Drive();
+        var store = Open<VehicleStoreModalScript>(w => w.isInitiated);
+        Harness.Run(SIS.instance, SIS.BuyCar());
+
+        store.container.BuyButtonClick();
+        Assert.True(Harness.RunUntil(() => SIS.CurrentUser.InMove));
         Closed<VehicleStoreModalScript>();
         Assert.Equal(TransportType.Car, SIS.CurrentUserMove.VehicleType.VehicleType);
         Assert.Null(Object.FindObjectOfType<UITravelModalWindow>());
