@@ -126,7 +126,7 @@ public class FirstWinBonusModalWindow : MonoBehaviour
 
     /// <summary>
     /// The first press spins the roulette; after the spin the same button confirms the prize.
-    /// catchButtonBloked drops presses while the spin runs.
+    /// catchButtonBloked drops presses while the spin runs, and for good once the confirm is sent.
     /// </summary>
     public void CatchButtonClick()
     {
@@ -135,7 +135,10 @@ public class FirstWinBonusModalWindow : MonoBehaviour
             if (catchButtonFlag)
                 StartCoroutine(ButtonPressed());
             else
+            {
+                catchButtonBloked = true;
                 StartCoroutine(IEConfirmBonusAndClose());
+            }
         }
     }
 

@@ -112,8 +112,8 @@ public class GoogleVote : MonoBehaviour
             return;
         }
         isPressed = true;
-        // Index is zero-based, so 3 means the fourth star.
-        if (index >= 3)
+        // Index is zero-based, so 2 means the third star.
+        if (index >= 2)
         {
             OpenUrl();
             CloseWindow(2);
@@ -139,12 +139,12 @@ public class GoogleVote : MonoBehaviour
     }
 
     /// <summary>
-    /// Plays the close animation on animator1 but swaps from the second frame to the third.
+    /// Plays the second frame's close animation, then swaps from the second frame to the third.
     /// </summary>
     private IEnumerator IEOpenThirdWindow()
     {
-        animator1.Play("Modal Close");
-        yield return new WaitForSeconds(AnimationUtils.GetAnimationTime(animator1, "Modal Close"));
+        animator2.Play("Modal Close");
+        yield return new WaitForSeconds(AnimationUtils.GetAnimationTime(animator2, "Modal Close"));
         SecondFrame.gameObject.SetActive(false);
         ThirdFrame.gameObject.SetActive(true);
     }

@@ -340,10 +340,9 @@ public class UIWinModalWindowController : MonoBehaviour
     /// <returns></returns>
     private IEnumerator EndInit()
     {
-        // Clears the state that the server-driven flow may have changed and hides the buttons
-        // again before the opening animation.
+        // Shows the filled-in window and hides the buttons again before the opening animation;
+        // the new city panel keeps what LoadResult set.
         GetComponent<ModalWindowBlocker>().SetChildRenderer(true);
-        newCityPanel.SetActive(false);
         nextButton.interactable = false;
         reloadButton.interactable = false;
         nextButton.gameObject.SetActive(false);

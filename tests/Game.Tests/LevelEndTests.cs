@@ -86,19 +86,31 @@ public class LevelEndTests
         int prize = Array.FindIndex(ServerInteractionScript.FirstBonusItems, i => i.Prize);
         Assert.Equal(1, bonus.itemContainers.Count(s => s.backgrounds[1].activeSelf));
         Assert.True(bonus.itemContainers[prize].backgrounds[1].activeSelf);
+        // A second press while the claim is on its way sends nothing more (the server would refuse it).
+        bool refused = false;
         bonus.CatchButtonClick();
-        Assert.True(Harness.RunUntil(() => Harness.Scene == "Album", 30));
+        bonus.CatchButtonClick();
+        Assert.True(Harness.RunUntil(() =>
+        {
+            refused |= Object.FindObjectOfType<ErrorModalScript>() != null;
+            return Harness.Scene == "Album";
+        }, 30));
+        Assert.False(refused);
 
         User after = ServerInteractionScript.CurrentUser;
         Assert.Equal(ServerInteractionScript.FirstBonusItems[prize].Value,
             after.SoftCoin - before.SoftCoin + after.HardCoin - before.HardCoin + after.Energy - before.Energy);
 
-        // A second win the same day: Next goes straight on, with no roulette.
+        // A second win the same day, on the album's second level: its stars open Riverbend, which the
+        // window announces; Next goes straight on, with no roulette.
+        Input.SimulateTap(Camera.main.WorldToScreenPoint(GameObject.Find("IndicatorPoints/IndicatorPoint1").transform.position));
+        Harness.Frames(30);
         GameObject.Find("UI/LowerPanel/StartLevelButton").GetComponent<Button>().onClick.Invoke();
         Assert.True(Harness.RunUntil(() => Harness.Scene == "GameLevel" && ServerInteractionScript.CurrentUser.InGame, 30));
         Harness.Frames(30);
         Object.FindObjectOfType<MouseInputController>().Win();
         win = Shown<UIWinModalWindowController>(w => w.isInitiated);
+        Assert.True(win.newCityPanel.activeSelf);
         Assert.Null(Object.FindObjectOfType<GoogleVote>());
         win.CloseButtonClick();
         Assert.True(Harness.RunUntil(() => Harness.Scene == "Album", 30));
@@ -121,6 +133,18 @@ public class LevelEndTests
         vote.SendFeedback();
         Assert.True(Harness.RunUntil(() => Object.FindObjectOfType<GoogleVote>() == null));
         Assert.False(ServerInteractionScript.IsError);
+    }
+
+    [Fact]
+    public void TheThirdStarOpensTheStorePageAndClosesTheRateWindow()
+    {
+        Playing("rate3").Win();
+        GoogleVote vote = Shown<GoogleVote>(v => true);
+
+        vote.OpenSecondFrame();
+        Assert.True(Harness.RunUntil(() => GameObject.Find("SecondFrame") != null));
+        vote.Selection(2);
+        Assert.True(Harness.RunUntil(() => Object.FindObjectOfType<GoogleVote>() == null, 5));
     }
 
     [Fact]
