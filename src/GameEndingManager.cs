@@ -134,9 +134,7 @@ public class GameEndingManager : MonoBehaviour
 
         FindObjectOfType<CoreCamera>().MoveCameraUp();
 
-        // In the tutorial WaitWinModal starts the training step itself; otherwise
-        // WaitWinModalAndWaitWinTraining starts it from both WaitWinModal and its own second step,
-        // so it runs twice.
+        // WaitWinModal starts the training step itself once the win window is open.
         if (GameManagersScript.EnableTutorial)
             StartCoroutine(WaitWinModal(3f));
         else
@@ -257,7 +255,6 @@ public class GameEndingManager : MonoBehaviour
     public IEnumerator WaitWinModalAndWaitWinTraining()
     {
         yield return StartCoroutine(WaitWinModal(3f));
-        yield return StartCoroutine(WaitWinTraining(12, 0.1f));
     }
 
     IEnumerator SaveAndWin()
@@ -325,6 +322,11 @@ public class GameEndingManager : MonoBehaviour
             catch (ServerInteractionException e)
             {
                 DgLog.Log("[Modal Window] Error in IEWinGame: " + e);
+            }
+            catch (Exception e)
+            {
+                DgLog.Log("[Modal Window] Error in IEWinGame: " + e.Message);
+                EventManager.onError.Call(0, e.Message, GameManagersScript.ExitGame, actions);
             }
 
             yield return new WaitUntil(() => isGameWinSend);

@@ -407,6 +407,10 @@ public class LoseModalScript : MonoBehaviour {
                 catch (ServerInteractionException e) {
                     DgLog.Log("[Modal Window] Error in IERestartGame (IELose): " + e.Message);
                 }
+                catch (Exception e) {
+                    DgLog.Log("[Modal Window] Error in IERestartGame (IELose): " + e.Message);
+                    EventManager.onError.Call(0, e.Message, GameManagersScript.ExitGame, repeatActions);
+                }
             }
         }
         else {

@@ -27,8 +27,7 @@ public class RatingModalElementScript : MonoBehaviour
     /// </summary>
     public void Init(RatingModalElementType type, string num, string _userName)
     {
-        // Blue hides the arrow. Red and Green show it, and Red also writes 180 into the rotation's
-        // z component.
+        // Blue hides the arrow. Red and Green show it, and Red also turns it 180 degrees about z.
         switch (type)
         {
             case RatingModalElementType.Blue:
@@ -42,8 +41,8 @@ public class RatingModalElementScript : MonoBehaviour
                 background.sprite = backgroundSprites[1];
                 SetTextBorderColor(numText, textBorderColors[1]);
                 arrowIcon.gameObject.SetActive(true);
-                arrowIcon.localRotation = new Quaternion(arrowIcon.localRotation.x, arrowIcon.localRotation.y,
-                    180, arrowIcon.localRotation.w);
+                arrowIcon.localEulerAngles = new Vector3(arrowIcon.localEulerAngles.x, arrowIcon.localEulerAngles.y,
+                    180);
                 break;
             case RatingModalElementType.Green:
                 // зеленый
