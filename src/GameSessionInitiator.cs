@@ -208,14 +208,14 @@ public class GameSessionInitiator : MonoBehaviour {
 		if (ServerInteractionScript.CurrentLevel.Type == LevelType.SLIDE)
 			CGeneration.blackObject.GetComponent<SpriteRenderer>().enabled = false;
 
-		// The tutorial pre-places half the panel pieces, plus 5 more on CLASSIC, at their solved
-		// spot with rotation 0 and the collider off. A random index may hit a piece that was
-		// already removed, so the count is taken after each removal.
+		// The tutorial pre-places half the panel pieces, plus 5 more on CLASSIC (never more than
+		// the panel holds), at their solved spot with rotation 0 and the collider off. A random
+		// index may hit a piece that was already removed, so the count is taken after each removal.
 		if (GameManagersScript.EnableTutorial && CGeneration.bPuzzleMode == true) {
 			// With 20 panel pieces, 10 are placed, or 15 on CLASSIC.
 			int HelpTutorialCellCount = CGeneration.CellPanelList.Count / 2;
 			if (ServerInteractionScript.CurrentLevel.Type == LevelType.CLASSIC)
-				HelpTutorialCellCount += 5;
+				HelpTutorialCellCount = Mathf.Min(HelpTutorialCellCount + 5, CGeneration.CellPanelList.Count);
 			for (int i = 0; i < HelpTutorialCellCount; i++) {
 				int index = UnityEngine.Random.Range (0, CGeneration.CellPanelList.Count);
 				CGeneration.CellPanelList [index].transform.parent   = null;

@@ -2115,7 +2115,7 @@ public class TrainingController : MonoBehaviour
             GetComponent<Animator>().Play("open");
             GameObject.Find("HelperBaba").GetComponent<Animator>().Play("open");
         }
-        if(currentStory!=51||currentStory!=52||currentStory!=61||currentStory!=62)
+        if(currentStory!=51&&currentStory!=52&&currentStory!=61&&currentStory!=62)
         {
             if(OFFTimer!=null)
             {

@@ -204,6 +204,10 @@ public class TutorialTests
         // The shown panel piece dropped on its place: the next story shows another.
         LayShownPiece();
         Assert.True(Harness.RunUntil(() => Story() == Texts.TutorString_30, 10));
+        // Five seconds on, a tap also closes a piece story.
+        Harness.RunUntil(() => false, 5.5, paced: true);
+        TapCenter();
+        Assert.True(Harness.RunUntil(() => Story() == null, 10));
 
         // The fourth level (SLIDE): the shown piece lies beside the empty cell; sliding it frees the board.
         Engine.Reset();
