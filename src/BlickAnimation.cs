@@ -17,11 +17,19 @@ public class BlickAnimation : MonoBehaviour {
     void Start () {
         if (GetComponent<Image>() != null)
         {
-            material = GetComponent<Image>().material;
+            // This Image's own copy, so the shine moves on it alone; freed with this component.
+            material = GetComponent<Image>().material = new Material(GetComponent<Image>().material);
         }
         else
         {
             material = GetComponent<SpriteRenderer>().material;
+        }
+    }
+
+    void OnDestroy () {
+        if (GetComponent<Image>() != null)
+        {
+            Destroy(material);
         }
     }
 

@@ -18,7 +18,8 @@ public class BorderAnimation : MonoBehaviour
     {
         if (GetComponent<UnityEngine.UI.Image>() != null)
         {
-            material = GetComponent<UnityEngine.UI.Image>().material;
+            // This Image's own copy, so the pulse plays on it alone; freed with this component.
+            material = GetComponent<UnityEngine.UI.Image>().material = new Material(GetComponent<UnityEngine.UI.Image>().material);
         }
         else
         {
@@ -27,6 +28,14 @@ public class BorderAnimation : MonoBehaviour
 
         // Animation starts enabled as soon as the object starts.
         Active(true);
+    }
+
+    void OnDestroy()
+    {
+        if (GetComponent<UnityEngine.UI.Image>() != null)
+        {
+            Destroy(material);
+        }
     }
 
     void Update()

@@ -19,6 +19,7 @@ public class CoreTips : MonoBehaviour
 
     [SerializeField] private GameObject effect;
     Material material;
+    Material defaultMaterial;
     public Material matEffect;
     [Space]
     [SerializeField] float value = 0;
@@ -418,8 +419,10 @@ public class CoreTips : MonoBehaviour
 
     private IEnumerator IEDestroyShaderEffect()
     {
+        // A later hint (counted in tips) has its own 5 seconds; this one then leaves it alone.
+        int shown = tips;
         yield return new WaitForSeconds(5);
-        if (effect != null)
+        if (effect != null && shown == tips)
         {
             DestroyShaderEffect();
         }
@@ -429,8 +432,14 @@ public class CoreTips : MonoBehaviour
     {
         if (effect != null)
         {
-            // Puts a fresh default sprite material on the tile, which removes the shine material.
-            effect.GetComponent<SpriteRenderer>().material = new Material(Shader.Find("Sprites/Default"));
+            // Puts the default sprite material (made once) on the tile and frees the tile's copy of
+            // the shine material.
+            if (defaultMaterial == null)
+            {
+                defaultMaterial = new Material(Shader.Find("Sprites/Default"));
+            }
+            effect.GetComponent<SpriteRenderer>().material = defaultMaterial;
+            Destroy(material);
             effect = null;
         }
 

@@ -17,7 +17,7 @@ public class LineController : MonoBehaviour
         Vector3 startPos = transform.position + new Vector3(-(transform.lossyScale.x / 2),
                                                                       transform.lossyScale.y / 2, 0);
 
-        float fullLengthX = transform.localScale.x;
+        float fullLengthX = transform.lossyScale.x;
         // One step size serves both directions, so horizontal rows are also spaced by width /
         // sizeX. With sizeX = 4 and a scale of 2, the step is 0.5.
         float serifStep = fullLengthX / sizeX;

@@ -909,7 +909,6 @@ public class MouseInputController : MonoBehaviour
                             obj.transform.GetComponent<CellOptions>().friendCells[j].GetComponent<CellOptions>().SetSortingOrder(1);
                         }
                         blockChangeSortingOrder = true;
-                        obj = temp[i].gameObject;
                     }
                     resultZ += 0.1f;
                 }

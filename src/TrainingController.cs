@@ -49,7 +49,6 @@ public class TrainingController : MonoBehaviour
         // because it is used without a null check. It stays hidden until a story places the arrow.
         ArrowCanvas = GameObject.FindGameObjectWithTag("ArrowCanvas");
         ArrowCanvas.SetActive(false);
-        string input = System.Console.ReadLine();
 
         // The mask references are only resolved while the tutorial is on. The mask helpers must
         // not be called when EnableTutorial is false.
@@ -1994,8 +1993,7 @@ public class TrainingController : MonoBehaviour
                    trainingMaskObject.transform.Find("Block2").GetComponent<RectTransform>().sizeDelta = new Vector2(1210, -2752.5f);
             GameObject.Find("HelperBaba/HelperImage").GetComponent<RectTransform>().anchoredPosition3D = new Vector3(0, 485, 125);
 
-            // The clock background gets the mask material; OFF resets the sibling Image only when
-            // 73 is next.
+            // The clock background gets the mask material until this story closes (73 next).
             GameObject.Find("Player/TimeContainerCanvas/back").GetComponent<Image>().material = Resources.Load("Material/Shaders/Mask/Mask") as Material;
            
             GetComponent<Animator>().Play("openalter");
@@ -2208,14 +2206,16 @@ public class TrainingController : MonoBehaviour
             GameManagersScript.BlockControl = false;
         }
         transform.GetChild(0).gameObject.SetActive(false);
+        // Story 72 closed: the clock background gives back the mask material that 72 set (the
+        // clock may be hidden by then, on arrival).
+        if (currentStory == 73)
+        {
+            GameObject.Find("Player").transform.Find("TimeContainerCanvas/back").GetComponent<Image>().material = null;
+        }
         // Next-story numbers in this list start on their own. The others wait for an outside call
         // to PlayStory or PlayNextStory.
         if (currentStory == 3 || currentStory == 4 || currentStory == 5 || currentStory == 6 || currentStory == 7 || currentStory == 8 || currentStory == 9 || currentStory == 10 || currentStory == 11 ||currentStory==13|| currentStory == 20 || currentStory == 21 || currentStory == 17 || currentStory == 18 || currentStory==40 || currentStory==52 || currentStory == 41 || currentStory == 42 || currentStory == 50 || currentStory == 51 || currentStory == 61 || currentStory == 62|| currentStory==71 || currentStory == 72 || currentStory == 90 || currentStory == 91 || currentStory == 92 || currentStory == 95|| currentStory == 111)
         {
-            if (currentStory == 73)
-            {
-                GameObject.Find("Player/TimeContainerCanvas/Image").GetComponent<Image>().material = null;
-            }
             // Story 4, first pass done: it is unblocked and replayed with Mode4 set.
             if (currentStory == 5 && Mode4 == false)
             {
