@@ -598,13 +598,14 @@ public class CellGeneration : MonoBehaviour
         globalCellSizeY = cellPack[0].transform.lossyScale.y;
         if (GameManagersScript.EnableTutorial && bPuzzleMode)
 		{
-            // In tutorial puzzles, half the pieces (five more on classic levels) are taken out of
-            // the panel and placed already solved, unrotated and non-interactive. A random index
-            // may hit a different piece each time because the list shrinks.
+            // In tutorial puzzles, half the pieces (five more on classic levels, never more than the
+            // panel holds) are taken out of the panel and placed already solved, unrotated and
+            // non-interactive. A random index may hit a different piece each time because the list
+            // shrinks.
             int rk = CellPanelList.Count / 2;
             if(ServerInteractionScript.CurrentLevel.Type == LevelType.CLASSIC)
 			{
-                rk += 5;
+                rk = Mathf.Min(rk + 5, CellPanelList.Count);
 			}
 			for (int j = 0; j < rk; j++)
 			{
