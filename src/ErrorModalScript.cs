@@ -80,10 +80,8 @@ public class ErrorModalScript : MonoBehaviour {
             closeText.text = closeButtonText;
         }
 
-        // Names are swapped: closeRect is the try button's transform and tryRect the close
-        // button's.
-        RectTransform closeRect = tryAgainButton.gameObject.GetComponent<RectTransform>();
-        RectTransform tryRect = closeButton.gameObject.GetComponent<RectTransform>();
+        RectTransform tryRect = tryAgainButton.gameObject.GetComponent<RectTransform>();
+        RectTransform closeRect = closeButton.gameObject.GetComponent<RectTransform>();
 
         closeButtonImage.sprite = ModalWindowsManager.instance.GetButtonSprite(closeButtonColor);
         tryAgainButtonImage.sprite = ModalWindowsManager.instance.GetButtonSprite(tryButtonColor);
@@ -114,13 +112,13 @@ public class ErrorModalScript : MonoBehaviour {
         if (!showTryButton ?? true)
         {
             tryAgainButton.gameObject.SetActive(false);
-            tryRect.localPosition = new Vector2(0, tryRect.localPosition.y);
+            closeRect.localPosition = new Vector2(0, closeRect.localPosition.y);
         }
 
         if (!showCloseButton ?? true)
         {
             closeButton.gameObject.SetActive(false);
-            closeRect.localPosition = new Vector2(0, closeRect.localPosition.y);
+            tryRect.localPosition = new Vector2(0, tryRect.localPosition.y);
         }
 
         GetComponent<ModalWindowBlocker>().SetChildRenderer(true);
