@@ -296,7 +296,6 @@ public class FileManager : MonoBehaviour
     static IEnumerator FileDownload(string imageUrl, string hash, string targetDir, string fileName, string fileFormat)
     {
         CheckAndCreateDir(targetDir);
-        var fullFilePath = MakeFilePath(targetDir, fileName, imageFormat);
         yield return instance.StartCoroutine(DownloadImageFromServer(imageUrl, targetDir, fileName, fileFormat));
     } 
     #endregion
@@ -411,8 +410,6 @@ public class FileManager : MonoBehaviour
         fileBytesBuffer = null;
 
         yield return instance.StartCoroutine(LoadFile(filepath));
-
-        string localHash = HashUtils.GetMd5Hash(fileBytesBuffer);
 
         isHashValid = HashUtils.VerifyMd5Hash(fileBytesBuffer, hash);
     } 

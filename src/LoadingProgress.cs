@@ -63,7 +63,7 @@ public class LoadingProgress : MonoBehaviour
 				break;
 			case Scenes.WorldMap:
                 yield return StartCoroutine(CheckGameVersion());
-				yield return StartCoroutine(GetContries());
+				yield return StartCoroutine(GetCities());
 				yield return StartCoroutine(GameManagersScript.PreLoadMapTexture());
 				break;
 			case Scenes.GameLevel:
@@ -75,8 +75,7 @@ public class LoadingProgress : MonoBehaviour
 				break;
 		}
 		
-		string res = GameManagersScript.scenes[scene];
-		AsyncOperation loadingOperation = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(res);
+		AsyncOperation loadingOperation = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(GameManagersScript.scenes[scene]);
 		while (!loadingOperation.isDone)
 		{
 			yield return null;
@@ -98,7 +97,7 @@ public class LoadingProgress : MonoBehaviour
 
     public IEnumerator UpdateLoadingText(string text, int coutOfCycles, float duration)
 	{
-		float oneStepDuration = (float)duration / (float)coutOfCycles;
+		float oneStepDuration = duration / coutOfCycles;
 		int dotStep = 0;
 
 		for(int i=0; i<coutOfCycles; i++)
@@ -309,7 +308,7 @@ public class LoadingProgress : MonoBehaviour
 		}
 	}
 
-	IEnumerator GetContries()
+	IEnumerator GetCities()
 	{
 		yield return StartCoroutine(ServerInteractionScript.LoadCities());
 		List<UnityAction> actions = new List<UnityAction>() {TryLoadScene};

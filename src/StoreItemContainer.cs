@@ -47,10 +47,10 @@ public class StoreItemContainer : MonoBehaviour
         countText.text = "+" + item.Value;
         priceText.text = item.Price.ToString();
         itemIcon.sprite = sprite;
-        ((Graphic)itemIcon).SetNativeSize();
+        itemIcon.SetNativeSize();
 
         SetResourceType(item.Resource);
-        SetСurrencyType(item.Currency);
+        SetCurrencyType(item.Currency);
     }
 
     public void LoadItem(Vehicle item, Sprite sprite = null)
@@ -67,10 +67,10 @@ public class StoreItemContainer : MonoBehaviour
         if (sprite != null)
         {
             itemIcon.sprite = sprite;
-            ((Graphic)itemIcon).SetNativeSize();
+            itemIcon.SetNativeSize();
         }
 
-        SetСurrencyType(CurrencyType.HardCoin);
+        SetCurrencyType(CurrencyType.HardCoin);
         SetResourceType(ResourceType.Time);
     }
 
@@ -83,26 +83,26 @@ public class StoreItemContainer : MonoBehaviour
     /// Order of CurrencyTypeObjects must be SoftCoin, HardCoin, Real; unknown values fall back to
     /// the first.
     /// </summary>
-    public void SetСurrencyType(CurrencyType type)
+    public void SetCurrencyType(CurrencyType type)
     {
-        GameObject gameObject = null;
+        GameObject iconPrefab = null;
         switch (type)
         {
             case CurrencyType.SoftCoin:
-                gameObject = CurrencyTypeObjects[0];
+                iconPrefab = CurrencyTypeObjects[0];
                 break;
             case CurrencyType.HardCoin:
-                gameObject = CurrencyTypeObjects[1];
+                iconPrefab = CurrencyTypeObjects[1];
                 break;
             case CurrencyType.Real:
-                gameObject = CurrencyTypeObjects[2];
+                iconPrefab = CurrencyTypeObjects[2];
                 break;
             default:
-                gameObject = CurrencyTypeObjects[0];
+                iconPrefab = CurrencyTypeObjects[0];
                 break;
         }
 
-        GameObject obj = Object.Instantiate(gameObject, currencyIconContainer);
+        Object.Instantiate(iconPrefab, currencyIconContainer);
     }
 
     /// <summary>
@@ -111,24 +111,24 @@ public class StoreItemContainer : MonoBehaviour
     /// </summary>
     public void SetResourceType(ResourceType type)
     {
-        GameObject gameObject = null;
+        GameObject iconPrefab = null;
         switch (type)
         {
             case ResourceType.Life:
-                gameObject = ResourceTypeObjects[0];
+                iconPrefab = ResourceTypeObjects[0];
                 break;
             case ResourceType.SoftCoin:
-                gameObject = ResourceTypeObjects[1];
+                iconPrefab = ResourceTypeObjects[1];
                 break;
             case ResourceType.HardCoin:
-                gameObject = ResourceTypeObjects[2];
+                iconPrefab = ResourceTypeObjects[2];
                 break;
             case ResourceType.Time:
-                gameObject = ResourceTypeObjects[3];
+                iconPrefab = ResourceTypeObjects[3];
                 break;
         }
 
-        GameObject obj = Object.Instantiate(gameObject, resourceIconContainer);
+        Object.Instantiate(iconPrefab, resourceIconContainer);
     }
 
     /// <summary>

@@ -59,8 +59,7 @@ public static class TextureUtils {
             targetSize = source.width;
         }
 
-        Texture2D cutTexture = CutTexture(source, wOffset, hOffset, targetSize, targetSize);
-        return cutTexture;
+        return CutTexture(source, wOffset, hOffset, targetSize, targetSize);
     }
 
     /// <summary>

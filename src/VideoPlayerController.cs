@@ -22,7 +22,7 @@ public class VideoPlayerController : MonoBehaviour
         buttonExit = transform.Find("VideoPlayer/ButtonExit").gameObject;
         buttonExit.SetActive(false);
         StartCoroutine(ViewButtonExit());
-        StartCoroutine(VideoEnd((double)transform.Find("VideoPlayer").gameObject.GetComponent<VideoPlayer>().clip.length));
+        StartCoroutine(VideoEnd(transform.Find("VideoPlayer").gameObject.GetComponent<VideoPlayer>().clip.length));
     }
 
     public void ButtonExitPress()

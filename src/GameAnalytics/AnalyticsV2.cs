@@ -96,7 +96,7 @@ namespace GameAnalytics
         {
             Bought(new Dictionary<string, object>
             {
-                { type.ToLower(), +count }
+                { type.ToLower(), count }
             });
         }
 

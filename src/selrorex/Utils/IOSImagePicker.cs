@@ -12,8 +12,7 @@ namespace selrorex.Utils
         public static void Show(Action<Texture2D> textureCallback, Action<string> errorCallback)
         {
             Singleton<Kakera.Unimgpicker>.GetInstance("Unimgpicker").Completed = delegate (string path) {
-                Texture2D loadedTexture = LoadImage(path);
-                textureCallback(loadedTexture);
+                textureCallback(LoadImage(path));
             };
 
             Singleton<Kakera.Unimgpicker>.GetInstance("Unimgpicker").Failed = delegate (string message)
