@@ -8,7 +8,7 @@ public static class PopupController
 	/// Destroys the whole popup once child 0's local y exceeds 60. The prefab must have a child at
 	/// index 0.
 	/// </summary>
-	private class PopupGovno : MonoBehaviour
+	private class PopupSelfDestroy : MonoBehaviour
 	{
 		private void Update()
 		{
@@ -25,7 +25,7 @@ public static class PopupController
 		GameObject obj = Resources.Load<GameObject>(PrefabPath);
 		obj = Object.Instantiate(obj, parent);
 		obj.transform.localPosition = localPosition;
-		obj.AddComponent<PopupGovno>();
+		obj.AddComponent<PopupSelfDestroy>();
 		Transform child = obj.transform.GetChild(0);
 		child.GetComponent<Text>().text = text;
 		child.GetComponent<Text>().color = green ? greenColor : redColor;

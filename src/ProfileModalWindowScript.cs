@@ -215,11 +215,11 @@ public class ProfileModalWindowScript : MonoBehaviour
 
         // Retry action that reruns the same update. It is handed to the response handler and to
         // onError.
-        UnityEngine.Events.UnityAction action1 = delegate {
+        UnityEngine.Events.UnityAction retryAction = delegate {
             StartCoroutine(UpdateUser(name, facebookId, avatar));
         };
 
-        actions.Add(action1);
+        actions.Add(retryAction);
 
         try {
             ServerInteractionScript.DeserializeServerResponse(ServerResponceType.UserEdit, GameManagersScript.ExitGame, actions);

@@ -386,8 +386,7 @@ public class ServerInteractionScript : MonoBehaviour
             yield return SendServerRequest(uwr);
 
             List<UnityAction> actions = new List<UnityAction>();
-            UnityAction action1 = new UnityAction(() => { instance.StartCoroutine(UploadAvatar(fileData)); });
-            actions.Add(action1);
+            actions.Add(() => { instance.StartCoroutine(UploadAvatar(fileData)); });
             try
             {
                 DeserializeServerResponse(ServerResponceType.UserAvatarUpdate, GameManagersScript.ExitGame, actions);
@@ -535,11 +534,11 @@ public class ServerInteractionScript : MonoBehaviour
                     // fires in 60-20 = 40 minutes and reminder 2 in 180-20 = 160 minutes.
                     if (deltaEnergy < 0 && newEnergy == 0)
                     {
-                        UNotifications.Send(1,
+                        UNotifications.Send(UNotifications.EnergyRestored,
                             new TimeSpan(0, 60 - (DateTime.UtcNow - TimeOffcet).Minute, 0),
                             GameManagersScript.Localization.energyRestoredTitle,
                             GameManagersScript.Localization.energyRestored, 0);
-                        UNotifications.Send(2,
+                        UNotifications.Send(UNotifications.FullEnergyRestored,
                             new TimeSpan(0, 180 - (DateTime.UtcNow - TimeOffcet).Minute, 0),
                             GameManagersScript.Localization.energyRestoredTitle,
                             GameManagersScript.Localization.energyRestored, 0);
@@ -1235,14 +1234,14 @@ public class ServerInteractionScript : MonoBehaviour
                 break;
 
             case ServerResponceType.SkipAutostop:
-                JsonAbstractDataArray skipAmResp = JsonConvert.DeserializeObject<JsonAbstractDataArray>(serverResponceBufferString);
-                if (!string.IsNullOrEmpty(skipAmResp.message))
+                JsonAbstractDataArray skipAutostopResp = JsonConvert.DeserializeObject<JsonAbstractDataArray>(serverResponceBufferString);
+                if (!string.IsNullOrEmpty(skipAutostopResp.message))
                 {
-                    EventManager.onHttpError.Call(Convert.ToInt32(skipAmResp.status_code), skipAmResp.message, closeAction, tryAction);
+                    EventManager.onHttpError.Call(Convert.ToInt32(skipAutostopResp.status_code), skipAutostopResp.message, closeAction, tryAction);
                     throw new ServerInteractionException();
                 }
 
-                CurrentUserMove = ObjectBuilder.BuildUserMove(skipAmResp.data[0]);
+                CurrentUserMove = ObjectBuilder.BuildUserMove(skipAutostopResp.data[0]);
                 DgLog.Log($"<color=green>[Entity]</color>\n{CurrentUserMove.GetInfo()}");
                 // Pending checks are stopped first, because skipping autostop changes the move's
                 // end time and a new check is scheduled for it.
@@ -1955,7 +1954,7 @@ public class ServerInteractionScript : MonoBehaviour
         yield return instance.StartCoroutine(GetUser());
         StopSetCheckCoroutines();
         setCheckCoroutines.Clear();
-        UNotifications.Cancel(0);
+        UNotifications.Cancel(UNotifications.CityReady);
         EventManager.onUserSkipArrive.Call();
     }
 

@@ -39,10 +39,8 @@ public class SocialController : MonoBehaviour
         FB_Token = GameManagersScript.FaceBookUserToken;
     }
 
-    public void SetImageSource(string str)
+    public void SetImageSource(string path)
     {
-        var path = str;
-
         // The 2x2 size is a placeholder; LoadImage resizes the texture to the file's image, read
         // whole before it is used.
         var newTexture = new Texture2D(2, 2, TextureFormat.ETC2_RGBA1, false);
@@ -95,19 +93,19 @@ public class SocialController : MonoBehaviour
     public void ChangeNickName()
     {
 
-        string SomeString = InputFieldTextBox.GetComponent<InputField>().text;
+        string nickname = InputFieldTextBox.GetComponent<InputField>().text;
 
         // Names outside 3 to 22 characters are rejected and the previous name is shown again.
-        if (SomeString.Length < 3 || SomeString.Length > 22)
+        if (nickname.Length < 3 || nickname.Length > 22)
         {
-            SomeString = userName;
+            nickname = userName;
         }
         else
         {
-            userName = SomeString;
+            userName = nickname;
         }
 
-        InputFieldTextBox.GetComponent<Text>().text = SomeString;
+        InputFieldTextBox.GetComponent<Text>().text = nickname;
         UpdateUserSettingsStrings();
 
         // Ends tutorial step 111 once the nickname has been changed; the TrainingCanvas object

@@ -266,12 +266,12 @@ public class UISettingsModalWindow : MonoBehaviour
     public void AvatarClick()
     {
         ModalWindowsManager.CreateModalWindow(ModalWindowsType.ProfileModal, GameObject.FindGameObjectWithTag("ModalCanvas").transform);
-        var tr = GameObject.Find("TrainingCanvas").GetComponent<TrainingController>();
+        var training = GameObject.Find("TrainingCanvas").GetComponent<TrainingController>();
         // Ends that training step only if the training is at that exact step; other steps are left
         // untouched.
-        if (tr.currentStory == 112)
+        if (training.currentStory == 112)
         {
-            tr.OFF(false);
+            training.OFF(false);
         }
     }
 

@@ -40,9 +40,9 @@ public static class Utils
 		return new Vector2(newX, newY);
 	}
 
-    public static float Square(this float _this)
+    public static float Square(this float value)
     {
-        return _this * _this;
+        return value * value;
     }
 
     #endregion Math Utils

@@ -72,17 +72,17 @@ namespace selrorex
 
         /// <summary>
         /// The gift is created inactive, so only Update reveals it, in queue order. For example, an
-        /// item named X loads "Images/Icons/BonusGift/XIcon".
+        /// icon named X loads "Images/Icons/BonusGift/XIcon".
         /// </summary>
-        public static void Show(BonusGift.Icon item, string text)
+        public static void Show(BonusGift.Icon icon, string text)
         {
             var canvas = GameObject.FindGameObjectWithTag("ModalCanvas").transform;
-            var prefab = Instantiate(Resources.Load("BonusGift")) as GameObject;
-            prefab.transform.SetParent(canvas);
-            prefab.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
-            var gift = prefab.GetComponent<BonusGift>();
+            var giftObject = Instantiate(Resources.Load("BonusGift")) as GameObject;
+            giftObject.transform.SetParent(canvas);
+            giftObject.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
+            var gift = giftObject.GetComponent<BonusGift>();
 
-            var assetPath = "Images/Icons/BonusGift/" + item + "Icon";
+            var assetPath = "Images/Icons/BonusGift/" + icon + "Icon";
             var sprite = Resources.Load<Sprite>(assetPath);
 
             gift.ChangeSprite(sprite);

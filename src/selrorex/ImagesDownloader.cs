@@ -65,8 +65,8 @@ namespace selrorex
                         // policy errors.
                         ServicePointManager.ServerCertificateValidationCallback = ValidateRemoteCertificate;
                         
-                        using WebClient c = new WebClient();                       
-                         c.DownloadFile(new Uri(request.imageURL), request.filePath);
+                        using WebClient client = new WebClient();                       
+                         client.DownloadFile(new Uri(request.imageURL), request.filePath);
                     }
                     catch (Exception ex)
                     {
@@ -106,8 +106,8 @@ namespace selrorex
                     {
                         ServicePointManager.ServerCertificateValidationCallback = ValidateRemoteCertificate;
 
-                        using WebClient c = new WebClient();
-                        c.DownloadFile(new Uri(request.imageURL), request.filePath);
+                        using WebClient client = new WebClient();
+                        client.DownloadFile(new Uri(request.imageURL), request.filePath);
                     }
                     catch (Exception ex)
                     {
