@@ -22,7 +22,6 @@ public static class AdaptiveTimerString {
     /// Negative parts become 0.
     /// </summary>
     static int ClampZero(int val) {
-        var output = Convert.ToInt32(Mathf.Clamp(val, 0, val));
-        return output;
+        return Mathf.Clamp(val, 0, val);
     }
 }

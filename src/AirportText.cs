@@ -63,11 +63,11 @@ public class AirportText : MonoBehaviour {
     /// </summary>
     void Rotate () {
         content.transform.localEulerAngles -= Vector3.right * speedRotate;
-        count -= 1 * speedRotate;
+        count -= speedRotate;
 
         if (count <= -180f) {
             content.transform.localEulerAngles = new Vector3(90f, 0f, 0f);
-            count = 00f;
+            count = 0f;
             NextSymbol();
         }
     }
@@ -78,10 +78,8 @@ public class AirportText : MonoBehaviour {
         string symbol = localization[index].ToString();
         text.text = symbol;
 
-        string buf = symbol;
-        transparentText[1].text = buf;
-        buf = symbol;
-        transparentText[0].text = buf;
+        transparentText[1].text = symbol;
+        transparentText[0].text = symbol;
 
         currentText = symbol;
     }
@@ -89,10 +87,8 @@ public class AirportText : MonoBehaviour {
     void SetSymbol (string str) {
         text.text = str;
 
-        string buf = str;
-        transparentText[1].text = buf;
-        buf = str;
-        transparentText[0].text = buf;
+        transparentText[1].text = str;
+        transparentText[0].text = str;
 
         currentText = str;
     }

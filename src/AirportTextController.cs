@@ -28,13 +28,12 @@ public class AirportTextController : MonoBehaviour {
     /// </summary>
     public void UpdateText(string text)
     {
-        string str = text;
         for (int i = 0; i < transform.childCount; i++)
         {
             collection.Add(transform.GetChild(i).gameObject);
-            if (str.Length > i)
+            if (text.Length > i)
             {
-                collection[i].GetComponent<AirportText>().Activate(str[i].ToString());
+                collection[i].GetComponent<AirportText>().Activate(text[i].ToString());
             }
             else
             {

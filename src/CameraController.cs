@@ -31,13 +31,13 @@ public class CameraController : MonoBehaviour
     /// DEFAULT_ZOOM..maxZoom.
     /// </summary>
     private const float DEFAULT_ZOOM = 3.7f;
-    private float zoomСoef = 0.025f;
+    private float zoomCoef = 0.025f;
 
     private float moveSpeed = 2f;
     private float moveSpeedRealTime = 5f;
-    private float moveSpeedСoef = 0.12f;
+    private float moveSpeedCoef = 0.12f;
 
-    private float screenScaleСoef = 0.01f;
+    private float screenScaleCoef = 0.01f;
 
     private float maxZoom = 15f;
     private float minSwipeDistance = 10f;
@@ -180,7 +180,6 @@ public class CameraController : MonoBehaviour
 
             // Keeps the effects object the same size on screen: its scale grows in proportion to
             // the orthographic size.
-            var tempZoomСoef = gameCamera.orthographicSize * cameraEffectsScaleCoef;
             cameraEffectsObject.localScale = new Vector3(
                 gameCamera.orthographicSize * cameraEffectsScaleCoef,
                 gameCamera.orthographicSize * cameraEffectsScaleCoef,
@@ -241,7 +240,7 @@ public class CameraController : MonoBehaviour
         height = 80f;
         // Screen pixels to world units for swipes. On a 1600 px wide screen this is 0.1 units per
         // pixel before the zoom and speed factors.
-        screenScaleСoef = width / Screen.currentResolution.width;
+        screenScaleCoef = width / Screen.currentResolution.width;
         // Relies on the effects object's scene scale matching the camera's scene orthographic
         // size, so it must run before the size changes.
         cameraEffectsScaleCoef = cameraEffectsObject.localScale.x / gameCamera.orthographicSize;
@@ -262,9 +261,9 @@ public class CameraController : MonoBehaviour
     {
         // Rounding to one decimal lets the lerp count as finished, since it only approaches the
         // target and never reaches it exactly.
-        var temp = (float) Math.Round(gameCamera.orthographicSize, 1);
+        var roundedZoom = (float) Math.Round(gameCamera.orthographicSize, 1);
 
-        if (temp != currentTargetZoom)
+        if (roundedZoom != currentTargetZoom)
         {
             isCameraMove = true;
 
@@ -273,7 +272,6 @@ public class CameraController : MonoBehaviour
                 currentTargetZoom,
                 Time.deltaTime * zoomSpeed);
 
-            var tempZoomСoef = gameCamera.orthographicSize * cameraEffectsScaleCoef;
             cameraEffectsObject.localScale = new Vector3(
                 gameCamera.orthographicSize * cameraEffectsScaleCoef,
                 gameCamera.orthographicSize * cameraEffectsScaleCoef,
@@ -316,23 +314,23 @@ public class CameraController : MonoBehaviour
     {
         var cities = GameObject.Find("CityPlacement").GetComponent<CityPlacement>().citiesList;
 
-        foreach (var spriteRenderer in cities)
+        foreach (var city in cities)
         {
             // During the tutorial, locked cities keep their default scale.
-            if (spriteRenderer.cityType == CityBackType.Red && GameManagersScript.EnableTutorial)
+            if (city.cityType == CityBackType.Red && GameManagersScript.EnableTutorial)
             {
-                spriteRenderer.transform.localScale = cityDefaultScale;
+                city.transform.localScale = cityDefaultScale;
                 continue;
             }
 
-            Vector3 city = spriteRenderer.transform.position;
-            Vector3 player = gameCamera.transform.position;
+            Vector3 cityPosition = city.transform.position;
+            Vector3 cameraPosition = gameCamera.transform.position;
 
-            player.y -= 0.7633588f;
+            cameraPosition.y -= 0.7633588f;
 
-            float x = (player.x - city.x) / 0.8888889f;
-            float y = (player.y - city.y) * 2.25f;
-            float z = player.z - city.z;
+            float x = (cameraPosition.x - cityPosition.x) / 0.8888889f;
+            float y = (cameraPosition.y - cityPosition.y) * 2.25f;
+            float z = cameraPosition.z - cityPosition.z;
 
             float distance2 = Mathf.Sqrt(Utils.Square(x) * 0.8888889f + Utils.Square(y) / 1.125f + Utils.Square(z)) - 49f;
 
@@ -347,7 +345,7 @@ public class CameraController : MonoBehaviour
                 distance2 = 6;
             }
 
-            spriteRenderer.transform.localScale = cityDefaultScale / distance2;
+            city.transform.localScale = cityDefaultScale / distance2;
         }
     }
 
@@ -580,9 +578,9 @@ public class CameraController : MonoBehaviour
 
                 // Always true when the pointer is not over UI, so this also lets touches through
                 // that are not in the Ended phase.
-                bool isEditor = !EventSystem.current.IsPointerOverGameObject();
+                bool isPointerOffUI = !EventSystem.current.IsPointerOverGameObject();
 
-                if (isNormalTouch || isEditor)
+                if (isNormalTouch || isPointerOffUI)
                 {
                     // The editor's mouse path taps with no finger on the screen.
                     Vector3 screenPos = Input.touchCount > 0 ? (Vector3)Input.GetTouch(0).position : Input.mousePosition;
@@ -657,12 +655,12 @@ public class CameraController : MonoBehaviour
             // out. A 40 px pinch adds 1.0.
             float difference = prevMagnitude - currentMagnitude;
 
-            currentTargetZoom += difference * zoomСoef;
+            currentTargetZoom += difference * zoomCoef;
             currentTargetZoom = Mathf.Clamp(currentTargetZoom, DEFAULT_ZOOM, maxZoom);
         }
         else if (Input.GetAxis("Mouse ScrollWheel") != 0) // OR scroll на ПК
         {
-            currentTargetZoom += Input.GetAxis("Mouse ScrollWheel") * 200f * zoomСoef;
+            currentTargetZoom += Input.GetAxis("Mouse ScrollWheel") * 200f * zoomCoef;
             currentTargetZoom = Mathf.Clamp(currentTargetZoom, DEFAULT_ZOOM, maxZoom);
         }
     }
@@ -673,8 +671,7 @@ public class CameraController : MonoBehaviour
     /// </summary>
     private Vector2 TransformSwipeToCameraPos(Vector2 firstVector, Vector2 secondVector)
     {
-        var result = (firstVector - secondVector) * screenScaleСoef * currentTargetZoom / DEFAULT_ZOOM * moveSpeedСoef;
-        return result;
+        return (firstVector - secondVector) * screenScaleCoef * currentTargetZoom / DEFAULT_ZOOM * moveSpeedCoef;
     }
 
     // загрузка атласов

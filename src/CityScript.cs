@@ -42,7 +42,6 @@ public class CityScript : MonoBehaviour
     /// </summary>
     public void InitCity(City city)
     {
-        var isActive = true;
         CityEntity = city;
         canvas = (transform.GetChild(0).transform.GetChild(0).GetComponent<Canvas>());
 
@@ -101,31 +100,31 @@ public class CityScript : MonoBehaviour
 
     private void SetBackground(CityBackType cityType)
     {
-        GameObject temp;
+        GameObject backPrefab;
         switch (cityType)
         {
             case CityBackType.Gray:
                 starTextContainer.SetActive(false);
-                temp = citiesBack[0];
+                backPrefab = citiesBack[0];
                 break;
             case CityBackType.Red:
                 starTextContainer.SetActive(true);
-                temp = citiesBack[1];
+                backPrefab = citiesBack[1];
                 break;
             case CityBackType.Blue:
                 starTextContainer.SetActive(false);
-                temp = citiesBack[2];
+                backPrefab = citiesBack[2];
                 break;
             case CityBackType.BlueChecked:
                 starTextContainer.SetActive(false);
-                temp = citiesBack[3];
+                backPrefab = citiesBack[3];
                 break;
             default:
-                temp = null;
+                backPrefab = null;
                 break;
         }
-        // Any enum value outside the four cases leaves temp null, so Instantiate fails.
-        cityBack = Instantiate(temp, transform).GetComponent<CitiesBackScript>();
+        // Any enum value outside the four cases leaves backPrefab null, so Instantiate fails.
+        cityBack = Instantiate(backPrefab, transform).GetComponent<CitiesBackScript>();
 
         if (cityType == CityBackType.Blue)
         {
@@ -148,11 +147,11 @@ public class CityScript : MonoBehaviour
         }
     }
 
-    public void StarsAnimation(bool flag)
+    public void StarsAnimation(bool isBlinking)
     {
         // Fetched on each call, because InitCity calls this before Start runs.
         animator = GetComponent<Animator>();
-        if (flag)
+        if (isBlinking)
         {
             animator.Play("City_Blinking");
         }

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 public class PlanetAnimationController : MonoBehaviour {
   public List<Sprite> collection;
 
-  private Image SR;
+  private Image planetImage;
 
   public int firstClip;
 
@@ -18,14 +18,14 @@ public class PlanetAnimationController : MonoBehaviour {
     void Start()
     {
 
-         SR = GetComponent<Image>();
+         planetImage = GetComponent<Image>();
          collection = new List<Sprite>();
         // Frame files wrap modulo 91 after firstClip. For example, firstClip 10 loads 0011 through
         // 0090, then 0000 and so on.
         for (int i = 1; i <= 90; i++)
         {
-            var texture = Resources.Load<Sprite>(string.Format("Images/Planet/00{0:00}", (i + firstClip) % 91));
-            collection.Add(texture);
+            var sprite = Resources.Load<Sprite>(string.Format("Images/Planet/00{0:00}", (i + firstClip) % 91));
+            collection.Add(sprite);
         }
 
         active = true;
@@ -41,7 +41,7 @@ public class PlanetAnimationController : MonoBehaviour {
 		yield return new WaitForSeconds(ping);
 	    if (active)
 	    {
-		    SR.sprite = collection[count];
+		    planetImage.sprite = collection[count];
 
 		    count += speed;
 		    if (count >= 90)

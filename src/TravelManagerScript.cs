@@ -158,9 +158,9 @@ public class TravelManagerScript : MonoBehaviour {
             // This depends on the city prefab layout: the second child of the second child holds
             // the sprite. It gets a fresh default sprite material, which resets any highlight
             // effect on the city being left.
-            var sprite = GameManagersScript.CurrentCityObj.transform.GetChild(1)
+            var spriteRenderer = GameManagersScript.CurrentCityObj.transform.GetChild(1)
                 .transform.GetChild(1).gameObject.GetComponent<SpriteRenderer>();
-            sprite.material = new Material(Shader.Find("Sprites/Default"));
+            spriteRenderer.material = new Material(Shader.Find("Sprites/Default"));
         }
 
         // The marker keeps its own z value, so only its map position changes.
@@ -497,8 +497,8 @@ public class TravelManagerScript : MonoBehaviour {
     private IEnumerator PlayLastStory() {
         // The modal is looked up right after it was created in IEOnUserArrived. The story only
         // starts once the modal reports it is initiated.
-        var AMWS = FindObjectOfType<CityInfoModalWindowScript>();
-        yield return new WaitUntil(() => AMWS.isInitiated);
+        var cityInfoModal = FindObjectOfType<CityInfoModalWindowScript>();
+        yield return new WaitUntil(() => cityInfoModal.isInitiated);
         // The arrival story plays only in the tutorial, and only when the player arrives somewhere
         // other than the tutorial start city.
         if (GameManagersScript.EnableTutorial 
@@ -663,14 +663,14 @@ public class TravelManagerScript : MonoBehaviour {
                 FileManager.CleanCityFolder(ServerInteractionScript.CurrentUserMove.FromCity);
                 // The arrival notification is never scheduled sooner than 5 s, so a very short or
                 // instant move still gets a notification with a valid delay.
-                UNotifications.Send(0, timeLeft.TotalSeconds < 5? TimeSpan.FromSeconds(5) : timeLeft,
+                UNotifications.Send(UNotifications.CityReady, timeLeft.TotalSeconds < 5? TimeSpan.FromSeconds(5) : timeLeft,
                     GameManagersScript.Localization.cityReadyTitle, GameManagersScript.Localization.cityReadyBody, 0);
             }
             
         
             if (GameManagersScript.CurrentCityObj != null) {
-                var sprite = GameManagersScript.CurrentCityObj.transform.GetChild(1).transform.GetChild(1).gameObject.GetComponent<SpriteRenderer>();
-                sprite.material = new Material(Shader.Find("Sprites/Default"));
+                var spriteRenderer = GameManagersScript.CurrentCityObj.transform.GetChild(1).transform.GetChild(1).gameObject.GetComponent<SpriteRenderer>();
+                spriteRenderer.material = new Material(Shader.Find("Sprites/Default"));
             }
             
             StartCoroutine(LateSetCamera());
@@ -702,7 +702,7 @@ public class TravelManagerScript : MonoBehaviour {
             Analytics.ShopBought(Analytics.BoughtItem.skip_travel.ToString(), 1);
             AnalyticsV2.Currency(AnalyticsV2.CurrencyType.HardCoin, skipCost);
             AnalyticsV2.Item(AnalyticsV2.ItemPurchasedEType.SkipTravel.ToString(), 1);
-            UNotifications.Cancel(0);
+            UNotifications.Cancel(UNotifications.CityReady);
         }
         catch (ServerInteractionException e) {
             DgLog.Log("[Travel Manager] Error in SkipTravel: " + e.Message );
@@ -787,9 +787,9 @@ public class TravelManagerScript : MonoBehaviour {
             // rescheduled.
             var timeLeft = ServerInteractionScript.CurrentUserMove.EndTime.Subtract(DateTime.UtcNow - ServerInteractionScript.TimeOffcet);
             if (timeLeft.TotalSeconds > 5) {
-                selrorex.UNotifications.Send(0, timeLeft, GameManagersScript.Localization.cityReadyTitle, GameManagersScript.Localization.cityReadyBody, 0);
+                UNotifications.Send(UNotifications.CityReady, timeLeft, GameManagersScript.Localization.cityReadyTitle, GameManagersScript.Localization.cityReadyBody, 0);
             } else {
-                selrorex.UNotifications.Cancel(0);
+                UNotifications.Cancel(UNotifications.CityReady);
             }
         }
         catch (ServerInteractionException e) {
