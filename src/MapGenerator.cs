@@ -132,18 +132,19 @@ public class MapGenerator : MonoBehaviour
         int xIndex = Mathf.FloorToInt((distanceToMinX * mapArraySizeX) / width);
         int yIndex = Mathf.FloorToInt((distanceToMaxY * mapArraySizeY) / height);
 
-        int camX = gameCamera.CalculateCameraRadius();
-        // The window is widened by 16:9, so it spans camY columns by camX rows around the camera.
-        int camY = Mathf.FloorToInt(camX * 1.7777778f);
+        int rowCount = gameCamera.CalculateCameraRadius();
+        // The window is widened by 16:9, so it spans columnCount columns by rowCount rows around the
+        // camera.
+        int columnCount = Mathf.FloorToInt(rowCount * 1.7777778f);
 
-        for (int i = 0; i < camX; i++)
+        for (int i = 0; i < rowCount; i++)
         {
-            for (int j = 0; j < camY; j++)
+            for (int j = 0; j < columnCount; j++)
             {
                 // Indices are clamped, so near the edges the same border chunk is asked to update
                 // several times.
-                int x = ClampX((xIndex + (j - Mathf.RoundToInt(camY / 2f))));
-                int y = ClampY((yIndex + (i - Mathf.RoundToInt(camX / 2f))));
+                int x = ClampX((xIndex + (j - Mathf.RoundToInt(columnCount / 2f))));
+                int y = ClampY((yIndex + (i - Mathf.RoundToInt(rowCount / 2f))));
 
                 chunksArray[x, y].UpdateTexture(gameCamera.textureLevelToLoad);
             }

@@ -74,10 +74,10 @@ public class NewCityContainerScript : MonoBehaviour
         if (!GameManagersScript.EnableTutorial)
         {
             gameCamera.SetCameraOnPoint(new Vector2(relatedCity.Coordinates.x, relatedCity.Coordinates.y), 3.7f);
-            CityScript c = cityPlacement.FindCityObject(relatedCity);
-            if (c != null)
+            CityScript cityObject = cityPlacement.FindCityObject(relatedCity);
+            if (cityObject != null)
             {
-                c.cityBack.StartCoroutine(c.cityBack.PlayBlinkAnimationForWhile(5));
+                cityObject.cityBack.StartCoroutine(cityObject.cityBack.PlayBlinkAnimationForWhile(5));
             }
         }
 

@@ -56,9 +56,9 @@ public class NewCityPopup : MonoBehaviour
         List<City> citiesToSave = new List<City>();
 
         // Rows are saved in their current order, which is the order they show in next time.
-        foreach (NewCityContainerScript c in cityPopupObjects)
+        foreach (NewCityContainerScript container in cityPopupObjects)
         {
-            citiesToSave.Add(c.relatedCity);
+            citiesToSave.Add(container.relatedCity);
         }
 
         //json

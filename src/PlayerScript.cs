@@ -45,12 +45,12 @@ public class PlayerScript : MonoBehaviour
     {
         currentState = playerState;
         Destroy(playerIconObject);
-        PlayerIcon id = PlayerIcon.Stay;
+        PlayerIcon icon = PlayerIcon.Stay;
 
         switch (playerState)
         {
             case PlayerState.Stay:
-                id = PlayerIcon.Stay;
+                icon = PlayerIcon.Stay;
                 travelTimeContainer.SetActive(false);
                 skipButton.gameObject.SetActive(false);
                 travelManager.SetEnterButtonState(true);
@@ -59,13 +59,13 @@ public class PlayerScript : MonoBehaviour
             // Visibility of the skip button in Move is left to IdentifyTransportIcon, since it
             // depends on the transport.
             case PlayerState.Move:
-                IdentifyTransportIcon(out id);
+                IdentifyTransportIcon(out icon);
                 travelTimeContainer.SetActive(true);
                 travelManager.SetEnterButtonState(false);
                 transportAnimationController.gameObject.SetActive(true);
                 break;
         }
-        SetPlayerIcon(id);
+        SetPlayerIcon(icon);
         
     }
 
