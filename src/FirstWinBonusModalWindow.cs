@@ -68,7 +68,7 @@ public class FirstWinBonusModalWindow : MonoBehaviour
         }
         catch (ServerInteractionException e)
         {
-            RendaTix.Log("Error in IEGetFirstWinBonus: " + e);
+            Debug.Log("Error in IEGetFirstWinBonus: " + e);
         }
     }
 
@@ -87,7 +87,7 @@ public class FirstWinBonusModalWindow : MonoBehaviour
         GetComponent<ModalWindowBlocker>().SetChildRenderer(true);
         // Clicks are ignored until the popup animation has played out and isInitiated is set.
         yield return new WaitForSeconds(AnimationUtils.GetAnimationTime(animator, "Modal Popup"));
-        isInitiated = true; ;
+        isInitiated = true;
     }
 
 
@@ -174,7 +174,7 @@ public class FirstWinBonusModalWindow : MonoBehaviour
         }
         catch (ServerInteractionException e)
         {
-            RendaTix.Log("Error in IEConfirmBonusAndClose: " + e);
+            Debug.Log("Error in IEConfirmBonusAndClose: " + e);
         }
     }
 
@@ -182,7 +182,7 @@ public class FirstWinBonusModalWindow : MonoBehaviour
     {
         // Steps are whole laps plus the prize index plus one, so the last lit slot is the prize:
         // with 2 laps and prize 3, 7*2+3+1 = 18 steps ending on slot 17 % 7 = 3.
-        int allCountOfCycles = 7 * countOfCycles + GetPriceItemId() + 1;
+        int allCountOfCycles = 7 * countOfCycles + GetPrizeItemId() + 1;
         for (int i = 0; i < allCountOfCycles; i++)
         {
             if (i > 0)
@@ -203,7 +203,7 @@ public class FirstWinBonusModalWindow : MonoBehaviour
     /// Returns the index of the first item the server marked as the prize, or -1 when none is
     /// marked.
     /// </summary>
-    private int GetPriceItemId()
+    private int GetPrizeItemId()
     {
         for (int i = 0; i < ServerInteractionScript.FirstBonusItems.Length; i++)
         {
@@ -212,7 +212,7 @@ public class FirstWinBonusModalWindow : MonoBehaviour
                 return i;
             }
         }
-        RendaTix.Log("[FirstWin Modal] Error in GetPriceItemId: There is no prize item");
+        Debug.Log("[FirstWin Modal] Error in GetPrizeItemId: There is no prize item");
         return -1;
     }
 
