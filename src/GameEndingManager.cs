@@ -16,7 +16,7 @@ public class GameEndingManager : MonoBehaviour
     private MouseInputController mic;
     private bool isContinued;
     private bool isEndGameModalWindow;
-    GameObject[] pull_resource;
+    GameObject[] fireworkPrefabs;
     private bool isWinSessionInitiated;
 
     private void Start()
@@ -25,13 +25,13 @@ public class GameEndingManager : MonoBehaviour
         EventManager.onWinGameSession.Subscribe(OnWinGameSession);
         EventManager.onLoseGameSession.Subscribe(OnLoseGameSession);
 
-        pull_resource = new GameObject[6];
-        pull_resource[0] = Resources.Load("Prefabs/Effects/FireWorks/FireWork") as GameObject;
-        pull_resource[1] = Resources.Load("Prefabs/Effects/FireWorks/FireWork2") as GameObject;
-        pull_resource[2] = Resources.Load("Prefabs/Effects/FireWorks/FireWork3") as GameObject;
-        pull_resource[3] = Resources.Load("Prefabs/Effects/FireWorks/FireWork4") as GameObject;
-        pull_resource[4] = Resources.Load("Prefabs/Effects/Fireworks_1") as GameObject;
-        pull_resource[5] = Resources.Load("Prefabs/Effects/Fireworks_3") as GameObject;
+        fireworkPrefabs = new GameObject[6];
+        fireworkPrefabs[0] = Resources.Load("Prefabs/Effects/FireWorks/FireWork") as GameObject;
+        fireworkPrefabs[1] = Resources.Load("Prefabs/Effects/FireWorks/FireWork2") as GameObject;
+        fireworkPrefabs[2] = Resources.Load("Prefabs/Effects/FireWorks/FireWork3") as GameObject;
+        fireworkPrefabs[3] = Resources.Load("Prefabs/Effects/FireWorks/FireWork4") as GameObject;
+        fireworkPrefabs[4] = Resources.Load("Prefabs/Effects/Fireworks_1") as GameObject;
+        fireworkPrefabs[5] = Resources.Load("Prefabs/Effects/Fireworks_3") as GameObject;
     }
 
     private void OnDestroy()
@@ -141,23 +141,23 @@ public class GameEndingManager : MonoBehaviour
             StartCoroutine(WaitWinModalAndWaitWinTraining());
 
 
-        CellGeneration cm = GameObject.Find("Background").GetComponent<CellGeneration>();
+        CellGeneration cellGeneration = GameObject.Find("Background").GetComponent<CellGeneration>();
         // The board cells are destroyed so the fireworks and background animation play on a clear
         // field.
-        for (int s = 0; s < cm.cellPack.Count; s++)
+        for (int s = 0; s < cellGeneration.cellPack.Count; s++)
         {
-            Destroy(cm.cellPack[s]);
+            Destroy(cellGeneration.cellPack[s]);
         }
-        for (int s = 0; s < cm.BlackSlideBorderCells.Count; s++)
+        for (int s = 0; s < cellGeneration.BlackSlideBorderCells.Count; s++)
         {
-            Destroy(cm.BlackSlideBorderCells[s]);
+            Destroy(cellGeneration.BlackSlideBorderCells[s]);
         }
         Vector3 itempos = new Vector3(0f, -5, 0f);
         // The same effect is spawned twice at one spot, and each copy is removed after 4 seconds.
-        GameObject item = (GameObject)Instantiate(pull_resource[4]);
+        GameObject item = Instantiate(fireworkPrefabs[4]);
         item.transform.position = itempos;
         Destroy(item, 4);
-        item = (GameObject)Instantiate(pull_resource[4]);
+        item = Instantiate(fireworkPrefabs[4]);
         item.transform.position = itempos;
         Destroy(item, 4);
 

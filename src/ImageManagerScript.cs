@@ -410,9 +410,9 @@ public class ImageManagerScript : MonoBehaviour
         {
             // x is the signed slot distance from the view centre, fractional during a drag.
             float x = i - currentImageContainer - swipeOffcet;
-            imageContainersTargetPositionBuffer.Add(new Vector3(SetXposition(x), 0, SetZposition(x)));
-            imageContainersTargetScaleBuffer.Add(SetScalePosition(x));
-            imageContainersTargetSaturationBuffer.Add(SetSaturationProcent(x));
+            imageContainersTargetPositionBuffer.Add(new Vector3(GetXposition(x), 0, GetZposition(x)));
+            imageContainersTargetScaleBuffer.Add(GetScalePosition(x));
+            imageContainersTargetSaturationBuffer.Add(GetSaturationProcent(x));
         }
         UpdateIndicatorPointTexture();
     }
@@ -426,27 +426,27 @@ public class ImageManagerScript : MonoBehaviour
     {
         // With an even count the dots shift half a step so the row stays centred: 4 dots sit at
         // -1.5, -0.5, 0.5, 1.5.
-        float kkkkk = 0;
+        float evenCountOffset = 0;
         if (photoCount % 2 == 0)
         {
-            kkkkk = 0.5f;
+            evenCountOffset = 0.5f;
         }
 
         for (int i = 0; i < photoCount; i++)
         {
-            CreateIndicatorPoint(new Vector2((i - (photoCount / 2)) + kkkkk, 0), i, i);
+            CreateIndicatorPoint(new Vector2((i - (photoCount / 2)) + evenCountOffset, 0), i, i);
         }
     }
 
     void CreateIndicatorPoint(Vector2 position, int linkedImageContainerId, int id)
     {
-        Transform imageContainer = Instantiate(indicatorPointPrefab, new Vector2(), new Quaternion());
-        indicatorPoints.Add(imageContainer.GetComponent<IndicatorPointScript>());
+        Transform indicatorPoint = Instantiate(indicatorPointPrefab, new Vector2(), new Quaternion());
+        indicatorPoints.Add(indicatorPoint.GetComponent<IndicatorPointScript>());
 
-        imageContainer.SetParent(pointsContainer);
-        imageContainer.GetComponent<IndicatorPointScript>().linkedImageContainerId = linkedImageContainerId;
-        imageContainer.localPosition = position;
-        imageContainer.name = "IndicatorPoint" + id;
+        indicatorPoint.SetParent(pointsContainer);
+        indicatorPoint.GetComponent<IndicatorPointScript>().linkedImageContainerId = linkedImageContainerId;
+        indicatorPoint.localPosition = position;
+        indicatorPoint.name = "IndicatorPoint" + id;
     }
 
     private void GenerateImageContainers()
@@ -469,9 +469,9 @@ public class ImageManagerScript : MonoBehaviour
         {
             // Start layout puts level 0 at the centre; z is divided by positionStep here but not
             // in UpdateBufferOffcet.
-            imageContainersTargetPositionBuffer.Add(new Vector3(SetXposition(i), 0, SetZposition(i) / positionStep));
-            imageContainersTargetScaleBuffer.Add(SetScalePosition(i));
-            imageContainersTargetSaturationBuffer.Add(SetSaturationProcent(i));
+            imageContainersTargetPositionBuffer.Add(new Vector3(GetXposition(i), 0, GetZposition(i) / positionStep));
+            imageContainersTargetScaleBuffer.Add(GetScalePosition(i));
+            imageContainersTargetSaturationBuffer.Add(GetSaturationProcent(i));
         }
     }
 
@@ -560,7 +560,7 @@ public class ImageManagerScript : MonoBehaviour
                     );
             }
 
-            // Target scales already hold two-decimal values from SetScalePosition, so the rounded
+            // Target scales already hold two-decimal values from GetScalePosition, so the rounded
             // comparison can match.
             if (Utils.RoundVector3(imageContainers[i].transform.localScale, 2) != 
                 imageContainersTargetScaleBuffer[i])
@@ -577,13 +577,13 @@ public class ImageManagerScript : MonoBehaviour
         }
     }
 
-    float SetZposition(float x)
+    float GetZposition(float x)
     {
         // Z grows by 2 per slot from the centre: slot distance 1.5 gives 3.
         return Mathf.Abs(x * 2);
     }
 
-    Vector3 SetScalePosition(float x)
+    Vector3 GetScalePosition(float x)
     {
         x = Mathf.Abs(x);
         float scale;
@@ -599,7 +599,7 @@ public class ImageManagerScript : MonoBehaviour
         return new Vector3(scale, scale, 1);
     }
 
-    float SetXposition(float x)
+    float GetXposition(float x)
     {
         // Polynomial passing through set X positions at slots -3 to 3; it is clamped so far slots
         // pile up at ±519.
@@ -615,7 +615,7 @@ public class ImageManagerScript : MonoBehaviour
         return posX;
     }
 
-    float SetSaturationProcent(float x)
+    float GetSaturationProcent(float x)
     {
         // Brightness falls linearly with distance: with 10 levels, slot distance 2 gives 0.8.
         x = (-Mathf.Abs(x) + photoCount) / photoCount;

@@ -202,10 +202,10 @@ public class LoseModalScript : MonoBehaviour {
 
             if (GameManagersScript.EnableTutorial) {
 
-                TrainingController trtr = FindObjectOfType<TrainingController>();
+                TrainingController trainingController = FindObjectOfType<TrainingController>();
 
-                if (trtr.isActive) {
-                    trtr.OFF(false);
+                if (trainingController.isActive) {
+                    trainingController.OFF(false);
                 }
 
                 StartCoroutine(IEContinue());

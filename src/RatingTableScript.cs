@@ -91,7 +91,7 @@ public class RatingTableScript : MonoBehaviour
 
         // Numbering assumes the shown entries have consecutive Rate values, starting from the
         // first one kept.
-        int num = list[0].Rate;
+        int rank = list[0].Rate;
         for (int i = 0; i < list.Count; i++)
         {
             RatingModalElementScript.RatingModalElementType type = RatingModalElementScript.RatingModalElementType.Blue;
@@ -111,8 +111,8 @@ public class RatingTableScript : MonoBehaviour
                 }
             }
 
-            CreateElement(type, $"{num}.", list[i].Name);
-            num++;
+            CreateElement(type, $"{rank}.", list[i].Name);
+            rank++;
         }
 
         CalculateYPositions();
@@ -157,46 +157,46 @@ public class RatingTableScript : MonoBehaviour
         }
 
         List<UserTop> list = new List<UserTop>();
-        int num = -1;
+        int playerIndex = -1;
         for (int i = 0; i < unCutUserTop.Count; i++)
         {
             if (unCutUserTop[i].Name == ServerInteractionScript.CurrentUser.Name)
             {
-                num = i;
+                playerIndex = i;
                 break;
             }
         }
 
         // Window size: at most 3, fewer when the top itself is shorter.
-        int num2 = Mathf.Clamp(unCutUserTop.Count, 0, 3);
-        if (num == -1)
+        int shownCount = Mathf.Clamp(unCutUserTop.Count, 0, 3);
+        if (playerIndex == -1)
         {
             return null;
         }
 
         // Player at the top: take the first entries, e.g. count 5 gives indices 0..2.
-        if (num == 0)
+        if (playerIndex == 0)
         {
-            for (int j = 0; j < num2; j++)
+            for (int j = 0; j < shownCount; j++)
             {
                 list.Add(unCutUserTop[j]);
             }
         }
-        else if (num == unCutUserTop.Count - 1)
+        else if (playerIndex == unCutUserTop.Count - 1)
         {
-            for (int k = unCutUserTop.Count - num2; k < unCutUserTop.Count; k++)
+            for (int k = unCutUserTop.Count - shownCount; k < unCutUserTop.Count; k++)
             {
                 list.Add(unCutUserTop[k]);
             }
         }
-        else if (num2 < 3)
+        else if (shownCount < 3)
         {
-            list.Add(unCutUserTop[num]);
+            list.Add(unCutUserTop[playerIndex]);
         }
         else
         {
             // Middle case: one entry above and one below, e.g. player at 3 gives indices 2..4.
-            for (int l = num - 1; l < num + 2; l++)
+            for (int l = playerIndex - 1; l < playerIndex + 2; l++)
             {
                 list.Add(unCutUserTop[l]);
             }
@@ -209,19 +209,19 @@ public class RatingTableScript : MonoBehaviour
     {
         for (int i = 0; i < elements.Count; i++)
         {
-            RectTransform component = elements[i].GetComponent<RectTransform>();
+            RectTransform rectTransform = elements[i].GetComponent<RectTransform>();
             // Centres rows around y = 0, first row on top. For 3 rows with step 72: y = 72, 0,
             // -72; for 2 rows: y = 72, 0.
-            component.localPosition = new Vector3(component.localPosition.x, 0f - (yStep * ((float)i - (float)elements.Count / 2f) + ((elements.Count % 2 != 1) ? 0f : 0.5f * yStep)), component.localPosition.z);
+            rectTransform.localPosition = new Vector3(rectTransform.localPosition.x, 0f - (yStep * (i - elements.Count / 2f) + ((elements.Count % 2 != 1) ? 0f : 0.5f * yStep)), rectTransform.localPosition.z);
         }
     }
 
     private void CreateElement(RatingModalElementScript.RatingModalElementType type, string num, string userName)
     {
-        GameObject obj = Object.Instantiate(ratingModalElementPrefab, elementsContainer);
-        RatingModalElementScript component = obj.GetComponent<RatingModalElementScript>();
-        component.Init(type, num, userName);
-        elements.Add(component);
+        GameObject elementObject = Object.Instantiate(ratingModalElementPrefab, elementsContainer);
+        RatingModalElementScript element = elementObject.GetComponent<RatingModalElementScript>();
+        element.Init(type, num, userName);
+        elements.Add(element);
     }
 
     public void CloseWindow()

@@ -41,7 +41,7 @@ public class StarsPanelScript : MonoBehaviour
     public void Init()
     {
         animState = anim.GetClip(animStateName);
-        anim[animStateName].time = value * animState.length / 1f;
+        anim[animStateName].time = value * animState.length;
         maxSteps = mic.stepstart;
 
         SetStarsDiapasons();
@@ -70,15 +70,15 @@ public class StarsPanelScript : MonoBehaviour
 
     private void UpdatePointerPosition()
     {
-        value = Fx();
-        anim[animStateName].time = value * animState.length / 1f;
+        value = GetPointerValue();
+        anim[animStateName].time = value * animState.length;
     }
 
     /// <summary>
     /// Three segments of about a third each; e.g. MinSteps 10, bands 5 and 10, max 40: step 15
     /// gives 0.33, step 25 gives 0.66, step 40 gives 0.99.
     /// </summary>
-    private float Fx()
+    private float GetPointerValue()
     {
         float result;
         

@@ -435,20 +435,20 @@ public class UIWinModalWindowController : MonoBehaviour
     {
         if (GameManagersScript.EnableTutorial)
         {
-            TrainingController tt = FindObjectOfType<TrainingController>();
-            tt.DeleteAllMask();
+            TrainingController trainingController = FindObjectOfType<TrainingController>();
+            trainingController.DeleteAllMask();
         }
         if (isInitiated)
         {
             if (GameManagersScript.EnableTutorial)
             {
-                TrainingController tt = FindObjectOfType<TrainingController>();
-                tt.DeleteAllMask();
+                TrainingController trainingController = FindObjectOfType<TrainingController>();
+                trainingController.DeleteAllMask();
                 if (!GameManagersScript.FirstWinModal)
                 {
                     // In the tutorial, after the first win window, the fact window opens only from
                     // story 14 onward.
-                    if (tt.currentStory >= 14)
+                    if (trainingController.currentStory >= 14)
                     {
                         if (GameManagersScript.TutorialComplete[0])
                         {
@@ -458,7 +458,7 @@ public class UIWinModalWindowController : MonoBehaviour
                         }
                         else
                         {
-                            tt.OFF(false);
+                            trainingController.OFF(false);
                         }
                         ModalWindowsManager.CreateModalWindow(ModalWindowsType.DidYouKnowModalWindow, GameObject.FindGameObjectWithTag("MainUICanvas").transform);
                     }
@@ -484,8 +484,8 @@ public class UIWinModalWindowController : MonoBehaviour
     {
         if (GameManagersScript.EnableTutorial)
         {
-            TrainingController tt = FindObjectOfType<TrainingController>();
-            tt.DeleteAllMask();
+            TrainingController trainingController = FindObjectOfType<TrainingController>();
+            trainingController.DeleteAllMask();
         }
         // Зануляем остававшиеся подсказки и жизни
         GameManagersScript.ContinuesRequested = 0;
@@ -595,8 +595,8 @@ public class UIWinModalWindowController : MonoBehaviour
                 SetX2ButtonSkin(false);
                 if (GameManagersScript.EnableTutorial)
                 {
-                    TrainingController tt = FindObjectOfType<TrainingController>();
-                    tt.OFF();
+                    TrainingController trainingController = FindObjectOfType<TrainingController>();
+                    trainingController.OFF();
                 }
                 adAbortCoroutine = ADManager.TryShowRewardedVideo(this, X2_RewardedVideo_Rewarded, X2_RewardedVideo_Closed, X2_RewardedVideo_Closed, adAbortFlag, timeout: 10);
                 DgLog.Log("[AD] rewarded video request");
