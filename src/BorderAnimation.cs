@@ -12,7 +12,7 @@ public class BorderAnimation : MonoBehaviour
     private bool active = false;
     [SerializeField]
     private float value = 0f;
-    private bool flag;
+    private bool decreasing;
 
     void Start()
     {
@@ -43,16 +43,16 @@ public class BorderAnimation : MonoBehaviour
         if (active == true)
         {
             // The direction flips at the ends; one frame may overshoot a little past 4 or below 0.
-            if (value >= 4 && flag == false)
-                flag = true;
+            if (value >= 4 && decreasing == false)
+                decreasing = true;
 
-            if (flag == false)
+            if (decreasing == false)
                 value += 4f * Time.deltaTime;
             else
                 value -= 4f * Time.deltaTime;
 
-            if (flag == true && value <= 0f)
-                flag = false;
+            if (decreasing == true && value <= 0f)
+                decreasing = false;
 
             material.SetFloat("_Frequency", value);
         }

@@ -199,10 +199,10 @@ public class CellGeneration : MonoBehaviour
         imageComplexity = GameObject.Find("UICanvas/LowerPanel/LevelNameText/LevelComplexity/Complexity");
         if (imageComplexity != null)
         {
-            var imageComponent = imageComplexity.GetComponent<Text>();
-            if (imageComponent != null)
+            var textComponent = imageComplexity.GetComponent<Text>();
+            if (textComponent != null)
             {
-                imageComponent.text = complexityText;
+                textComponent.text = complexityText;
             }
             else
             {
@@ -264,7 +264,6 @@ public class CellGeneration : MonoBehaviour
         InvisibleCellResourser = Resources.Load("Prefabs/Gameplay/InvisibleCell") as GameObject;
 
 
-        GameObject gc = GameObject.Find("GameController");
         CellPanel = GameObject.Find("CellPanel");
 
         cellPanelBackground = FindObjectOfType<CellPanelBackground>().gameObject;
@@ -602,12 +601,12 @@ public class CellGeneration : MonoBehaviour
             // panel holds) are taken out of the panel and placed already solved, unrotated and
             // non-interactive. A random index may hit a different piece each time because the list
             // shrinks.
-            int rk = CellPanelList.Count / 2;
+            int helpTutorialCellCount = CellPanelList.Count / 2;
             if(ServerInteractionScript.CurrentLevel.Type == LevelType.CLASSIC)
 			{
-                rk = Mathf.Min(rk + 5, CellPanelList.Count);
+                helpTutorialCellCount = Mathf.Min(helpTutorialCellCount + 5, CellPanelList.Count);
 			}
-			for (int j = 0; j < rk; j++)
+			for (int j = 0; j < helpTutorialCellCount; j++)
 			{
 				var rand = UnityEngine.Random.Range(0, CellPanelList.Count);
 
@@ -842,7 +841,7 @@ public class CellGeneration : MonoBehaviour
     private IEnumerator GoCollCellsToPosition(float ping)
     {
         yield return new WaitForSeconds(ping);
-        bool Check = true;
+        bool allRotated = true;
 
         if (NeedRandomRotationPuzzle)
         {
@@ -850,13 +849,13 @@ public class CellGeneration : MonoBehaviour
             {
                 if (!cellPack[j].GetComponent<CellOptions>().animationEnd)
                 {
-                    Check = false;
+                    allRotated = false;
                     break;
                 }
             }
         }
 
-        if (Check)
+        if (allRotated)
         {
             for (int i = 0; i < cellPack.Count; i++)
             {

@@ -331,7 +331,7 @@ public class CoreTips : MonoBehaviour
     private void Tips_Classic()
     {
         GameObject randomCell = null;
-        float lett = 0;
+        float lowestZ = 0;
 
         for (int i = 0; i < CG.cellPack.Count; i++)
         {
@@ -339,9 +339,9 @@ public class CoreTips : MonoBehaviour
             {
                 // Starting from 0 with a strict less-than keeps only tiles with negative z; the
                 // one with the lowest z wins, and any tile at z >= 0 is never picked.
-                if (CG.cellPack[i].transform.position.z < lett)
+                if (CG.cellPack[i].transform.position.z < lowestZ)
                 {
-                    lett = CG.cellPack[i].transform.position.z;
+                    lowestZ = CG.cellPack[i].transform.position.z;
                     randomCell = CG.cellPack[i];
                 }
             }
@@ -379,15 +379,15 @@ public class CoreTips : MonoBehaviour
     private void Tips_Classic_Without_Rotate()
     {
         GameObject randomCell = null;
-        float lett = 0;
+        float lowestZ = 0;
 
         for (int i = 0; i < CG.cellPack.Count; i++)
         {
             if (!CG.cellPack[i].GetComponent<CellOptions>().GetStatus() && !CG.CellPanelList.Contains(CG.cellPack[i]) && CG.cellPack[i].gameObject.activeSelf)
             {
-                if (CG.cellPack[i].transform.position.z < lett)
+                if (CG.cellPack[i].transform.position.z < lowestZ)
                 {
-                    lett = CG.cellPack[i].transform.position.z;
+                    lowestZ = CG.cellPack[i].transform.position.z;
                     randomCell = CG.cellPack[i];
                 }
             }

@@ -22,7 +22,7 @@ public class GenerationPuzzle : MonoBehaviour {
 	public int  sizeX;
 	public int  sizeY;
 
-	GameObject      [,] tempCollections;
+	GameObject      [,] pieceGrid;
 
 	[Space]
 	public  float MaskSize                 = 0.1f;
@@ -35,7 +35,7 @@ public class GenerationPuzzle : MonoBehaviour {
 		sizeX = GetComponent<CellGeneration> ().sizeX;
 		sizeY = GetComponent<CellGeneration> ().sizeY;
 
-		tempCollections = new GameObject[sizeY, sizeX];
+		pieceGrid = new GameObject[sizeY, sizeX];
 
 		// Scales the incoming shift by MaskSize*10; with MaskSize 0.1 it stays unchanged.
 		shift = (MaskSize * 10.0f) * shift;
@@ -59,7 +59,7 @@ public class GenerationPuzzle : MonoBehaviour {
 				cell.transform.position = Vector3.zero + new Vector3 (x + shift / 2.0f, y + shift / 2.0f, 1.0f);
 				cells.Add (cell);
 
-				tempCollections [i, z] = cell;
+				pieceGrid [i, z] = cell;
 				MaskCount++;
 
 				GameObject child = cell.transform.Find ("CellSprite").gameObject;
@@ -83,73 +83,69 @@ public class GenerationPuzzle : MonoBehaviour {
 		}
 
 		/*тут присваеваем значения, следим за крайностями, они отвечают за последнюю клетку в строке и за последнюю в рядку*/
-		bool[] arrayBrd = new bool[sizeY * sizeX];
-		int icounter    = 0;
+		bool[] isBorderPiece = new bool[sizeY * sizeX];
+		int pieceIndex    = 0;
 		for (int s = 0; s < sizeY; s++) {
 			for (int j = 0; j < sizeX; j++) {
 				Sprite currentSprite;
 				if (j < sizeX - 1){ //RIGHT
 					currentSprite = GetRandomSprite();
-					tempCollections[s,j].transform.Find("CellMask2").gameObject.GetComponent<SpriteMask>().sprite = currentSprite;
+					pieceGrid[s,j].transform.Find("CellMask2").gameObject.GetComponent<SpriteMask>().sprite = currentSprite;
 
-					Sprite currentBorderSprite = currentSprite;
-					tempCollections[s,j].transform.Find ("CellMask2").transform.GetChild (0).gameObject.GetComponent<SpriteRenderer>().sprite = GetBorderSprite(currentBorderSprite);
+					pieceGrid[s,j].transform.Find ("CellMask2").transform.GetChild (0).gameObject.GetComponent<SpriteRenderer>().sprite = GetBorderSprite(currentSprite);
 				}
 
 				// The left and down masks copy the opposite type of the neighbour's right and up
 				// masks, so every shared edge interlocks.
 				if (j > 0) { //LEFT
 					currentSprite = GetFriendSprite(s, j, "left");
-					tempCollections[s, j].transform.Find ("CellMask4").gameObject.GetComponent<SpriteMask>().sprite = currentSprite;
+					pieceGrid[s, j].transform.Find ("CellMask4").gameObject.GetComponent<SpriteMask>().sprite = currentSprite;
 
-					Sprite currentBorderSprite = currentSprite;
-					tempCollections [s, j].transform.Find ("CellMask4").transform.GetChild (0).gameObject.GetComponent<SpriteRenderer>().sprite = GetBorderSprite(currentBorderSprite);
+					pieceGrid [s, j].transform.Find ("CellMask4").transform.GetChild (0).gameObject.GetComponent<SpriteRenderer>().sprite = GetBorderSprite(currentSprite);
 				}
 
 				if (s < sizeY - 1){ //UP
 					currentSprite = GetRandomSprite();
-					tempCollections[s, j].transform.Find("CellMask1").gameObject.GetComponent<SpriteMask>().sprite = currentSprite;
+					pieceGrid[s, j].transform.Find("CellMask1").gameObject.GetComponent<SpriteMask>().sprite = currentSprite;
 
-					Sprite currentBorderSprite = currentSprite;
-					tempCollections[s, j].transform.Find ("CellMask1").transform.GetChild (0).gameObject.GetComponent<SpriteRenderer>().sprite = GetBorderSprite(currentBorderSprite);
+					pieceGrid[s, j].transform.Find ("CellMask1").transform.GetChild (0).gameObject.GetComponent<SpriteRenderer>().sprite = GetBorderSprite(currentSprite);
 				}
 				if (s > 0){ //DOWN
 					currentSprite = GetFriendSprite(s, j, "down");
-					tempCollections[s,j].transform.Find ("CellMask3").gameObject.GetComponent<SpriteMask>().sprite = currentSprite;
+					pieceGrid[s,j].transform.Find ("CellMask3").gameObject.GetComponent<SpriteMask>().sprite = currentSprite;
 
-					Sprite currentBorderSprite = currentSprite;
-					tempCollections [s, j].transform.Find ("CellMask3").transform.GetChild (0).gameObject.GetComponent<SpriteRenderer>().sprite = GetBorderSprite(currentBorderSprite);
+					pieceGrid [s, j].transform.Find ("CellMask3").transform.GetChild (0).gameObject.GetComponent<SpriteRenderer>().sprite = GetBorderSprite(currentSprite);
 				}
 
-				// Outer edges get BlockBorder outlines, and arrayBrd marks these cells as border
+				// Outer edges get BlockBorder outlines, and isBorderPiece marks these cells as border
 				// pieces, indexed row-major like cells.
 				if (s == 0) {
-					tempCollections [s, j].transform.Find ("CellMask3").transform.GetChild (0).gameObject.GetComponent<SpriteRenderer>().sprite = BlockBorder;
-					arrayBrd [icounter] = true;
+					pieceGrid [s, j].transform.Find ("CellMask3").transform.GetChild (0).gameObject.GetComponent<SpriteRenderer>().sprite = BlockBorder;
+					isBorderPiece [pieceIndex] = true;
 				}
 
 				if (j == 0) {
-					tempCollections [s, j].transform.Find ("CellMask4").transform.GetChild (0).gameObject.GetComponent<SpriteRenderer>().sprite = BlockBorder;
-					arrayBrd [icounter] = true;
+					pieceGrid [s, j].transform.Find ("CellMask4").transform.GetChild (0).gameObject.GetComponent<SpriteRenderer>().sprite = BlockBorder;
+					isBorderPiece [pieceIndex] = true;
 				}
 
 				if (s == sizeY - 1) {
-					tempCollections [s, j].transform.Find ("CellMask1").transform.GetChild (0).gameObject.GetComponent<SpriteRenderer>().sprite = BlockBorder;
-					arrayBrd [icounter] = true;
+					pieceGrid [s, j].transform.Find ("CellMask1").transform.GetChild (0).gameObject.GetComponent<SpriteRenderer>().sprite = BlockBorder;
+					isBorderPiece [pieceIndex] = true;
 				}
 
 				if (j == sizeX - 1) {
-					tempCollections [s, j].transform.Find ("CellMask2").transform.GetChild (0).gameObject.GetComponent<SpriteRenderer>().sprite = BlockBorder;
-					arrayBrd [icounter] = true;
+					pieceGrid [s, j].transform.Find ("CellMask2").transform.GetChild (0).gameObject.GetComponent<SpriteRenderer>().sprite = BlockBorder;
+					isBorderPiece [pieceIndex] = true;
 				}
-				icounter++;
+				pieceIndex++;
 			}
 		}
 		
 		for (int k = 0; k < cells.Count; k++) {
 			cells [k].transform.SetParent(gameObject.GetComponent<CellGeneration>().cellPack [k].transform);
 
-			if (arrayBrd [k] == true) {
+			if (isBorderPiece [k] == true) {
 				cells [k].transform.parent.gameObject.GetComponent<CellOptions> ().IsBorder = true;
 				GetComponent<CellGeneration> ().CellPanelListBorder.Add (cells [k].transform.parent.gameObject);
 			}
@@ -166,19 +162,19 @@ public class GenerationPuzzle : MonoBehaviour {
 	/// index, and M maps to F. PackBlockF and PackBlockM must be the same length and in matching
 	/// order. Returns null if the sprite is in neither list, as with AngleBlock.
 	/// </summary>
-	private Sprite GetFriendSprite(int i, int y, string str) {
+	private Sprite GetFriendSprite(int row, int column, string side) {
 		Sprite currentSprite = new Sprite ();
-		if (str == "left") {
-			currentSprite = tempCollections [i, y - 1].transform.Find ("CellMask2").gameObject.GetComponent<SpriteMask> ().sprite;
+		if (side == "left") {
+			currentSprite = pieceGrid [row, column - 1].transform.Find ("CellMask2").gameObject.GetComponent<SpriteMask> ().sprite;
 		}
-		else if (str == "down") {
-			currentSprite = tempCollections [i - 1, y].transform.Find ("CellMask1").gameObject.GetComponent<SpriteMask> ().sprite;
+		else if (side == "down") {
+			currentSprite = pieceGrid [row - 1, column].transform.Find ("CellMask1").gameObject.GetComponent<SpriteMask> ().sprite;
 		}
-		else if (str == "right") {
-			currentSprite = tempCollections [i - 1, y].transform.Find ("CellMask4").gameObject.GetComponent<SpriteMask> ().sprite;
+		else if (side == "right") {
+			currentSprite = pieceGrid [row - 1, column].transform.Find ("CellMask4").gameObject.GetComponent<SpriteMask> ().sprite;
 		}
-		else if (str == "up") {
-			currentSprite = tempCollections [i - 1, y].transform.Find ("CellMask3").gameObject.GetComponent<SpriteMask> ().sprite;
+		else if (side == "up") {
+			currentSprite = pieceGrid [row - 1, column].transform.Find ("CellMask3").gameObject.GetComponent<SpriteMask> ().sprite;
 		}
 
 		int counter = 0;
@@ -197,26 +193,26 @@ public class GenerationPuzzle : MonoBehaviour {
 	/// <summary>
 	/// Outer-edge masks become AngleBlock.
 	/// </summary>
-	private void CheckBorders (GameObject obj, int i, int y) {
-		if (i == sizeY - 1) {
+	private void CheckBorders (GameObject obj, int row, int column) {
+		if (row == sizeY - 1) {
 			if (obj.transform.Find ("CellMask1").gameObject.GetComponent<SpriteMask> ().sprite != AngleBlock) {
 				obj.transform.Find ("CellMask1").gameObject.GetComponent<SpriteMask> ().sprite = AngleBlock;
 			}
 		}
 
-		if (y == sizeX - 1) {
+		if (column == sizeX - 1) {
 			if (obj.transform.Find ("CellMask2").gameObject.GetComponent<SpriteMask> ().sprite != AngleBlock) {
 				obj.transform.Find ("CellMask2").gameObject.GetComponent<SpriteMask> ().sprite = AngleBlock;
 			}
 		}
 
-		if (i == 0) {
+		if (row == 0) {
 			if (obj.transform.Find ("CellMask3").gameObject.GetComponent<SpriteMask> ().sprite != AngleBlock) {
 				obj.transform.Find ("CellMask3").gameObject.GetComponent<SpriteMask> ().sprite = AngleBlock;
 			}
 		}
 
-		if (y == 0) {
+		if (column == 0) {
 			if (obj.transform.Find ("CellMask4").gameObject.GetComponent<SpriteMask> ().sprite != AngleBlock) {
 				obj.transform.Find ("CellMask4").gameObject.GetComponent<SpriteMask> ().sprite = AngleBlock;
 			}

@@ -15,7 +15,7 @@ public class MouseInputController : MonoBehaviour
     public GameObject LowerPanel;
     public bool isMove;
     public bool movingCell;
-    private float result;
+    private float panelTargetY;
     private bool slipRotation;
     public float slip;
     private GameObject CellPanel;
@@ -286,17 +286,16 @@ public class MouseInputController : MonoBehaviour
         }
         // GameManagersScript.oldStep is static, so the steps animation plays on any frame where
         // step differs from the value stored on the previous frame.
-        int ds = GameManagersScript.oldStep - step;
-        if (ds != 0)
+        if (GameManagersScript.oldStep - step != 0)
         {
             stepsPanelScript.PlayAnimation();
         }
         GameManagersScript.oldStep = step;
         if (step <= stepstart)
         {
-            int s = stepstart - step;
-            // s cannot be negative in this branch, so the clamp leaves it unchanged.
-            scoreComponentText.text = string.Format("{0}", Mathf.Clamp(s, 0, s));
+            int stepsLeft = stepstart - step;
+            // stepsLeft cannot be negative in this branch, so the clamp leaves it unchanged.
+            scoreComponentText.text = string.Format("{0}", Mathf.Clamp(stepsLeft, 0, stepsLeft));
         }
         else
         {
@@ -362,17 +361,17 @@ public class MouseInputController : MonoBehaviour
                             movingCell = false;
                             pTarget = CG.CellPanel;
                             firstHit[4] = new Vector3(CellPanel.transform.position.x, hit.point.y, 0f);
-                            result = CellPanel.transform.position.y;
+                            panelTargetY = CellPanel.transform.position.y;
                             slip = 0f;
                             return;
                         }
                     }
                 }
 
-                CellOptions C = hit.transform.gameObject.GetComponent<CellOptions>();
+                CellOptions cellOptions = hit.transform.gameObject.GetComponent<CellOptions>();
                 bool cellClicked = false;
 
-                if(C != null)
+                if(cellOptions != null)
                 {
                     // A cell is taken only if it is a board cell pressed left of the panel or a
                     // panel cell pressed inside it. That keeps a board piece overlapping the panel
@@ -381,35 +380,35 @@ public class MouseInputController : MonoBehaviour
                     (hit.point.x > CG.CellPanel.transform.position.x - CG.CellPanel.transform.localScale.x / 2f && CG.CellPanelList.Contains(hit.transform.gameObject)))
                     {
                         cellClicked = true;
-                        if(!C.blockInput && !C.blockCurrentCell)
+                        if(!cellOptions.blockInput && !cellOptions.blockCurrentCell)
                         {
                             pTarget = hit.transform.gameObject;
                             // A piece already in its correct place cannot be picked up.
-                            if (C.GetStatus())
+                            if (cellOptions.GetStatus())
                             {
                                 pTarget = null;
                                 return;
                             }
-                            C.lastPosition = pTarget.transform.position;
+                            cellOptions.lastPosition = pTarget.transform.position;
                             
-                            C.SetSortingOrder(MAX_SORTING_ORDER);
+                            cellOptions.SetSortingOrder(MAX_SORTING_ORDER);
                             // limitRange values are how far the dragged group extends past
                             // pTarget's centre on each side, used to keep the whole group inside
                             // the Background. A lone piece gets half a cell.
                             limitRangeMaxX = limitRangeMinX = CG.CellSizeX / 2f;
                             limitRangeMaxY = limitRangeMinY = CG.CellSizeY / 2f;
-                            if (C.friendCells.Count > 0)
+                            if (cellOptions.friendCells.Count > 0)
                             {
                                 float minFriendX, maxFriendX, minFriendY, maxFriendY;
                                 minFriendX = maxFriendX = pTarget.transform.position.x;
                                 minFriendY = maxFriendY = pTarget.transform.position.y;
-                                for (int i = 0; i < C.friendCells.Count; i++)
+                                for (int i = 0; i < cellOptions.friendCells.Count; i++)
                                 {
-                                    C.friendCells[i].GetComponent<CellOptions>().SetSortingOrder(MAX_SORTING_ORDER);
+                                    cellOptions.friendCells[i].GetComponent<CellOptions>().SetSortingOrder(MAX_SORTING_ORDER);
                                     // Friends are parented to pTarget so they move with it.
                                     // PutPuzzle unparents them on release.
-                                    C.friendCells[i].transform.parent = pTarget.transform;
-                                    float x = C.friendCells[i].transform.position.x, y = C.friendCells[i].transform.position.y;
+                                    cellOptions.friendCells[i].transform.parent = pTarget.transform;
+                                    float x = cellOptions.friendCells[i].transform.position.x, y = cellOptions.friendCells[i].transform.position.y;
                                     if (x < minFriendX) { minFriendX = x; }
                                     if (x > maxFriendX) { maxFriendX = x; }
                                     if (y < minFriendY) { minFriendY = y; }
@@ -429,13 +428,13 @@ public class MouseInputController : MonoBehaviour
                             firstHit[5] = new Vector3(hit.point.x, hit.point.y, 0f);
                             firstHit[6] = pTarget.transform.position;
                             clickOnPuzzle = pTarget.transform.position - hit.point;
-                            result = CellPanel.transform.position.y;
+                            panelTargetY = CellPanel.transform.position.y;
                             // A board piece starts moving at once. A panel piece waits for
                             // SelectPuzzleOrPanel to decide between lifting it out and scrolling
                             // the panel.
                             if (CG.CellPanelList.Contains(pTarget))
                             {
-                                C.lastPosition = pTarget.transform.position;
+                                cellOptions.lastPosition = pTarget.transform.position;
                                 originSize = pTarget.transform.lossyScale;
                             }
                             else
@@ -459,7 +458,7 @@ public class MouseInputController : MonoBehaviour
                         movingCell = false;
                         pTarget = CG.CellPanel;
                         firstHit[4] = new Vector3(CellPanel.transform.position.x, hit.point.y, 0f);
-                        result = CellPanel.transform.position.y;
+                        panelTargetY = CellPanel.transform.position.y;
                         slip = 0f;
                     }
                 }
@@ -491,7 +490,7 @@ public class MouseInputController : MonoBehaviour
             // pieces.
             if (pTarget.GetComponent<CellOptions>() != null && pTarget.GetComponent<CellOptions>().GetStatus())
             {
-                pTarget.GetComponent<CellOptions>().GetComponent<CellOptions>().SetSortingOrder(1);
+                pTarget.GetComponent<CellOptions>().SetSortingOrder(1);
                 if (pTarget.GetComponent<CellOptions>().friendCells.Count > 0)
                 {
                     for (int i = 0; i < pTarget.GetComponent<CellOptions>().friendCells.Count; i++)
@@ -507,20 +506,20 @@ public class MouseInputController : MonoBehaviour
             // When the panel holds only border or only non-border pieces, this object is hidden.
             if (CG.CellPanelList.Count != 0 && CVM.gameObject.activeSelf && !CVM.currentMode)
             {
-                bool flag1st = false;
-                bool flag2nd = false;
+                bool hasInnerPiece = false;
+                bool hasBorderPiece = false;
                 for (int i = 0; i < CG.CellPanelList.Count; i++)
                 {
                     if (CG.CellPanelList[i].GetComponent<CellOptions>().IsBorder == false)
                     {
-                        flag1st = true;
+                        hasInnerPiece = true;
                     }
                     else if (CG.CellPanelList[i].GetComponent<CellOptions>().IsBorder == true)
                     {
-                        flag2nd = true;
+                        hasBorderPiece = true;
                     }
                 }
-                if (flag1st == false || flag2nd == false)
+                if (hasInnerPiece == false || hasBorderPiece == false)
                 {
                     CVM.gameObject.SetActive(false);
                 }
@@ -630,16 +629,16 @@ public class MouseInputController : MonoBehaviour
                     }
                     if (positionMouse.y > firstHit[4].y)
                     {
-                        result = CellPanel.transform.position.y + slipDistance;
+                        panelTargetY = CellPanel.transform.position.y + slipDistance;
                         slipRotation = true;
                     }
                     else if (positionMouse.y < firstHit[4].y)
                     {
-                        result = CellPanel.transform.position.y - slipDistance;
+                        panelTargetY = CellPanel.transform.position.y - slipDistance;
                         slipRotation = false;
                     }
                     firstHit[4] = new Vector3(CellPanel.transform.position.x, positionMouse.y, 0f);
-                    if (CellPanel.transform.position.y != result)
+                    if (CellPanel.transform.position.y != panelTargetY)
                     {
                         // Half the panel's total height: Count cells plus (Count - 1) gaps,
                         // halved. Example: 5 cells of 2 with a gap of 0.5 give (10 + 2) / 2 = 6.
@@ -651,14 +650,14 @@ public class MouseInputController : MonoBehaviour
                             // Scrolling down is allowed only while the panel's top edge stays
                             // above the Background's top edge. Otherwise the panel is pinned so
                             // its top edge sits at Background.localScale.y / 2.
-                            if (result + resultOffset > Background.transform.position.y + Background.transform.localScale.y / 2f)
+                            if (panelTargetY + resultOffset > Background.transform.position.y + Background.transform.localScale.y / 2f)
                             {
-                                CellPanel.transform.position = new Vector3(CellPanel.transform.position.x, result, 0f);
+                                CellPanel.transform.position = new Vector3(CellPanel.transform.position.x, panelTargetY, 0f);
                             }
                             else
                             {
-                                result = -(CG.CellPanelList.Count * CG.globalCellSizeY + (CG.CellPanelList.Count - 1) * CG.distancebetween) / 2f + Background.transform.localScale.y / 2f;
-                                CellPanel.transform.position = new Vector3(CellPanel.transform.position.x, result, 0f);
+                                panelTargetY = -(CG.CellPanelList.Count * CG.globalCellSizeY + (CG.CellPanelList.Count - 1) * CG.distancebetween) / 2f + Background.transform.localScale.y / 2f;
+                                CellPanel.transform.position = new Vector3(CellPanel.transform.position.x, panelTargetY, 0f);
                             }
                         }
                         else if (slipRotation)
@@ -666,14 +665,14 @@ public class MouseInputController : MonoBehaviour
                             // Scrolling up is the mirror case: the bottom edge must stay below the
                             // Background's bottom edge, or the panel is pinned at the opposite
                             // limit.
-                            if (result - resultOffset < Background.transform.position.y - Background.transform.localScale.y / 2f)
+                            if (panelTargetY - resultOffset < Background.transform.position.y - Background.transform.localScale.y / 2f)
                             {
-                                CellPanel.transform.position = new Vector3(CellPanel.transform.position.x, result, 0f);
+                                CellPanel.transform.position = new Vector3(CellPanel.transform.position.x, panelTargetY, 0f);
                             }
                             else
                             {
-                                result = (CG.CellPanelList.Count * CG.globalCellSizeY + (CG.CellPanelList.Count - 1) * CG.distancebetween) / 2f - Background.transform.localScale.y / 2f;
-                                CellPanel.transform.position = new Vector3(CellPanel.transform.position.x, result, 0f);
+                                panelTargetY = (CG.CellPanelList.Count * CG.globalCellSizeY + (CG.CellPanelList.Count - 1) * CG.distancebetween) / 2f - Background.transform.localScale.y / 2f;
+                                CellPanel.transform.position = new Vector3(CellPanel.transform.position.x, panelTargetY, 0f);
                             }
                         }
                     }
@@ -741,9 +740,8 @@ public class MouseInputController : MonoBehaviour
                         }
                         if (GameManagersScript.EnableTutorial)
                         {
-                            int currentStory = TC.currentStory;
                             // While TC.currentStory is 63, the piece does not follow the finger.
-                            if (currentStory != 63)
+                            if (TC.currentStory != 63)
                             {
                                 pTarget.transform.position = positionMouse;
                             }
@@ -795,8 +793,8 @@ public class MouseInputController : MonoBehaviour
                 }
                 else
                 {
-                    result = (CG.CellPanelList.Count * CG.globalCellSizeY + (CG.CellPanelList.Count - 1) * CG.distancebetween) / 2f - Background.transform.localScale.y / 2f;
-                    CellPanel.transform.position = new Vector3(CellPanel.transform.position.x, result, 0f);
+                    panelTargetY = (CG.CellPanelList.Count * CG.globalCellSizeY + (CG.CellPanelList.Count - 1) * CG.distancebetween) / 2f - Background.transform.localScale.y / 2f;
+                    CellPanel.transform.position = new Vector3(CellPanel.transform.position.x, panelTargetY, 0f);
                     slip = 0f;
                 }
                 slip -= 0.1f;
@@ -809,8 +807,8 @@ public class MouseInputController : MonoBehaviour
                 }
                 else
                 {
-                    result = -(CG.CellPanelList.Count * CG.globalCellSizeY + (CG.CellPanelList.Count - 1) * CG.distancebetween) / 2f + Background.transform.localScale.y / 2f;
-                    CellPanel.transform.position = new Vector3(CellPanel.transform.position.x, result, 0f);
+                    panelTargetY = -(CG.CellPanelList.Count * CG.globalCellSizeY + (CG.CellPanelList.Count - 1) * CG.distancebetween) / 2f + Background.transform.localScale.y / 2f;
+                    CellPanel.transform.position = new Vector3(CellPanel.transform.position.x, panelTargetY, 0f);
                     slip = 0f;
                 }
                 slip -= 0.1f;
@@ -879,21 +877,21 @@ public class MouseInputController : MonoBehaviour
     {
         if (mode == "normal")
         {
-            Collider[] temp = Physics.OverlapSphere(new Vector3(obj.transform.position.x, obj.transform.position.y, obj.transform.position.z), range, layerMask[0].value);
-            float goalZ = 0f, resultZ = 0f; bool colFlag = false;
-            for (int i = 0; i < temp.Length; i++)
+            Collider[] hitColliders = Physics.OverlapSphere(new Vector3(obj.transform.position.x, obj.transform.position.y, obj.transform.position.z), range, layerMask[0].value);
+            float goalZ = 0f, stackOffset = 0f; bool onOccupiedSpot = false;
+            for (int i = 0; i < hitColliders.Length; i++)
             {
-                if (temp[i].gameObject.GetComponent<CellOptions>() != null && temp[i].gameObject != obj)
+                if (hitColliders[i].gameObject.GetComponent<CellOptions>() != null && hitColliders[i].gameObject != obj)
                 {
-                    if (temp[i].transform.position.z < goalZ)
+                    if (hitColliders[i].transform.position.z < goalZ)
                     {
-                        goalZ = temp[i].transform.position.z;
+                        goalZ = hitColliders[i].transform.position.z;
                     }
-                    if (temp[i].transform.position.z == -0.1f || temp[i].transform.position.z == -0.11f)
+                    if (hitColliders[i].transform.position.z == -0.1f || hitColliders[i].transform.position.z == -0.11f)
                     {
-                        if (temp[i].transform.position == position && obj.GetComponent<CellOptions>().friendCells.Count == 0)
+                        if (hitColliders[i].transform.position == position && obj.GetComponent<CellOptions>().friendCells.Count == 0)
                         {
-                            colFlag = true;
+                            onOccupiedSpot = true;
                         }
                     }
                     // A piece with rotation 0 within 1 unit of its correct spot is sent to order 1
@@ -910,14 +908,14 @@ public class MouseInputController : MonoBehaviour
                         }
                         blockChangeSortingOrder = true;
                     }
-                    resultZ += 0.1f;
+                    stackOffset += 0.1f;
                 }
             }
-            if (colFlag)
+            if (onOccupiedSpot)
             {
                 if (obj.GetComponent<CellOptions>().friendCells.Count == 0)
                 {
-                    obj.transform.position = new Vector3(obj.transform.position.x + resultZ, obj.transform.position.y + resultZ, goalZ - 0.1f);
+                    obj.transform.position = new Vector3(obj.transform.position.x + stackOffset, obj.transform.position.y + stackOffset, goalZ - 0.1f);
                 }
                 else
                 {
@@ -931,11 +929,11 @@ public class MouseInputController : MonoBehaviour
         }
         else if (mode == "check")
         {
-            Collider[] temp = Physics.OverlapSphere(new Vector3(obj.transform.position.x, obj.transform.position.y, obj.transform.position.z), range, layerMask[0].value);
+            Collider[] hitColliders = Physics.OverlapSphere(new Vector3(obj.transform.position.x, obj.transform.position.y, obj.transform.position.z), range, layerMask[0].value);
             bool resultFlag = false;
-            for (int i = 0; i < temp.Length; i++)
+            for (int i = 0; i < hitColliders.Length; i++)
             {
-                if (temp[i].gameObject.GetComponent<CellOptions>() != null && temp[i].gameObject != obj && temp[i].transform.position == position)
+                if (hitColliders[i].gameObject.GetComponent<CellOptions>() != null && hitColliders[i].gameObject != obj && hitColliders[i].transform.position == position)
                 {
                     resultFlag = true;
                     break;
@@ -1274,7 +1272,7 @@ public class MouseInputController : MonoBehaviour
         }
     }
 
-    void NewSwitch(GameObject temp)
+    void NewSwitch(GameObject neighbour)
     {
         if (BlockNewSwitchTutorial && GameManagersScript.EnableTutorial)
         {
@@ -1285,20 +1283,20 @@ public class MouseInputController : MonoBehaviour
         ChangeStep();
         SoundManagerScript.CreateSound(SoundEffect.Swap1);
         swypeisMove = true;
-        swypeTarget = temp;
+        swypeTarget = neighbour;
         // savePosition is reset to the current spot so SwypeRealizationUp can restore both cells
         // if the swap is undone.
         target.GetComponent<CellOptions>().savePosition = target.transform.position;
-        temp.GetComponent<CellOptions>().savePosition = temp.transform.position;
+        neighbour.GetComponent<CellOptions>().savePosition = neighbour.transform.position;
         target.GetComponent<CellOptions>().blockInput = true;
-        temp.gameObject.GetComponent<CellOptions>().blockInput = true;
+        neighbour.gameObject.GetComponent<CellOptions>().blockInput = true;
 
-        // target's start position is captured for temp, because the two moves head to each other's
+        // target's start position is captured for neighbour, because the two moves head to each other's
         // places.
         Vector3 resultT = target.transform.position;
 
-        StartCoroutine(IEMove(target, temp.gameObject.transform.position, 20f));
-        StartCoroutine(IEMove(temp.gameObject, resultT, 20f));
+        StartCoroutine(IEMove(target, neighbour.gameObject.transform.position, 20f));
+        StartCoroutine(IEMove(neighbour.gameObject, resultT, 20f));
 
         if(dropTargetforSwypeTutor)
         {
@@ -1318,16 +1316,16 @@ public class MouseInputController : MonoBehaviour
             // Looks for a neighbour one cell-width to the right with a 0.1 radius and takes the
             // first CellOptions that is not blocked. Setting blockInput before NewSwitch keeps the
             // same cell from being claimed twice during the animation.
-            Collider[] temp = Physics.OverlapSphere(target.transform.position + new Vector3(target.transform.localScale.x, 0, 0), 0.1f, layerMask[0].value);
-            for (int i = 0; i < temp.Length; i++)
+            Collider[] hitColliders = Physics.OverlapSphere(target.transform.position + new Vector3(target.transform.localScale.x, 0, 0), 0.1f, layerMask[0].value);
+            for (int i = 0; i < hitColliders.Length; i++)
             {
-                if (temp[i].GetComponent<CellOptions>() != null)
+                if (hitColliders[i].GetComponent<CellOptions>() != null)
                 {
-                    if (!temp[i].GetComponent<CellOptions>().blockInput)
+                    if (!hitColliders[i].GetComponent<CellOptions>().blockInput)
                     {
-                        temp[i].GetComponent<CellOptions>().blockInput = true;
+                        hitColliders[i].GetComponent<CellOptions>().blockInput = true;
                         swypeRotation = "right";
-                        NewSwitch(temp[i].gameObject);
+                        NewSwitch(hitColliders[i].gameObject);
                         break;
                     }
                 }
@@ -1339,16 +1337,16 @@ public class MouseInputController : MonoBehaviour
             {
                 return;
             }
-            Collider[] temp = Physics.OverlapSphere(target.transform.position + new Vector3(-target.transform.localScale.x, 0, 0), 0.1f, layerMask[0].value);
-            for (int i = 0; i < temp.Length; i++)
+            Collider[] hitColliders = Physics.OverlapSphere(target.transform.position + new Vector3(-target.transform.localScale.x, 0, 0), 0.1f, layerMask[0].value);
+            for (int i = 0; i < hitColliders.Length; i++)
             {
-                if (temp[i].GetComponent<CellOptions>() != null)
+                if (hitColliders[i].GetComponent<CellOptions>() != null)
                 {
-                    if (!temp[i].GetComponent<CellOptions>().blockInput)
+                    if (!hitColliders[i].GetComponent<CellOptions>().blockInput)
                     {
-                        temp[i].GetComponent<CellOptions>().blockInput = true;
+                        hitColliders[i].GetComponent<CellOptions>().blockInput = true;
                         swypeRotation = "left";
-                        NewSwitch(temp[i].gameObject);
+                        NewSwitch(hitColliders[i].gameObject);
                         break;
                     }
                 }
@@ -1363,16 +1361,16 @@ public class MouseInputController : MonoBehaviour
             {
                 TutorialBlockFirstSwitch = true;
             }
-            Collider[] temp = Physics.OverlapSphere(target.transform.position + new Vector3(0, -target.transform.localScale.y, 0), 0.1f, layerMask[0].value);
-            for (int i = 0; i < temp.Length; i++)
+            Collider[] hitColliders = Physics.OverlapSphere(target.transform.position + new Vector3(0, -target.transform.localScale.y, 0), 0.1f, layerMask[0].value);
+            for (int i = 0; i < hitColliders.Length; i++)
             {
-                if (temp[i].GetComponent<CellOptions>() != null)
+                if (hitColliders[i].GetComponent<CellOptions>() != null)
                 {
-                    if (!temp[i].GetComponent<CellOptions>().blockInput)
+                    if (!hitColliders[i].GetComponent<CellOptions>().blockInput)
                     {
-                        temp[i].GetComponent<CellOptions>().blockInput = true;
+                        hitColliders[i].GetComponent<CellOptions>().blockInput = true;
                         swypeRotation = "down";
-                        NewSwitch(temp[i].gameObject);
+                        NewSwitch(hitColliders[i].gameObject);
                         break;
                     }
                 }
@@ -1384,16 +1382,16 @@ public class MouseInputController : MonoBehaviour
             {
                 return;
             }
-            Collider[] temp = Physics.OverlapSphere(target.transform.position + new Vector3(0, target.transform.localScale.y, 0), 0.1f, layerMask[0].value);
-            for (int i = 0; i < temp.Length; i++)
+            Collider[] hitColliders = Physics.OverlapSphere(target.transform.position + new Vector3(0, target.transform.localScale.y, 0), 0.1f, layerMask[0].value);
+            for (int i = 0; i < hitColliders.Length; i++)
             {
-                if (temp[i].GetComponent<CellOptions>() != null)
+                if (hitColliders[i].GetComponent<CellOptions>() != null)
                 {
-                    if (!temp[i].GetComponent<CellOptions>().blockInput)
+                    if (!hitColliders[i].GetComponent<CellOptions>().blockInput)
                     {
-                        temp[i].GetComponent<CellOptions>().blockInput = true;
+                        hitColliders[i].GetComponent<CellOptions>().blockInput = true;
                         swypeRotation = "up";
-                        NewSwitch(temp[i].gameObject);
+                        NewSwitch(hitColliders[i].gameObject);
                         break;
                     }
                 }
@@ -1541,26 +1539,26 @@ public class MouseInputController : MonoBehaviour
         {
             return;
         }
-        bool flag = false;
+        bool anyUnsolved = false;
         for (int i = 0; i < CG.cellPack.Count; i++)
         {
-            CellOptions temp = CG.cellPack[i].GetComponent<CellOptions>();
-            if (temp.GetStatus())
+            CellOptions cellOptions = CG.cellPack[i].GetComponent<CellOptions>();
+            if (cellOptions.GetStatus())
             {
                 if (bPuzzleMode || bPuzzleModeAndRotation)
                 {
-                    temp.gameObject.GetComponent<BoxCollider>().enabled = false;
+                    cellOptions.gameObject.GetComponent<BoxCollider>().enabled = false;
                     // Placed pieces lose their collider and move to z -0.001, so they cannot be
                     // picked and lie under loose pieces.
-                    temp.gameObject.transform.position = new Vector3(temp.gameObject.transform.position.x, temp.gameObject.transform.position.y, -0.001f);
+                    cellOptions.gameObject.transform.position = new Vector3(cellOptions.gameObject.transform.position.x, cellOptions.gameObject.transform.position.y, -0.001f);
                 }
             }
             else
             {
-                flag = true;
+                anyUnsolved = true;
             }
         }
-        if (flag)
+        if (anyUnsolved)
             return;
         else
         {
@@ -1599,39 +1597,39 @@ public class MouseInputController : MonoBehaviour
     /// </summary>
     private void IdentifyPossibleMoves(GameObject obj)
     {
-        Collider[] temp = Physics.OverlapSphere(obj.transform.position + new Vector3(0f, obj.transform.localScale.y, 0f), 0.1f, layerMask[0].value);
-        for (int i = 0; i < temp.Length; i++)
+        Collider[] hitColliders = Physics.OverlapSphere(obj.transform.position + new Vector3(0f, obj.transform.localScale.y, 0f), 0.1f, layerMask[0].value);
+        for (int i = 0; i < hitColliders.Length; i++)
         {
-            if (temp[i].GetComponent<CellOptions>() != null && temp[i].gameObject != blackCell)
+            if (hitColliders[i].GetComponent<CellOptions>() != null && hitColliders[i].gameObject != blackCell)
             {
-                temp[i].GetComponent<CellOptions>().RestoreColor();
+                hitColliders[i].GetComponent<CellOptions>().RestoreColor();
                 break;
             }
         }
-        temp = Physics.OverlapSphere(obj.transform.position + new Vector3(0f, -obj.transform.localScale.y, 0f), 0.1f, layerMask[0].value);
-        for (int i = 0; i < temp.Length; i++)
+        hitColliders = Physics.OverlapSphere(obj.transform.position + new Vector3(0f, -obj.transform.localScale.y, 0f), 0.1f, layerMask[0].value);
+        for (int i = 0; i < hitColliders.Length; i++)
         {
-            if (temp[i].GetComponent<CellOptions>() != null && temp[i].gameObject != blackCell)
+            if (hitColliders[i].GetComponent<CellOptions>() != null && hitColliders[i].gameObject != blackCell)
             {
-                temp[i].GetComponent<CellOptions>().RestoreColor();
+                hitColliders[i].GetComponent<CellOptions>().RestoreColor();
                 break;
             }
         }
-        temp = Physics.OverlapSphere(obj.transform.position + new Vector3(obj.transform.localScale.x, 0f, 0f), 0.1f, layerMask[0].value);
-        for (int i = 0; i < temp.Length; i++)
+        hitColliders = Physics.OverlapSphere(obj.transform.position + new Vector3(obj.transform.localScale.x, 0f, 0f), 0.1f, layerMask[0].value);
+        for (int i = 0; i < hitColliders.Length; i++)
         {
-            if (temp[i].GetComponent<CellOptions>() != null && temp[i].gameObject != blackCell)
+            if (hitColliders[i].GetComponent<CellOptions>() != null && hitColliders[i].gameObject != blackCell)
             {
-                temp[i].GetComponent<CellOptions>().RestoreColor();
+                hitColliders[i].GetComponent<CellOptions>().RestoreColor();
                 break;
             }
         }
-        temp = Physics.OverlapSphere(obj.transform.position + new Vector3(-obj.transform.localScale.x, 0f, 0f), 0.1f, layerMask[0].value);
-        for (int i = 0; i < temp.Length; i++)
+        hitColliders = Physics.OverlapSphere(obj.transform.position + new Vector3(-obj.transform.localScale.x, 0f, 0f), 0.1f, layerMask[0].value);
+        for (int i = 0; i < hitColliders.Length; i++)
         {
-            if (temp[i].GetComponent<CellOptions>() != null && temp[i].gameObject != blackCell)
+            if (hitColliders[i].GetComponent<CellOptions>() != null && hitColliders[i].gameObject != blackCell)
             {
-                temp[i].GetComponent<CellOptions>().RestoreColor();
+                hitColliders[i].GetComponent<CellOptions>().RestoreColor();
                 break;
             }
         }
@@ -1644,40 +1642,40 @@ public class MouseInputController : MonoBehaviour
     /// </summary>
     private string IdentifyBlackCellPosition(GameObject obj)
     {
-        Collider[] temp = Physics.OverlapSphere(obj.transform.position + new Vector3(0f, obj.transform.localScale.y, 0f), 0.5f, layerMask[0].value);
-        for (int i = 0; i < temp.Length; i++)
+        Collider[] hitColliders = Physics.OverlapSphere(obj.transform.position + new Vector3(0f, obj.transform.localScale.y, 0f), 0.5f, layerMask[0].value);
+        for (int i = 0; i < hitColliders.Length; i++)
         {
-            if (temp[i].gameObject == blackCell)
+            if (hitColliders[i].gameObject == blackCell)
             {
                 minY = obj.transform.position.y;
                 maxY = blackCell.transform.position.y;
                 return ("y+");
             }
         }
-        temp = Physics.OverlapSphere(obj.transform.position + new Vector3(0f, -obj.transform.localScale.y, 0f), 0.5f, layerMask[0].value);
-        for (int i = 0; i < temp.Length; i++)
+        hitColliders = Physics.OverlapSphere(obj.transform.position + new Vector3(0f, -obj.transform.localScale.y, 0f), 0.5f, layerMask[0].value);
+        for (int i = 0; i < hitColliders.Length; i++)
         {
-            if (temp[i].gameObject == blackCell)
+            if (hitColliders[i].gameObject == blackCell)
             {
                 minY = blackCell.transform.position.y;
                 maxY = obj.transform.position.y;
                 return ("y-");
             }
         }
-        temp = Physics.OverlapSphere(obj.transform.position + new Vector3(obj.transform.localScale.x, 0f, 0f), 0.5f, layerMask[0].value);
-        for (int i = 0; i < temp.Length; i++)
+        hitColliders = Physics.OverlapSphere(obj.transform.position + new Vector3(obj.transform.localScale.x, 0f, 0f), 0.5f, layerMask[0].value);
+        for (int i = 0; i < hitColliders.Length; i++)
         {
-            if (temp[i].gameObject == blackCell)
+            if (hitColliders[i].gameObject == blackCell)
             {
                 minX = obj.transform.position.x;
                 maxX = blackCell.transform.position.x;
                 return ("x+");
             }
         }
-        temp = Physics.OverlapSphere(obj.transform.position + new Vector3(-obj.transform.localScale.x, 0f, 0f), 0.5f, layerMask[0].value);
-        for (int i = 0; i < temp.Length; i++)
+        hitColliders = Physics.OverlapSphere(obj.transform.position + new Vector3(-obj.transform.localScale.x, 0f, 0f), 0.5f, layerMask[0].value);
+        for (int i = 0; i < hitColliders.Length; i++)
         {
-            if (temp[i].gameObject == blackCell)
+            if (hitColliders[i].gameObject == blackCell)
             {
                 minX = blackCell.transform.position.x;
                 maxX = obj.transform.position.x;
@@ -1769,8 +1767,7 @@ public class MouseInputController : MonoBehaviour
         }
         else if (bBlackCellMode)
         {
-            bool trainActive = GameManagersScript.EnableTutorial;
-            BlackSwapFast(obj, steps, speed, ping, 0, trainActive);
+            BlackSwapFast(obj, steps, speed, ping, 0, GameManagersScript.EnableTutorial);
         }
     }
 
@@ -1813,59 +1810,59 @@ public class MouseInputController : MonoBehaviour
         steps--;
         while (true)
         {
-            Collider[] temp;
+            Collider[] hitColliders;
             // Directions are redrawn until one of them finds a neighbour with CellOptions, so each
             // step makes exactly one swap.
             switch (Random.Range(0, 4))
             {
                 case (0):
-                    temp = Physics.OverlapSphere(obj.transform.position + new Vector3(0f, obj.transform.localScale.y, 0f), 0.5f, layerMask[0].value);
+                    hitColliders = Physics.OverlapSphere(obj.transform.position + new Vector3(0f, obj.transform.localScale.y, 0f), 0.5f, layerMask[0].value);
                     count = 0;
-                    for (int i = 0; i < temp.Length; i++)
+                    for (int i = 0; i < hitColliders.Length; i++)
                     {
-                        if (temp[i].GetComponent<CellOptions>() != null)
+                        if (hitColliders[i].GetComponent<CellOptions>() != null)
                         {
                             count++;
-                            FastSwap(obj, temp[i].transform.gameObject);
+                            FastSwap(obj, hitColliders[i].transform.gameObject);
                             break;
                         }
                     }
                     break;
                 case (1):
-                    temp = Physics.OverlapSphere(obj.transform.position + new Vector3(0f, -obj.transform.localScale.y, 0f), 0.5f, layerMask[0].value);
+                    hitColliders = Physics.OverlapSphere(obj.transform.position + new Vector3(0f, -obj.transform.localScale.y, 0f), 0.5f, layerMask[0].value);
                     count = 0;
-                    for (int i = 0; i < temp.Length; i++)
+                    for (int i = 0; i < hitColliders.Length; i++)
                     {
-                        if (temp[i].GetComponent<CellOptions>() != null)
+                        if (hitColliders[i].GetComponent<CellOptions>() != null)
                         {
                             count++;
-                            FastSwap(obj, temp[i].transform.gameObject);
+                            FastSwap(obj, hitColliders[i].transform.gameObject);
                             break;
                         }
                     }
                     break;
                 case (2):
-                    temp = Physics.OverlapSphere(obj.transform.position + new Vector3(obj.transform.localScale.x, 0f, 0f), 0.5f, layerMask[0].value);
+                    hitColliders = Physics.OverlapSphere(obj.transform.position + new Vector3(obj.transform.localScale.x, 0f, 0f), 0.5f, layerMask[0].value);
                     count = 0;
-                    for (int i = 0; i < temp.Length; i++)
+                    for (int i = 0; i < hitColliders.Length; i++)
                     {
-                        if (temp[i].GetComponent<CellOptions>() != null)
+                        if (hitColliders[i].GetComponent<CellOptions>() != null)
                         {
                             count++;
-                            FastSwap(obj, temp[i].transform.gameObject);
+                            FastSwap(obj, hitColliders[i].transform.gameObject);
                             break;
                         }
                     }
                     break;
                 case (3):
-                    temp = Physics.OverlapSphere(obj.transform.position + new Vector3(-obj.transform.localScale.x, 0f, 0f), 0.5f, layerMask[0].value);
+                    hitColliders = Physics.OverlapSphere(obj.transform.position + new Vector3(-obj.transform.localScale.x, 0f, 0f), 0.5f, layerMask[0].value);
                     count = 0;
-                    for (int i = 0; i < temp.Length; i++)
+                    for (int i = 0; i < hitColliders.Length; i++)
                     {
-                        if (temp[i].GetComponent<CellOptions>() != null)
+                        if (hitColliders[i].GetComponent<CellOptions>() != null)
                         {
                             count++;
-                            FastSwap(obj, temp[i].transform.gameObject);
+                            FastSwap(obj, hitColliders[i].transform.gameObject);
                             break;
                         }
                     }
@@ -1894,60 +1891,60 @@ public class MouseInputController : MonoBehaviour
         yield return new WaitForSeconds(0.1f);
         for (int i = 0; i < shift; i++)
         {
-            Collider[] temp;
+            Collider[] hitColliders;
             int count = 0;
             while (true)
             {
                 switch (Random.Range(0, 4))
                 {
                     case (0):
-                        temp = Physics.OverlapSphere(obj.transform.position + new Vector3(0f, obj.transform.localScale.y, 0f), 0.5f, layerMask[0].value);
+                        hitColliders = Physics.OverlapSphere(obj.transform.position + new Vector3(0f, obj.transform.localScale.y, 0f), 0.5f, layerMask[0].value);
                         count = 0;
-                        for (int j = 0; j < temp.Length; j++)
+                        for (int j = 0; j < hitColliders.Length; j++)
                         {
-                            if (temp[j].GetComponent<CellOptions>() != null)
+                            if (hitColliders[j].GetComponent<CellOptions>() != null)
                             {
                                 count++;
-                                FastSwap(obj, temp[j].transform.gameObject);
+                                FastSwap(obj, hitColliders[j].transform.gameObject);
                                 break;
                             }
                         }
                         break;
                     case (1):
-                        temp = Physics.OverlapSphere(obj.transform.position + new Vector3(0f, -obj.transform.localScale.y, 0f), 0.5f, layerMask[0].value);
+                        hitColliders = Physics.OverlapSphere(obj.transform.position + new Vector3(0f, -obj.transform.localScale.y, 0f), 0.5f, layerMask[0].value);
                         count = 0;
-                        for (int j = 0; j < temp.Length; j++)
+                        for (int j = 0; j < hitColliders.Length; j++)
                         {
-                            if (temp[j].GetComponent<CellOptions>() != null)
+                            if (hitColliders[j].GetComponent<CellOptions>() != null)
                             {
                                 count++;
-                                FastSwap(obj, temp[j].transform.gameObject);
+                                FastSwap(obj, hitColliders[j].transform.gameObject);
                                 break;
                             }
                         }
                         break;
                     case (2):
-                        temp = Physics.OverlapSphere(obj.transform.position + new Vector3(obj.transform.localScale.x, 0f, 0f), 0.5f, layerMask[0].value);
+                        hitColliders = Physics.OverlapSphere(obj.transform.position + new Vector3(obj.transform.localScale.x, 0f, 0f), 0.5f, layerMask[0].value);
                         count = 0;
-                        for (int j = 0; j < temp.Length; j++)
+                        for (int j = 0; j < hitColliders.Length; j++)
                         {
-                            if (temp[j].GetComponent<CellOptions>() != null)
+                            if (hitColliders[j].GetComponent<CellOptions>() != null)
                             {
                                 count++;
-                                FastSwap(obj, temp[j].transform.gameObject);
+                                FastSwap(obj, hitColliders[j].transform.gameObject);
                                 break;
                             }
                         }
                         break;
                     case (3):
-                        temp = Physics.OverlapSphere(obj.transform.position + new Vector3(-obj.transform.localScale.x, 0f, 0f), 0.5f, layerMask[0].value);
+                        hitColliders = Physics.OverlapSphere(obj.transform.position + new Vector3(-obj.transform.localScale.x, 0f, 0f), 0.5f, layerMask[0].value);
                         count = 0;
-                        for (int j = 0; j < temp.Length; j++)
+                        for (int j = 0; j < hitColliders.Length; j++)
                         {
-                            if (temp[j].GetComponent<CellOptions>() != null)
+                            if (hitColliders[j].GetComponent<CellOptions>() != null)
                             {
                                 count++;
-                                FastSwap(obj, temp[j].transform.gameObject);
+                                FastSwap(obj, hitColliders[j].transform.gameObject);
                                 break;
                             }
                         }
@@ -1962,7 +1959,7 @@ public class MouseInputController : MonoBehaviour
 
     void BlackSwapFast(GameObject obj, int steps, float speed, float ping, int training = 0, bool trainingActive = false)
     {
-        Collider[] temp;
+        Collider[] hitColliders;
         int count = 0;
         steps--;
         while (true)
@@ -1982,119 +1979,119 @@ public class MouseInputController : MonoBehaviour
             switch (rand)
             {
                 case (0):
-                    temp = Physics.OverlapSphere(obj.transform.position + new Vector3(0f, obj.transform.localScale.y, 0f), 0.5f, layerMask[0].value);
+                    hitColliders = Physics.OverlapSphere(obj.transform.position + new Vector3(0f, obj.transform.localScale.y, 0f), 0.5f, layerMask[0].value);
                     count = 0;
-                    for (int i = 0; i < temp.Length; i++)
+                    for (int i = 0; i < hitColliders.Length; i++)
                     {
-                        if (temp[i].GetComponent<CellOptions>() != null)
+                        if (hitColliders[i].GetComponent<CellOptions>() != null)
                         {
                             // Skipping the cell just swapped with stops the shuffle from undoing
                             // its previous step at once.
-                            if (previousObject == temp[i].gameObject)
+                            if (previousObject == hitColliders[i].gameObject)
                             {
                                 continue;
                             }
                             count++;
-                            previousObject = temp[i].gameObject;
+                            previousObject = hitColliders[i].gameObject;
 
                             Vector3 resultT = obj.transform.position;
 
                             obj.GetComponent<CellOptions>().blockInput = false;
                             obj.GetComponent<BoxCollider>().enabled = true;
-                            obj.transform.position = temp[i].transform.position;
-                            obj.GetComponent<CellOptions>().savePosition = temp[i].transform.position;
+                            obj.transform.position = hitColliders[i].transform.position;
+                            obj.GetComponent<CellOptions>().savePosition = hitColliders[i].transform.position;
 
-                            temp[i].gameObject.GetComponent<CellOptions>().blockInput = false;
-                            temp[i].gameObject.GetComponent<BoxCollider>().enabled = true;
-                            temp[i].gameObject.transform.position = resultT;
-                            temp[i].gameObject.GetComponent<CellOptions>().savePosition = resultT;
+                            hitColliders[i].gameObject.GetComponent<CellOptions>().blockInput = false;
+                            hitColliders[i].gameObject.GetComponent<BoxCollider>().enabled = true;
+                            hitColliders[i].gameObject.transform.position = resultT;
+                            hitColliders[i].gameObject.GetComponent<CellOptions>().savePosition = resultT;
                             break;
                         }
                     }
                     break;
                 case (1):
-                    temp = Physics.OverlapSphere(obj.transform.position + new Vector3(0f, -obj.transform.localScale.y, 0f), 0.5f, layerMask[0].value);
+                    hitColliders = Physics.OverlapSphere(obj.transform.position + new Vector3(0f, -obj.transform.localScale.y, 0f), 0.5f, layerMask[0].value);
                     count = 0;
-                    for (int i = 0; i < temp.Length; i++)
+                    for (int i = 0; i < hitColliders.Length; i++)
                     {
-                        if (temp[i].GetComponent<CellOptions>() != null)
+                        if (hitColliders[i].GetComponent<CellOptions>() != null)
                         {
-                            if (previousObject == temp[i].gameObject)
+                            if (previousObject == hitColliders[i].gameObject)
                             {
                                 continue;
                             }
                             count++;
-                            previousObject = temp[i].gameObject;
+                            previousObject = hitColliders[i].gameObject;
 
                             Vector3 resultT = obj.transform.position;
 
                             obj.GetComponent<CellOptions>().blockInput = false;
                             obj.GetComponent<BoxCollider>().enabled = true;
-                            obj.transform.position = temp[i].transform.position;
-                            obj.GetComponent<CellOptions>().savePosition = temp[i].transform.position;
+                            obj.transform.position = hitColliders[i].transform.position;
+                            obj.GetComponent<CellOptions>().savePosition = hitColliders[i].transform.position;
 
-                            temp[i].gameObject.GetComponent<CellOptions>().blockInput = false;
-                            temp[i].gameObject.GetComponent<BoxCollider>().enabled = true;
-                            temp[i].gameObject.transform.position = resultT;
-                            temp[i].gameObject.GetComponent<CellOptions>().savePosition = resultT;
+                            hitColliders[i].gameObject.GetComponent<CellOptions>().blockInput = false;
+                            hitColliders[i].gameObject.GetComponent<BoxCollider>().enabled = true;
+                            hitColliders[i].gameObject.transform.position = resultT;
+                            hitColliders[i].gameObject.GetComponent<CellOptions>().savePosition = resultT;
                             break;
                         }
                     }
                     break;
                 case (2):
-                    temp = Physics.OverlapSphere(obj.transform.position + new Vector3(obj.transform.localScale.x, 0f, 0f), 0.5f, layerMask[0].value);
+                    hitColliders = Physics.OverlapSphere(obj.transform.position + new Vector3(obj.transform.localScale.x, 0f, 0f), 0.5f, layerMask[0].value);
                     count = 0;
-                    for (int i = 0; i < temp.Length; i++)
+                    for (int i = 0; i < hitColliders.Length; i++)
                     {
-                        if (temp[i].GetComponent<CellOptions>() != null)
+                        if (hitColliders[i].GetComponent<CellOptions>() != null)
                         {
-                            if (previousObject == temp[i].gameObject)
+                            if (previousObject == hitColliders[i].gameObject)
                             {
                                 continue;
                             }
                             count++;
-                            previousObject = temp[i].gameObject;
+                            previousObject = hitColliders[i].gameObject;
 
                             Vector3 resultT = obj.transform.position;
 
                             obj.GetComponent<CellOptions>().blockInput = false;
                             obj.GetComponent<BoxCollider>().enabled = true;
-                            obj.transform.position = temp[i].transform.position;
-                            obj.GetComponent<CellOptions>().savePosition = temp[i].transform.position;
+                            obj.transform.position = hitColliders[i].transform.position;
+                            obj.GetComponent<CellOptions>().savePosition = hitColliders[i].transform.position;
 
-                            temp[i].gameObject.GetComponent<CellOptions>().blockInput = false;
-                            temp[i].gameObject.GetComponent<BoxCollider>().enabled = true;
-                            temp[i].gameObject.transform.position = resultT;
-                            temp[i].gameObject.GetComponent<CellOptions>().savePosition = resultT;
+                            hitColliders[i].gameObject.GetComponent<CellOptions>().blockInput = false;
+                            hitColliders[i].gameObject.GetComponent<BoxCollider>().enabled = true;
+                            hitColliders[i].gameObject.transform.position = resultT;
+                            hitColliders[i].gameObject.GetComponent<CellOptions>().savePosition = resultT;
                             break;
                         }
                     }
                     break;
                 case (3):
-                    temp = Physics.OverlapSphere(obj.transform.position + new Vector3(-obj.transform.localScale.x, 0f, 0f), 0.5f, layerMask[0].value);
+                    hitColliders = Physics.OverlapSphere(obj.transform.position + new Vector3(-obj.transform.localScale.x, 0f, 0f), 0.5f, layerMask[0].value);
                     count = 0;
-                    for (int i = 0; i < temp.Length; i++)
+                    for (int i = 0; i < hitColliders.Length; i++)
                     {
-                        if (temp[i].GetComponent<CellOptions>() != null)
+                        if (hitColliders[i].GetComponent<CellOptions>() != null)
                         {
-                            if (previousObject == temp[i].gameObject)
+                            if (previousObject == hitColliders[i].gameObject)
                             {
                                 continue;
                             }
                             count++;
-                            previousObject = temp[i].gameObject;
+                            previousObject = hitColliders[i].gameObject;
 
                             Vector3 resultT = obj.transform.position;
 
                             obj.GetComponent<CellOptions>().blockInput = false;
                             obj.GetComponent<BoxCollider>().enabled = true;
-                            obj.transform.position = temp[i].transform.position;
-                            obj.GetComponent<CellOptions>().savePosition = temp[i].transform.position;
+                            obj.transform.position = hitColliders[i].transform.position;
+                            obj.GetComponent<CellOptions>().savePosition = hitColliders[i].transform.position;
 
-                            temp[i].gameObject.GetComponent<CellOptions>().blockInput = false;
-                            temp[i].gameObject.GetComponent<BoxCollider>().enabled = true;
-                            temp[i].gameObject.transform.position = resultT;
-                            temp[i].gameObject.GetComponent<CellOptions>().savePosition = resultT;
+                            hitColliders[i].gameObject.GetComponent<CellOptions>().blockInput = false;
+                            hitColliders[i].gameObject.GetComponent<BoxCollider>().enabled = true;
+                            hitColliders[i].gameObject.transform.position = resultT;
+                            hitColliders[i].gameObject.GetComponent<CellOptions>().savePosition = resultT;
                             break;
                         }
                     }
@@ -2135,85 +2132,85 @@ public class MouseInputController : MonoBehaviour
             {
                 rand = Random.Range(0, 5);
             }
-            Collider[] temp;
+            Collider[] hitColliders;
             switch (rand)
             {
                 case (0):
-                    temp = Physics.OverlapSphere(obj.transform.position + new Vector3(0f, obj.transform.localScale.y, 0f), 0.5f, layerMask[0].value);
+                    hitColliders = Physics.OverlapSphere(obj.transform.position + new Vector3(0f, obj.transform.localScale.y, 0f), 0.5f, layerMask[0].value);
                     count = 0;
-                    for (int i = 0; i < temp.Length; i++)
+                    for (int i = 0; i < hitColliders.Length; i++)
                     {
-                        if (temp[i].GetComponent<CellOptions>() != null)
+                        if (hitColliders[i].GetComponent<CellOptions>() != null)
                         {
-                            if (previousObject == temp[i].gameObject)
+                            if (previousObject == hitColliders[i].gameObject)
                             {
                                 continue;
                             }
                             count++;
-                            previousObject = temp[i].gameObject;
+                            previousObject = hitColliders[i].gameObject;
                             Vector3 resultT = obj.transform.position;
-                            StartCoroutine(IEMove(obj, temp[i].transform.position, speed));
-                            StartCoroutine(IEMove(temp[i].gameObject, resultT, speed));
+                            StartCoroutine(IEMove(obj, hitColliders[i].transform.position, speed));
+                            StartCoroutine(IEMove(hitColliders[i].gameObject, resultT, speed));
                             break;
                         }
                     }
                     break;
                 case (1):
-                    temp = Physics.OverlapSphere(obj.transform.position + new Vector3(0f, -obj.transform.localScale.y, 0f), 0.5f, layerMask[0].value);
+                    hitColliders = Physics.OverlapSphere(obj.transform.position + new Vector3(0f, -obj.transform.localScale.y, 0f), 0.5f, layerMask[0].value);
                     count = 0;
-                    for (int i = 0; i < temp.Length; i++)
+                    for (int i = 0; i < hitColliders.Length; i++)
                     {
-                        if (temp[i].GetComponent<CellOptions>() != null)
+                        if (hitColliders[i].GetComponent<CellOptions>() != null)
                         {
-                            if (previousObject == temp[i].gameObject)
+                            if (previousObject == hitColliders[i].gameObject)
                             {
                                 continue;
                             }
                             count++;
-                            previousObject = temp[i].gameObject;
+                            previousObject = hitColliders[i].gameObject;
                             Vector3 resultT = obj.transform.position;
-                            StartCoroutine(IEMove(obj, temp[i].transform.position, speed));
-                            StartCoroutine(IEMove(temp[i].gameObject, resultT, speed));
+                            StartCoroutine(IEMove(obj, hitColliders[i].transform.position, speed));
+                            StartCoroutine(IEMove(hitColliders[i].gameObject, resultT, speed));
                             break;
                         }
                     }
                     break;
                 case (2):
-                    temp = Physics.OverlapSphere(obj.transform.position + new Vector3(obj.transform.localScale.x, 0f, 0f), 0.5f, layerMask[0].value);
+                    hitColliders = Physics.OverlapSphere(obj.transform.position + new Vector3(obj.transform.localScale.x, 0f, 0f), 0.5f, layerMask[0].value);
                     count = 0;
-                    for (int i = 0; i < temp.Length; i++)
+                    for (int i = 0; i < hitColliders.Length; i++)
                     {
-                        if (temp[i].GetComponent<CellOptions>() != null)
+                        if (hitColliders[i].GetComponent<CellOptions>() != null)
                         {
-                            if (previousObject == temp[i].gameObject)
+                            if (previousObject == hitColliders[i].gameObject)
                             {
                                 continue;
                             }
                             count++;
-                            previousObject = temp[i].gameObject;
+                            previousObject = hitColliders[i].gameObject;
                             Vector3 resultT = obj.transform.position;
-                            StartCoroutine(IEMove(obj, temp[i].transform.position, speed));
-                            StartCoroutine(IEMove(temp[i].gameObject, resultT, speed));
+                            StartCoroutine(IEMove(obj, hitColliders[i].transform.position, speed));
+                            StartCoroutine(IEMove(hitColliders[i].gameObject, resultT, speed));
                             break;
                         }
                     }
                     break;
                 case (3):
-                    temp = Physics.OverlapSphere(obj.transform.position + new Vector3(-obj.transform.localScale.x, 0f, 0f), 0.5f, layerMask[0].value);
+                    hitColliders = Physics.OverlapSphere(obj.transform.position + new Vector3(-obj.transform.localScale.x, 0f, 0f), 0.5f, layerMask[0].value);
                     count = 0;
-                    for (int i = 0; i < temp.Length; i++)
+                    for (int i = 0; i < hitColliders.Length; i++)
                     {
-                        if (temp[i].GetComponent<CellOptions>() != null)
+                        if (hitColliders[i].GetComponent<CellOptions>() != null)
                         {
-                            if (previousObject == temp[i].gameObject)
+                            if (previousObject == hitColliders[i].gameObject)
                             {
                                 continue;
                             }
                             count++;
-                            previousObject = temp[i].gameObject;
+                            previousObject = hitColliders[i].gameObject;
                             Vector3 resultT = obj.transform.position;
-                            StartCoroutine(IEMove(obj, temp[i].transform.position, speed));
-                            StartCoroutine(IEMove(temp[i].gameObject, resultT, speed));
+                            StartCoroutine(IEMove(obj, hitColliders[i].transform.position, speed));
+                            StartCoroutine(IEMove(hitColliders[i].gameObject, resultT, speed));
                             break;
                         }
                     }
@@ -2236,80 +2233,80 @@ public class MouseInputController : MonoBehaviour
 
     public void RandomSwap(GameObject obj, int range)
     {
-        Collider[] temp;
+        Collider[] hitColliders;
         int count = 0;
         for (int i = 0; i < range; i++)
         {
             switch (Random.Range(0, 5))
             {
                 case (0):
-                    temp = Physics.OverlapSphere(obj.transform.position + new Vector3(0f, obj.transform.localScale.y, 0f), 0.5f, layerMask[0].value);
+                    hitColliders = Physics.OverlapSphere(obj.transform.position + new Vector3(0f, obj.transform.localScale.y, 0f), 0.5f, layerMask[0].value);
                     count = 0;
-                    for (int j = 0; j < temp.Length; j++)
+                    for (int j = 0; j < hitColliders.Length; j++)
                     {
-                        if (temp[j].GetComponent<CellOptions>() != null)
+                        if (hitColliders[j].GetComponent<CellOptions>() != null)
                         {
-                            if (previousObject == temp[j].gameObject)
+                            if (previousObject == hitColliders[j].gameObject)
                             {
                                 continue;
                             }
                             count++;
-                            previousObject = temp[j].gameObject;
-                            FastSwap(obj, temp[j].gameObject);
+                            previousObject = hitColliders[j].gameObject;
+                            FastSwap(obj, hitColliders[j].gameObject);
                             break;
                         }
                     }
                     break;
                 case (1):
-                    temp = Physics.OverlapSphere(obj.transform.position + new Vector3(0f, -obj.transform.localScale.y, 0f), 0.5f, layerMask[0].value);
+                    hitColliders = Physics.OverlapSphere(obj.transform.position + new Vector3(0f, -obj.transform.localScale.y, 0f), 0.5f, layerMask[0].value);
                     count = 0;
-                    for (int j = 0; j < temp.Length; j++)
+                    for (int j = 0; j < hitColliders.Length; j++)
                     {
-                        if (temp[j].GetComponent<CellOptions>() != null)
+                        if (hitColliders[j].GetComponent<CellOptions>() != null)
                         {
-                            if (previousObject == temp[j].gameObject)
+                            if (previousObject == hitColliders[j].gameObject)
                             {
                                 continue;
                             }
                             count++;
-                            previousObject = temp[j].gameObject;
-                            FastSwap(obj, temp[j].gameObject);
+                            previousObject = hitColliders[j].gameObject;
+                            FastSwap(obj, hitColliders[j].gameObject);
                             break;
                         }
                     }
                     break;
                 case (2):
-                    temp = Physics.OverlapSphere(obj.transform.position + new Vector3(obj.transform.localScale.x, 0f, 0f), 0.5f, layerMask[0].value);
+                    hitColliders = Physics.OverlapSphere(obj.transform.position + new Vector3(obj.transform.localScale.x, 0f, 0f), 0.5f, layerMask[0].value);
                     count = 0;
-                    for (int j = 0; j < temp.Length; j++)
+                    for (int j = 0; j < hitColliders.Length; j++)
                     {
-                        if (temp[j].GetComponent<CellOptions>() != null)
+                        if (hitColliders[j].GetComponent<CellOptions>() != null)
                         {
-                            if (previousObject == temp[j].gameObject)
+                            if (previousObject == hitColliders[j].gameObject)
                             {
                                 continue;
                             }
                             count++;
-                            previousObject = temp[j].gameObject;
-                            FastSwap(obj, temp[j].gameObject);
+                            previousObject = hitColliders[j].gameObject;
+                            FastSwap(obj, hitColliders[j].gameObject);
                             break;
                         }
                     }
                     break;
                 case (3):
-                    temp = Physics.OverlapSphere(obj.transform.position + new Vector3(-obj.transform.localScale.x, 0f, 0f), 0.5f, layerMask[0].value);
+                    hitColliders = Physics.OverlapSphere(obj.transform.position + new Vector3(-obj.transform.localScale.x, 0f, 0f), 0.5f, layerMask[0].value);
                     count = 0;
-                    for (int j = 0; j < temp.Length; j++)
+                    for (int j = 0; j < hitColliders.Length; j++)
                     {
-                        if (temp[j].GetComponent<CellOptions>() != null)
+                        if (hitColliders[j].GetComponent<CellOptions>() != null)
                         {
-                            if (previousObject == temp[j].gameObject)
+                            if (previousObject == hitColliders[j].gameObject)
                             {
                                 continue;
                             }
                             count++;
-                            previousObject = temp[j].gameObject;
-                            FastSwap(obj, temp[j].gameObject);
+                            previousObject = hitColliders[j].gameObject;
+                            FastSwap(obj, hitColliders[j].gameObject);
                             break;
                         }
                     }
@@ -2466,8 +2463,7 @@ public class MouseInputController : MonoBehaviour
 
                 if (GameManagersScript.EnableTutorial)
                 {
-                    int currentStory = TC.currentStory;
-                    if (currentStory == 63)
+                    if (TC.currentStory == 63)
                     {
                         // During TC.currentStory 63, a drop more than delta from the piece's own
                         // correct spot sends it back to the panel.
@@ -2642,22 +2638,22 @@ public class MouseInputController : MonoBehaviour
 
                         if(!CVM.gameObject.activeSelf)
                         {
-                            bool flag1st = false;
-                            bool flag2nd = false;
+                            bool hasInnerPiece = false;
+                            bool hasBorderPiece = false;
                             for (int i = 0; i < CG.CellPanelList.Count; i++)
                             {
                                 if (CG.CellPanelList[i].GetComponent<CellOptions>().IsBorder == false)
                                 {
-                                    flag1st = true;
+                                    hasInnerPiece = true;
                                 }
                                 else if (CG.CellPanelList[i].GetComponent<CellOptions>().IsBorder == true)
                                 {
-                                    flag2nd = true;
+                                    hasBorderPiece = true;
                                 }
                             }
                             // The object is shown again only when the panel holds both border and
                             // non-border pieces.
-                            if (flag1st && flag2nd)
+                            if (hasInnerPiece && hasBorderPiece)
                             {
                                 CVM.gameObject.SetActive(true);
                                 if (CVM.currentMode)
