@@ -252,8 +252,8 @@ public class TrainingController : MonoBehaviour
     /// </summary>
     void HideMask()
     {
-        RectTransform sprite = transform.Find("TrainingPanel/TrainingMask").GetComponent<RectTransform>();
-        sprite.position += new Vector3(0, 1000, 0);
+        RectTransform maskRect = transform.Find("TrainingPanel/TrainingMask").GetComponent<RectTransform>();
+        maskRect.position += new Vector3(0, 1000, 0);
     }
     /// <summary>
     /// With mode set, the dim background is also made almost fully transparent and disabled.
@@ -1214,7 +1214,6 @@ public class TrainingController : MonoBehaviour
         else if(currentStory==11)
         {
             HideMask();
-            int steps =ServerInteractionScript.CurrentLevel.MaxSteps;
             MouseInputController MIC = GameObject.Find("GameController").GetComponent<MouseInputController>();
             GameObject.Find("HelperBaba/HelperImage/HelperDialog/HelperText").GetComponent<Text>().text = "У тебя есть еще " + (MIC.stepstart - MIC.step) + " шагов. Собери картинку целиком, чтобы пройти уровень и получить награду. Ты справишься!";
             clickOFF = true;
@@ -1429,8 +1428,6 @@ public class TrainingController : MonoBehaviour
             mask.GetComponent<Image>().sprite = GameObject.Find("CellSprite(Clone) 21").GetComponent<SpriteRenderer>().sprite;
             mask.GetComponent<RectTransform>().sizeDelta = new Vector2(90, 90);
             mask.GetComponent<RectTransform>().localScale = new Vector3(2.7f, 2.7f, 2.7f);
-            GameObject backImg = GameObject.Find("Background");
-            GameObject blackImg = backImg.GetComponent<CellGeneration>().blackObject;
             GameObject.Find("HelperBaba/HelperImage").transform.localEulerAngles = new Vector3(0, 180, 0);
             GameObject.Find("HelperBaba/HelperImage").GetComponent<RectTransform>().anchorMin = new Vector2(0, 0);
             GameObject.Find("HelperBaba/HelperImage").GetComponent<RectTransform>().anchorMax = new Vector2(0, 0);
@@ -1477,8 +1474,6 @@ public class TrainingController : MonoBehaviour
             mask.GetComponent<Image>().sprite = GameObject.Find("CellSprite(Clone) 21").GetComponent<SpriteRenderer>().sprite;
             mask.GetComponent<RectTransform>().sizeDelta = new Vector2(90, 90);
             mask.GetComponent<RectTransform>().localScale = new Vector3(2.7f, 2.7f, 2.7f);
-            GameObject backImg = GameObject.Find("Background");
-            GameObject blackImg = backImg.GetComponent<CellGeneration>().blackObject;
             GameObject.Find("HelperBaba/HelperImage").transform.localEulerAngles = new Vector3(0, 180, 0);
             GameObject.Find("HelperBaba/HelperImage").GetComponent<RectTransform>().anchorMin = new Vector2(0, 0);
             GameObject.Find("HelperBaba/HelperImage").GetComponent<RectTransform>().anchorMax = new Vector2(0, 0);
@@ -1522,8 +1517,6 @@ public class TrainingController : MonoBehaviour
             mask.GetComponent<Image>().sprite = GameObject.Find("CellSprite(Clone) 21").GetComponent<SpriteRenderer>().sprite;
             mask.GetComponent<RectTransform>().sizeDelta = new Vector2(90, 90);
             mask.GetComponent<RectTransform>().localScale = new Vector3(2.7f, 2.7f, 2.7f);
-            GameObject backImg = GameObject.Find("Background");
-            GameObject blackImg = backImg.GetComponent<CellGeneration>().blackObject;
             GameObject.Find("HelperBaba/HelperImage").transform.localEulerAngles = new Vector3(0, 180, 0);
             GameObject.Find("HelperBaba/HelperImage").GetComponent<RectTransform>().anchorMin = new Vector2(0, 0);
             GameObject.Find("HelperBaba/HelperImage").GetComponent<RectTransform>().anchorMax = new Vector2(0, 0);
@@ -1632,15 +1625,15 @@ public class TrainingController : MonoBehaviour
             mask.GetComponent<Image>().sprite = GameObject.Find("CellSprite(Clone) 24").GetComponent<SpriteRenderer>().sprite;
             mask.GetComponent<RectTransform>().sizeDelta = new Vector2(90, 90);
             mask.GetComponent<RectTransform>().localScale = new Vector3(2.7f, 2.7f, 2.7f);
-            GameObject mixer = Instantiate(Resources.Load("Prefabs/Training/Tip_Arrow")) as GameObject;
-            mixer.transform.SetParent(GameObject.Find("UICanvas").transform);
-            otherObjects.Add(mixer);
-            mixer.transform.localScale = new Vector3(1, 1, 1);
-            mixer.transform.position = GameObject.Find("CellSprite(Clone) 24").transform.position + new Vector3(0, 1.35f, 0);
-            mixer.transform.localEulerAngles = new Vector3(0, 0, -90);
-            mixer.GetComponent<Image>().SetNativeSize();
-            mixer.GetComponent<RectTransform>().localScale = new Vector3(0.5f, 0.5f, 0.5f);
-            ChangeArrowRotation(mixer, "down", false);
+            GameObject tipArrow = Instantiate(Resources.Load("Prefabs/Training/Tip_Arrow")) as GameObject;
+            tipArrow.transform.SetParent(GameObject.Find("UICanvas").transform);
+            otherObjects.Add(tipArrow);
+            tipArrow.transform.localScale = new Vector3(1, 1, 1);
+            tipArrow.transform.position = GameObject.Find("CellSprite(Clone) 24").transform.position + new Vector3(0, 1.35f, 0);
+            tipArrow.transform.localEulerAngles = new Vector3(0, 0, -90);
+            tipArrow.GetComponent<Image>().SetNativeSize();
+            tipArrow.GetComponent<RectTransform>().localScale = new Vector3(0.5f, 0.5f, 0.5f);
+            ChangeArrowRotation(tipArrow, "down", false);
             GameObject.Find("HelperBaba/HelperImage/HelperDialog/HelperText").GetComponent<Text>().text = GameManagersScript.Localization.TutorString_40;
             clickOFF = false;
             BloackMIC = false;
@@ -1743,8 +1736,8 @@ public class TrainingController : MonoBehaviour
             // The first cell collider found within one cell height of the cell panel becomes the
             // target for this and the following puzzle stories. The sphere is filtered by
             // layerMask[0], so that entry must be set in the inspector.
-            Collider[] bMix = Physics.OverlapSphere(CG.CellPanel.transform.position, CG.globalCellSizeY, layerMask[0].value);
-            foreach (Collider collider in bMix)
+            Collider[] colliders = Physics.OverlapSphere(CG.CellPanel.transform.position, CG.globalCellSizeY, layerMask[0].value);
+            foreach (Collider collider in colliders)
             {
                 if (collider.GetComponent<CellOptions>() != null)
                 {
@@ -1894,7 +1887,6 @@ public class TrainingController : MonoBehaviour
             mask.GetComponent<Image>().sprite = Resources.Load<Sprite>("Interface/СircleMask");
             mask.GetComponent<RectTransform>().sizeDelta = new Vector2(90, 90);
             mask.GetComponent<RectTransform>().localScale = new Vector3(1.75f, 1.75f, 1.75f);
-            float y = target.GetComponent<CellOptions>().StatusOriginPosition.y;
             if (mask.transform.position.y <= 0)
             {
                 GameObject.Find("HelperBaba/HelperImage").GetComponent<RectTransform>().anchoredPosition3D = new Vector3(0, 485, 125);
